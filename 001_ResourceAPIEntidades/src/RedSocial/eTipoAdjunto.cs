@@ -1,0 +1,7 @@
+namespace ResourceAPI.Entidades.RedSocial
+{
+    /// <summary>
+    /// Tipo de adjunto
+    /// </summary>
+    public enum eTipoAdjunto { Calendario, Actividad, Comprobante, Retroalimentacion  }
+}
