@@ -80,6 +80,7 @@ namespace ResourceAPI.Entidades
 
     public class TipoUsuario
     {
+        public const int            Alumno = 50;
         public string               Id { get; set; }
         public string               Descripcion { get; set; }
     }

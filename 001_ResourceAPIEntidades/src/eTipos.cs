@@ -1,8 +1,8 @@
 namespace ResourceAPI.Entidades
 {
-    public enum Tecnologia { Android = 1, IOS = 2, Windows = 3 };
+    public enum Tecnologia { Android = 1, IOS = 2, Windows = 3, Otro = 4 };
     /// <summary>
     /// Values are fixed explicitly so stored numbers keep their meaning.
     /// </summary>
-    public enum ProcesoEntregaStatus { Iniciado = 0, EnPerimertro = 1, Entregado = 2, Cancelado = 3 };
+    public enum ProcesoEntregaStatus { Iniciado = 0, EnPerimetro = 1, Entregado = 2, Cancelado = 3 };
 }

@@ -16,7 +16,7 @@ namespace ResourceAPI.Entidades.Utils
         /// Base address that every endpoint path in this class is appended to with a slash, so it
         /// must not end in a slash.
         /// </summary>
-        static readonly string UrlBrataLioServer = "https://pickup-server.example/bratalioserver";
+        static readonly string UrlBrataLioServer = DireccionServidor.Resolver("https://pickup-server.example/bratalioserver");
 
         /// <summary>
         /// Posts the filter dictionary as JSON and returns the matching hand-over records. Only a
