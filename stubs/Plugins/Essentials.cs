@@ -1,7 +1,7 @@
 // Stands in for Xamarin.Essentials (served, but it throws here): Preferences and SecureStorage are
 // files in the app's data folder ("preferencias.txt", "almacen-seguro.txt"); Browser, Launcher and
-// TextToSpeech are handed to the host as notices; Geolocation reads the host's GPS; the camera
-// permission is granted (this machine asks for none).
+// TextToSpeech are handed to the host as notices; Geolocation reads the host's GPS; permissions
+// are granted (this machine asks for none).
 using System.Threading;
 using System.Threading.Tasks;
 using Stubs.Anfitrion;
@@ -76,8 +76,12 @@ namespace Xamarin.Essentials
     {
         public abstract class BasePermission { }
         public class Camera : BasePermission { }
+        public class LocationAlways : BasePermission { }
+        public class StorageWrite : BasePermission { }
 
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() =>
+            Task.FromResult(PermissionStatus.Granted);
+        public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new() =>
             Task.FromResult(PermissionStatus.Granted);
     }
 
