@@ -8,13 +8,9 @@ using Android.OS;
 using System.Threading.Tasks;
 using System.IO;
 #pragma warning disable XI0000 // La sobrecarga AVOID obsoleta debe tener un atributo [Obsolete].
-using Plugin.CurrentActivity;
-using Java.Interop;
 using Android.Content;
 using Xamarin.Essentials;
 using BrataLio.UI;
-using Org.Json;
-using Huellero.Android;
 using Plugin.Permissions;
 using Android.Views;
 using System.Windows.Input;
@@ -24,16 +20,12 @@ using Android.Hardware;
 using static Android.Hardware.SensorManager;
 using ZXing.Net.Mobile.Android;
 using System.Linq;
-using BrataLio.Core.Automatizados;
 using Android.Hardware.Usb;
-using Android.Nfc;
 using Java.Lang;
-using NGraphics;
 using static Android.Views.View;
 
 using Hoho.Android.UsbSerial.Driver;
 using Com.Hoho.Android.Usbserial.Util;
-using Hoho.Android.UsbSerial.Util;
 using Com.Hoho.Android.Usbserial.Driver;
 using Hoho.Android.UsbSerial.Extensions;
 using System.Text;
@@ -41,7 +33,6 @@ using System.Collections;
 using Acr.UserDialogs;
 using System.Threading.Tasks;
 using Android.Graphics;
-using Android.Text;
 using BrataLio.Core;
 using Xamarin.Forms;
 using Plugin.Connectivity;
@@ -53,7 +44,6 @@ using Button = Xamarin.Forms.Button;
 using ResourceAPI.Entidades;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Common;
 
 namespace BrataLio.Droid
 {
@@ -88,6 +78,11 @@ namespace BrataLio.Droid
             ToolbarResource = Resource.Layout.Toolbar;
 
             base.OnCreate(bundle);
+            global::Xamarin.Forms.Forms.Init(this, bundle);
+            administradorUsb = (UsbManager)GetSystemService(UsbService);
+            administradorDeSensores = (SensorManager)GetSystemService(SensorService);
+            sensorDeProximidad = administradorDeSensores.GetDefaultSensor(SensorType.Proximity);
+            administradorDeSensores.RegisterListener(this, sensorDeProximidad, SensorDelay.Normal);
 
             // Runs without awaiting, before State is created at 137. Its account cleanup takes
             // effect only in the call from IniciaAplicacion.
@@ -96,16 +91,8 @@ namespace BrataLio.Droid
             ZXing.Net.Mobile.Forms.Android.Platform.Init();
 
             var permisos = CrossPermissions.Current;
-            // LoadApplication is called only when IniciaAplicacion returns false. On true, which
-            // includes failed autologin paths that set destino = 0, no page is loaded here.
             var t = await IniciaAplicacion();
-
-            if (t == false)
-            {
-                // Mostrar pantalla de login
-                var npInicial = new Xamarin.Forms.NavigationPage(new Pages.LoginPage(State));
-                LoadApplication(new App(npInicial, State));
-            }
+            LoadApplication(new App(destino, State));
         }
         private async void VerificarA2F()
         {
@@ -128,7 +115,7 @@ namespace BrataLio.Droid
                             State.DatosGen.CuentaActual = cuenta.Value.Institucion + "-" + cuenta.Value.Usuario;
                             State.DatosGen.CuentaUltima = cuenta.Value.Institucion + "-" + cuenta.Value.Usuario;
                         }
-                    var guarda2 = Utils.GuardaArchivoDatosPrincipalesSync(State.DatosGen);
+                    var guarda2 = Core.Utils.GuardaArchivoDatosPrincipalesSync(State.DatosGen);
                     // The file is reloaded right after saving, so State reflects what was actually
                     // persisted.
                     State.DatosGen = Core.Utils.CargaArchivoDatosPrincipalesSync();
@@ -236,7 +223,7 @@ namespace BrataLio.Droid
                             {
                                 // The download is started without being awaited; errors raised
                                 // after it starts do not reach this catch.
-                                Task.WhenAll(ServidorRecursos.DescargaDatosAsync(State, TipoCuenta.General));
+                                Task.WhenAll(ServidorRecursos.DescargaDatosAsync(State, TipoCuenta.Cuenta));
                             }
                             catch
                             {

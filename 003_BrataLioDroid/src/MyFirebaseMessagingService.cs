@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AndroidX.Core.App;
 using System.Text;
 using Android.App;
-using AndroidX.Core.Content;
 using Android.Content;
 using Android.Graphics;
 using Android.Media;
@@ -87,9 +86,9 @@ namespace BrataLio.Droid
             var intent = new Intent(this, typeof(MainActivity));
             intent.AddFlags(ActivityFlags.SingleTop | ActivityFlags.NewTask);
             PendingIntent pendingIntent;
-            // The self-learning questionnaire only needs the person and name. Every other module
+            // The questionnaire only needs the person and name. Every other module
             // is treated as a temperature record and requires a "Temperatura" key.
-            if (tipoModulo == Core.TipoModulo.AutoAprendizaje)
+            if (tipoModulo == Core.TipoModulo.Cuestionario)
             {
                 Bundle valuesForActivity = new Bundle();
                 valuesForActivity.PutString("IdPersona", Convert.ToString(parametros["Persona"]));
