@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using ESWEntidades;
 using Plugin.DeviceInfo;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;

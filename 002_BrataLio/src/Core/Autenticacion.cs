@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using ResourceAPI.Entidades;
-using ESWEntidades;
 using BrataLio.Core;
 
 namespace BrataLio.Core

@@ -47,7 +47,7 @@ namespace BrataLio.Core
         public DatosAplicacion()
         {
         }
-        internal async Task<bool> AgregarCuenta(string Institucion, string Usuario, string Password, MobilRegistroResponse Registro, bool Recordar, string NombrePortal)
+        internal async Task<bool> AgregarCuenta(string Institucion, string Usuario, string Password, MobilRegistroResponse Registro, bool Recordar, string NombrePortal = null)
         {
             if (Registro == null || Institucion == null || Usuario == null || Password == null)
                 return false;
@@ -114,7 +114,7 @@ namespace BrataLio.Core
                         var TempToken = await Seguridad.GetToken(CuentasRegistradas[Cuenta].UID, Application.Current.MainPage);
                         // IDPersona is parsed with Int64.Parse; a missing or non-numeric id throws
                         // and the method returns false.
-                        Resultado resultado = await Seguridad.BorrarCuenta(CuentasRegistradas[Cuenta].Institucion, Int64.Parse(CuentasRegistradas[Cuenta].IDPersona), CuentasRegistradas[Cuenta].UID, TempToken);
+                        var resultado = await Seguridad.BorrarCuenta(CuentasRegistradas[Cuenta].Institucion, Int64.Parse(CuentasRegistradas[Cuenta].IDPersona), CuentasRegistradas[Cuenta].UID, TempToken);
                         // Local data is removed only after the server confirms the deletion, so a
                         // server failure leaves the account fully linked on the device.
                         if (resultado.SinError)

@@ -1,8 +1,6 @@
-using ESWEntidades;
 
 using Newtonsoft.Json;
 
-using ResourceAPI.Cuenta;
 using ResourceAPI.Entidades;
 using VPT=ResourceAPI.Entidades;
 
@@ -13,11 +11,8 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 
-using BrataLio.Pages;
-using BrataLio.CuentasNuevasPages;
 
 using static BrataLio.Core.Enumeraciones;
-using ResourceAPI.Cuenta.Propiedades;
 
 namespace BrataLio.Core
 {
@@ -50,7 +45,7 @@ namespace BrataLio.Core
         }
 
 
-        internal static async Task<Dictionary<string, object>> ObtenParametrosCrearCuenta(string Colegio, string ElID, string elTipoUsuario, bool IncluirBanner)
+        internal static async Task<Dictionary<string, object>> ObtenParametrosCrearCuenta(string Colegio, string ElID, string elTipoUsuario = null, bool IncluirBanner = false)
         {
             return new Dictionary<string, object>()
                 {
@@ -367,7 +362,7 @@ namespace BrataLio.Core
         }
 
 
-        public static async Task<Dictionary<string, object>> ObtenParametrosFlujo(string Colegio, string IdPersona, ConfiguracionBSE ConfiguraBSE, bool EnPuntoDeControl)
+        public static async Task<Dictionary<string, object>> ObtenParametrosFlujo(string Colegio, string IdPersona, ConfiguracionBSE ConfiguraBSE, bool EnPuntoDeControl = false)
         {
             Dictionary<string, object> Parametros = new Dictionary<string, object>();
 
@@ -617,7 +612,7 @@ namespace BrataLio.Core
         /// <param name="Secret"></param>
         /// <param name="Codigo"></param>
         /// <returns></returns>
-        public static async Task<Dictionary<string, object>> ObtenParamsValidarTFA(string Colegio, string IdPersona, string Secret, string Codigo)
+        public static async Task<Dictionary<string, object>> ObtenParamsValidarTFA(string Colegio, string IdPersona, string Secret = null, string Codigo = null)
         {
             return new Dictionary<string, object>()
                 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using BrataLio;
 
-using ESWEntidades;
 
 namespace BrataLio.Core
 {

@@ -20,7 +20,7 @@ namespace BrataLio.Service
             {
                 return null;
             }
-            return ImageSource.FromResource(Source, null);
+            return ImageSource.FromResource(Source, typeof(ImageResource));
         }
     }
 }

@@ -6,7 +6,6 @@ using Plugin.Geolocator;
 using ResourceAPI.Entidades;
 using BrataLio.Core;
 using BrataLio.Core.Interfaces;
-using BrataLio.Core.Utilidades;
 using BrataLio.Lenguaje;
 using Xamarin.Forms;
 using Color = Xamarin.Forms.Color;

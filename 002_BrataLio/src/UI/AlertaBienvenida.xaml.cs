@@ -21,7 +21,7 @@ namespace BrataLio.UI
         bool admitido;
         string DestinatarioE;
         string DestinatarioP;
-        public AlertaBienvenida(string nombre, DateTime fecha, string IdPersona, List<Inscripcion> Inscripciones, string DestinatarioE, string DestinatarioP, string MensajeBloqueo)
+        public AlertaBienvenida(string nombre, DateTime fecha, string IdPersona, List<PeriodoEscolarAlumno> Inscripciones, string DestinatarioE, string DestinatarioP, string MensajeBloqueo)
         {
             InitializeComponent();
 

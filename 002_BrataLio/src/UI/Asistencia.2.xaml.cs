@@ -9,7 +9,7 @@ using ResourceAPI.Entidades;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using BrataLio.Core;
-using BrataLio.Service.Configuracion;
+using static BrataLio.Service.Configuracion;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

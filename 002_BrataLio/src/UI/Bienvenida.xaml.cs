@@ -1,8 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using BrataLio.UI.Implementation;
-using BrataLio.UI.Popup;
 using Rg.Plugins.Popup.Services;
 using BrataLio.Lenguaje;
 using Plugin.InputKit.Shared.Controls;
@@ -10,11 +8,7 @@ using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.CommunityToolkit.Extensions;
 using Acr.UserDialogs;
 using BrataLio.Core.Interfaces;
-using BrataLio.UI.Template;
-using BrataLio.BO;
 using BrataLio.Core;
-using BrataLio.Entidades;
-using BrataLio.UI.EstilosApp;
 
 namespace BrataLio.UI{
     public partial class Bienvenida : ContentPage {

@@ -1,8 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BrataLio.Persistence;
-using BrataLio.Helpers;
 
 namespace BrataLio.UI
 {

@@ -41,7 +41,7 @@ namespace BrataLio.UI
 
         /// <param name="IdPersona"> Id de la persona navegada al cuestionario </param>
         /// <param name="SegundaPantalla"> Es el llenado del cuestionario o la lista de personas designadas </param>
-        public Cuestionario(FlujoBSE Flujo, string IdPersona, Dictionary<string, string> DicPersona, bool SegundaPantalla, bool EsNotificacion)
+        public Cuestionario(FlujoBSE Flujo, string IdPersona = null, Dictionary<string, string> DicPersona = null, bool SegundaPantalla = false, bool EsNotificacion = false)
         {
             InitializeComponent();
             this.Flujo = Flujo;

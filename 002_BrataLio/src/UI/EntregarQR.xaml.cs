@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using TELNOLIXEntidades;
 using ResourceAPI.Entidades;
 using Rg.Plugins.Popup.Services;
 using BrataLio.Core;

@@ -2,17 +2,11 @@ using System;
 using System.IO;
 using System.Net.Http;
 using Acr.UserDialogs;
-using BrataLio.Core.Entidades;
 using BrataLio.Core.Interfaces;
-using BrataLio.Core.Models;
-using BrataLio.UI.Controles;
 using BrataLio.UI;
-using BrataLio.UI.Templates;
-using BrataLio.Core.Objetos;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Ascetic.UI;
-using BrataLio.ViewModels;
 
 namespace BrataLio.UI
 {

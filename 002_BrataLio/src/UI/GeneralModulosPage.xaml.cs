@@ -48,7 +48,7 @@ namespace BrataLio.UI
         BoxView _BoxViewMenu;
         Label txtInfo;
 
-        public GeneralModulosPage(bool Proviene, string DeIdPersona)
+        public GeneralModulosPage(bool Proviene = false, string DeIdPersona = null)
         {
             // This is kept for later use by the page; nothing in this file reads it after it is
             // stored.

@@ -9,7 +9,6 @@ using BrataLio;
 using BrataLio.Core;
 using static BrataLio.Core.Utils;
 using System.Threading.Tasks;
-using BrataLio.ViewModels;
 using Plugin.InputKit.Shared.Controls;
 using ZXing.Mobile;
 using ZXing;
@@ -29,12 +28,10 @@ using Acr.UserDialogs;
 using Newtonsoft.Json;
 using Plugin.Geolocator.Abstractions;
 using Xamarin.Forms.Maps;
-using BrataLio.ViewModels.Biometrico;
 using Plugin.Connectivity;
 using BrataLio.Lenguaje;
 using System.Linq.Expressions;
 using InteractiveAlert;
-using BrataLio.Domain.Models;
 using BrataLio.Domain.Enums;
 
 namespace BrataLio.UI

@@ -6,12 +6,12 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Application = Xamarin.Forms.Application;
 using BrataLio.Lenguaje;
 using BrataLio.Core;
 using Acr.UserDialogs;
 using BrataLio.ImplementacionNativa;
 using BrataLio.Service;
-using BrataLio.Core.Background;
 using BrataLio.Core.Interfaces;
 using Geolocalizacion;
 using ResourceAPI.Entidades;
@@ -324,9 +324,9 @@ namespace BrataLio.UI
                 if (HabilitarAlertasDePrueba) await DisplayAlert("LP378", "Error al ingresar en el archivo local " + ali.Message, AppIdioma.Entendido);
             }
 
-            // These three results mean the credentials were rejected locally. Ingresar has already
+            // This result means the credentials were rejected locally. Ingresar has already
             // filled sMsgText with the text shown to the user.
-            if (rL == ResLogin.DatosDeInicioDeSesionIncorrectos || rL == ResLogin.IngresoDatosIncorrectos || rL == ResLogin.UsuarioOContraseñaIncorrectos)
+            if (rL == ResLogin.DatosIncorrectos)
             {
                 UserDialogs.Instance.HideLoading();
                 await DisplayAlert(AppIdioma.Atencion, sMsgText, AppIdioma.Entendido);

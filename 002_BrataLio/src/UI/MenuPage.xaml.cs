@@ -671,7 +671,7 @@ namespace BrataLio.UI
             this.OnPropertyChanged("NombreColegio");
             this.OnPropertyChanged("NombrePersona");
         }
-        public async void CargaDatos(Core.VariablesGlobales.MyAppForm State, string sNombre, string sColegio)
+        public async void CargaDatos(MyAppForm State, string sNombre, string sColegio)
         {
 
             if (await Core.Utils.HayInternet())

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using TELNOLIXEntidades.BrataLio;
 using ImageCircle.Forms.Plugin.Abstractions;
 using InteractiveAlert;
 using Newtonsoft.Json;
@@ -14,7 +13,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using BrataLio.Core;
-using BrataLio.UI.Popup;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
@@ -52,7 +50,7 @@ namespace BrataLio.UI
 		private List<String> lstID;
 
 		private ObservableCollection<AlumnoARecoger> personas;
-		public MisDatos(bool DesdeMenu, string IdPersona, bool SegundaPantalla, int indice)
+		public MisDatos(bool DesdeMenu, string IdPersona, bool SegundaPantalla = false, int indice = 0)
 		{
 			InitializeComponent();
 			this.IdPersona = IdPersona;

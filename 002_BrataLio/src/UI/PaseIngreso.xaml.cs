@@ -10,7 +10,6 @@ using ZXing.Common;
 using ZXing.Mobile;
 using BrataLio.Core;
 using static BrataLio.Core.DatosCuentaHelper;
-using static BrataLio.Core.DatosUbicacionHelper;
 using static BrataLio.Core.ServidorRecursos;
 using static BrataLio.Core.Utils;
 using static BrataLio.Core.VariablesGlobales;

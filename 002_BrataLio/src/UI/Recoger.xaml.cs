@@ -13,6 +13,7 @@ using Plugin.Geolocator.Abstractions;
 using Plugin.Geolocator;
 using Geolocalizacion;
 using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 using BrataLio.Core;
 using Acr.UserDialogs;
 using System.Collections.ObjectModel;

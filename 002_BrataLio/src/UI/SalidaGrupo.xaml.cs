@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using ResourceAPI.Entidades;
-using ESWEntidades;
 using static BrataLio.Core.VariablesGlobales;
 using Plugin.DeviceInfo;
 using Newtonsoft.Json;

@@ -14,7 +14,7 @@ namespace BrataLio.UI
     using Rg.Plugins.Popup.Services;
     using BrataLio.Core;
     using BrataLio.Service;
-    using BrataLio.Service.Configuracion;
+    using static BrataLio.Service.Configuracion;
     using Xamarin.Forms;
     using RadioButton = Plugin.InputKit.Shared.Controls.RadioButton;
     

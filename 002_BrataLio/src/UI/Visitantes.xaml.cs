@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using ResourceAPI.Entidades;
 using BrataLio.Core;
-using BrataLio.Modals;
 using static BrataLio.Core.VariablesGlobales;
 
 namespace BrataLio.UI
