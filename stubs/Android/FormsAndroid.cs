@@ -8,6 +8,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -40,6 +41,12 @@ namespace Xamarin.Forms
             Device.SetFlags(new string[0]);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.RecursosSistema>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+            // Las [assembly: Dependency] de la cabecera, aunque DependencyService ya se hubiera
+            // iniciado sin su ensamblado (pasa en un proceso de pruebas).
+            var registra = typeof(DependencyService).GetMethods().First(m => m.Name == nameof(DependencyService.Register) && m.GetGenericArguments().Length == 1);
+            var implementor = typeof(DependencyAttribute).GetProperty("Implementor", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            foreach (var d in activity.GetType().Assembly.GetCustomAttributes<DependencyAttribute>())
+                registra.MakeGenericMethod((Type)implementor.GetValue(d)).Invoke(null, null);
         }
     }
 }
