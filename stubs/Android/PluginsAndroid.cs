@@ -1,19 +1,10 @@
 // Stands in for the Android-typed members of plugins that 003 calls (the rest of those plugins is
-// in stubs/Plugins and stubs/ZXing.Net.Mobile.Forms): ZXing.Net.Mobile's Android init and
+// in stubs/Plugins and stubs/ZXing.Net.Mobile.Forms, with ZXing's Platform.Init): ZXing.Net.Mobile's
 // permission handler, Plugin.Permissions' PermissionsImplementation and Plugin.Toasts' init.
 // Here no permission is ever asked of Android (the machine grants all), so the results that the
 // activity hands on are only kept.
 using Android.Content;
 using Android.Content.PM;
-
-namespace ZXing.Net.Mobile.Forms.Android
-{
-    public static class Platform
-    {
-        /// <summary>Los escáneres de ZXing.Net.Mobile.Forms no tienen renderer nativo aquí: nada que registrar.</summary>
-        public static void Init() { }
-    }
-}
 
 namespace ZXing.Net.Mobile.Android
 {
