@@ -9,7 +9,6 @@ using ResourceAPI.Entidades;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Services;
 using BrataLio.Core;
-using static BrataLio.Service.Configuracion;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -25,7 +24,7 @@ namespace BrataLio.UI
         {
             GridCapturar.IsVisible = false;
             GridAsistencia.IsVisible = true;
-            RequiereButacas = ConfiguracionBSE.PedirNumeroButaca;
+            RequiereButacas = Service.Configuracion.ConfiguracionBSE.PedirNumeroButaca;
             lblColegio.Text = VAsisCaptura[0];
             lblCiclo.Text = VAsisCaptura[1];
             lblSeccion.Text = VAsisCaptura[2];

@@ -85,31 +85,6 @@ namespace BrataLio.UI
             await PopupNavigation.Instance.PushAsync(popupPage);
         }
 
-        async void CierraPopup(System.Object sender, Xamarin.Forms.TappedEventArgs e)
-        {
-            await SecureStorage.SetAsync("2FA", string.Empty);
-
-            if (VariablesGlobales.State.DatosGen != null && VariablesGlobales.State.DatosGen.CuentaActual != null)
-            {
-                string cuentaSalida = VariablesGlobales.State.DatosGen.CuentaActual;
-                VariablesGlobales.State.DatosGen.CuentasRegistradas.Remove(cuentaSalida);
-
-                foreach (KeyValuePair<string, Cuenta> cuenta in VariablesGlobales.State.DatosGen.CuentasRegistradas)
-                {
-                    if (cuenta.Value.Recordar)
-                    {
-                        VariablesGlobales.State.DatosGen.CuentaActual = cuenta.Value.Institucion + "-" + cuenta.Value.Usuario;
-                        VariablesGlobales.State.DatosGen.CuentaUltima = cuenta.Value.Institucion + "-" + cuenta.Value.Usuario;
-                    }
-                }
-
-                Utils.GuardaArchivoDatosPrincipalesSync(VariablesGlobales.State.DatosGen);
-            }
-
-            await PopupNavigation.Instance.PopAsync();
-            Application.Current.MainPage = new LoginPage(Application.Current as Core.Interfaces.ILoginManager, false);
-        }
-
         void entryCodigo2FA_TextChanged(System.Object sender, Xamarin.Forms.TextChangedEventArgs e)
         {
 

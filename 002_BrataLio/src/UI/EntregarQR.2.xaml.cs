@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using BrataLio.Data;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using System.Net.Http;
@@ -10,10 +9,14 @@ using ImageCircle.Forms.Plugin.Abstractions;
 
 namespace BrataLio.UI
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class EntregarQR : ContentPage
     {
         #region Declaraciones
+        ToolbarItem tlbarCerrar, tEnviar;
+        StackLayout stllTutor, stllActivarTodos, stllAlumno;
+        Label laActivarTodos, lblDisponibles, lblNoDisponibles, lblError1, lblError2, lblError3;
+        Switch swActivarTodos;
+        ListView lvDisponibles, lvNoDisponibles, lvTutores;
         #endregion
         #region Constructores
         #endregion
@@ -52,8 +55,8 @@ namespace BrataLio.UI
 
             // Plantillas de celdas
             Resources.Add("CeldaDisponible", new DataTemplate(CrearCeldaDisponible));
-            Resources.Add("CeldaNoDisponible", new DataTemplate(CrearCeldaNoDisponible));
-            Resources.Add("CeldaTutores", new DataTemplate(CrearCeldaTutores));
+            Resources.Add("CeldaNoDisponible", new DataTemplate(CrearCeldaAlumno));
+            Resources.Add("CeldaTutores", new DataTemplate(CrearCeldaTutor));
 
             StackLayout contenedor = new StackLayout();
 
@@ -236,6 +239,63 @@ namespace BrataLio.UI
             contenedor.Children.Add(stllAlumno);
 
             Content = contenedor;
+        }
+
+        /// <summary>
+        /// Celda de un alumno disponible: foto, nombre, foco verde con su horario, estado y el
+        /// switch que lo marca para entregar.
+        /// </summary>
+        private object CrearCeldaDisponible()
+        {
+            Grid grid = new Grid { RowSpacing = 0, Padding = new Thickness(10) };
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(60) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(50) });
+
+            CircleImage foto = new CircleImage
+            {
+                BorderColor = (Color)BuscarRecurso("ColorGrisFuerte"),
+                BorderThickness = 1,
+                FillColor = (Color)BuscarRecurso("ColorBlanco"),
+                WidthRequest = 50,
+                HeightRequest = 50,
+                Aspect = Aspect.AspectFit,
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Start
+            };
+            foto.SetBinding(Image.SourceProperty, "NombreFoto");
+            grid.Children.Add(foto, 0, 0);
+
+            StackLayout datos = new StackLayout { Spacing = 0 };
+            Label nombre = new Label { VerticalTextAlignment = TextAlignment.Center };
+            nombre.SetBinding(Label.TextProperty, "NombreCompleto");
+            nombre.SetDynamicResource(Label.TextColorProperty, "CeldaTitulo");
+            datos.Children.Add(nombre);
+            StackLayout horario = new StackLayout { Orientation = StackOrientation.Horizontal };
+            horario.Children.Add(new Image
+            {
+                HeightRequest = 10,
+                WidthRequest = 10,
+                VerticalOptions = LayoutOptions.Center,
+                Source = IconoPorPlataforma("focoverde.png", "Recursos/focoverde.png", "focoverde.png")
+            });
+            Label descripcionHorario = new Label { VerticalTextAlignment = TextAlignment.Center, TextColor = Color.Green };
+            descripcionHorario.SetBinding(Label.TextProperty, "HorarioDescripcion");
+            horario.Children.Add(descripcionHorario);
+            datos.Children.Add(horario);
+            Label estado = new Label { VerticalTextAlignment = TextAlignment.Center, TextColor = Color.FromHex("#84888B") };
+            estado.SetBinding(Label.TextProperty, "EstadoDescripcion");
+            datos.Children.Add(estado);
+            grid.Children.Add(datos, 1, 0);
+
+            Switch activa = new Switch { VerticalOptions = LayoutOptions.Start };
+            activa.SetBinding(Switch.IsToggledProperty, "SwitchActivado");
+            activa.SetBinding(IsVisibleProperty, "SwitchVisible");
+            activa.Toggled += ActivaAlumno;
+            grid.Children.Add(activa, 2, 0);
+
+            return new ViewCell { View = grid };
         }
 
         private static ImageSource IconoPorPlataforma(string android, string uwp, string ios)

@@ -34,7 +34,7 @@ namespace BrataLio.UI {
                 BorderThickness = 1F,
                 FillColor = (Color)BuscarRecurso("ColorBlanco")
             };
-            nombres.RegisterName("FotoAlumno", fotoAlumno);
+            ((INameScope)nombres).RegisterName("FotoAlumno", fotoAlumno);
             // Keeps any StyleId that is already set and only falls back to the registered name.
             if (fotoAlumno.StyleId == null)
                 fotoAlumno.StyleId = "FotoAlumno";

@@ -1,12 +1,9 @@
 using ImageCircle.Forms.Plugin.Abstractions;
-using BrataLio.BusinessLogic;
-using BrataLio.Models;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace BrataLio.UI
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class EntregarQR : ContentPage
 	{
 		public EntregarQR ()

@@ -87,7 +87,7 @@ namespace BrataLio.UI
                 HeightRequest = 90,
                 Margin = PorPlataforma(new Thickness(0, 10, 0, 0), new Thickness(0, 20, 0, 0), new Thickness(0, 20, 0, 0))
             };
-            FotoAlu.SetBinding(Image.SourceProperty, "RutaFotoAlumno");
+            FotoAlu.SetBinding(Image.SourceProperty, "FotoPath");
             stack.Children.Add(FotoAlu);
 
             StackLayout ls = new StackLayout();
@@ -106,7 +106,7 @@ namespace BrataLio.UI
                 FontAttributes = FontAttributes.Bold,
                 Font = (Font)new FontTypeConverter().ConvertFromInvariantString("Medium")
             };
-            AluApellidoPaterno.SetBinding(Label.TextProperty, "AAPaterno");
+            AluApellidoPaterno.SetBinding(Label.TextProperty, "AlumnoApePat");
             ls.Children.Add(AluApellidoPaterno);
 
             AluApellidoMaterno = new Label()
@@ -116,7 +116,7 @@ namespace BrataLio.UI
                 FontAttributes = FontAttributes.Bold,
                 Font = (Font)new FontTypeConverter().ConvertFromInvariantString("Medium")
             };
-            AluApellidoMaterno.SetBinding(Label.TextProperty, "AAMaterno");
+            AluApellidoMaterno.SetBinding(Label.TextProperty, "AlumnoApeMat");
             ls.Children.Add(AluApellidoMaterno);
 
             AluNombre = new Label()
@@ -126,7 +126,7 @@ namespace BrataLio.UI
                 FontAttributes = FontAttributes.Bold,
                 Font = (Font)new FontTypeConverter().ConvertFromInvariantString("Medium")
             };
-            AluNombre.SetBinding(Label.TextProperty, "ANombre");
+            AluNombre.SetBinding(Label.TextProperty, "AlumnoNombre");
             ls.Children.Add(AluNombre);
 
             stack.Children.Add(ls);
@@ -212,28 +212,7 @@ namespace BrataLio.UI
             gvAlumno.BackgroundColor = Color.Transparent;
             gvAlumno.SeparatorVisibility = SeparatorVisibility.None;
 
-            gvAlumno.ItemTemplate = new DataTemplate(() =>
-            {
-                var Numero = new Label();
-                var Descripcion = new Label();
-                var lbNoHayFotos = new Label();
-
-                var frame = new StackLayout
-                {
-                    Orientation = StackOrientation.Vertical,
-                    WidthRequest = -1,
-                    HorizontalOptions = LayoutOptions.CenterAndExpand,
-                    VerticalOptions = LayoutOptions.Center,
-                    Padding = 0,
-                    Margin = new Thickness(5, 5, 5, 5),
-                    Children = {
-                            Numero,
-                            Descripcion,
-                            lbNoHayFotos
-                        }
-                };
-                return new ViewCell { View = frame };
-            });
+            gvAlumno.ItemTemplate = PlantillaTelefonoAlumno();
             lvTelAlumnos.Children.Add(gvAlumno);
             StackPersona.Children.Add(lvTelAlumnos);
 
@@ -258,7 +237,7 @@ namespace BrataLio.UI
                 HeightRequest = 90,
                 Margin = PorPlataforma(new Thickness(0, 10, 0, 0), new Thickness(0, 20, 0, 0), new Thickness(0, 20, 0, 0))
             };
-            FotoTut.SetBinding(Image.SourceProperty, "RutaFotoTutor");
+            FotoTut.SetBinding(Image.SourceProperty, "RutFotoTutor");
             stack.Children.Add(FotoTut);
 
             ls = new StackLayout();
@@ -275,7 +254,7 @@ namespace BrataLio.UI
                 FontAttributes = FontAttributes.Bold,
                 Font = (Font)new FontTypeConverter().ConvertFromInvariantString("Medium")
             };
-            TutApellidoPaterno.SetBinding(Label.TextProperty, "TAPaterno");
+            TutApellidoPaterno.SetBinding(Label.TextProperty, "TutorApePat");
             ls.Children.Add(TutApellidoPaterno);
 
             TutApellidoMaterno = new Label()
@@ -285,7 +264,7 @@ namespace BrataLio.UI
                 FontAttributes = FontAttributes.Bold,
                 Font = (Font)new FontTypeConverter().ConvertFromInvariantString("Medium")
             };
-            TutApellidoMaterno.SetBinding(Label.TextProperty, "TAMaterno");
+            TutApellidoMaterno.SetBinding(Label.TextProperty, "TutorApeMat");
             ls.Children.Add(TutApellidoMaterno);
 
             TutNombre = new Label()
@@ -295,7 +274,7 @@ namespace BrataLio.UI
                 FontAttributes = FontAttributes.Bold,
                 Font = (Font)new FontTypeConverter().ConvertFromInvariantString("Medium")
             };
-            TutNombre.SetBinding(Label.TextProperty, "TNombre");
+            TutNombre.SetBinding(Label.TextProperty, "TutorNombre");
             ls.Children.Add(TutNombre);
 
             stack.Children.Add(ls);
@@ -380,29 +359,7 @@ namespace BrataLio.UI
             gvTutor.ItemSelected += gvTutor_ItemSelected;
             gvTutor.BackgroundColor = Color.Transparent;
 
-            gvTutor.ItemTemplate = new DataTemplate(() =>
-            {
-                var Img = new CircleImage();
-                var Numero = new Label();
-                var Descripcion = new Label();
-                var lbNoHayFotos = new Label();
-
-                var frame = new StackLayout
-                {
-                    Orientation = StackOrientation.Horizontal,
-                    WidthRequest = -1,
-                    HorizontalOptions = LayoutOptions.CenterAndExpand,
-                    VerticalOptions = LayoutOptions.Center,
-                    Margin = new Thickness(0, 5, 0, 0),
-                    Children = {
-                            Numero,
-                            Descripcion,
-                            lbNoHayFotos,
-                            Img
-                        }
-                };
-                return new ViewCell { View = frame };
-            });
+            gvTutor.ItemTemplate = PlantillaTelefonoTutor();
             lvTelTutor.Children.Add(gvTutor);
             StackPersona.Children.Add(lvTelTutor);
 

@@ -1,5 +1,3 @@
-using BrataLio.Clases;
-using BrataLio.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

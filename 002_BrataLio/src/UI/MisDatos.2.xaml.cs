@@ -6,6 +6,13 @@ namespace BrataLio.UI
 {
     public partial class MisDatos : ContentPage
     {
+        Grid TPersonas, TTDatos;
+        ListView lvPersonasTutor;
+        ScrollView SVCuestionario;
+        CircleImage imgPersona;
+        Label Nombre, Edad, FechaNacimiento, LugarNacimiento, CURP, Calle, Colonia, Ciudad;
+        StackLayout lyInformacionPersona, stllCodigo, stllDomicilio, stllTelefonos, stllServiciosWeb;
+
         /// <summary>
         /// Builds the page in code; lists and data panels start hidden until populated.
         /// </summary>
@@ -13,14 +20,7 @@ namespace BrataLio.UI
         {
             var recursos = new ResourceDictionary();
 
-            var cargadorPersonasTutor = new CargadorPersonasTutor { root = this };
-            var personasTutorTemplate = new DataTemplate(cargadorPersonasTutor.LoadDataTemplate);
-            cargadorPersonasTutor.parentValues = new object[] { personasTutorTemplate, recursos, this };
-            recursos.Add("PersonasTutorTemplate", personasTutorTemplate);
-
-            var cargadorPersonasTutorB = new CargadorPersonasTutorB { root = this };
-            var personasTutorTemplateB = new DataTemplate(cargadorPersonasTutorB.LoadDataTemplate);
-            cargadorPersonasTutorB.parentValues = new object[] { personasTutorTemplateB, recursos, this };
+            var personasTutorTemplateB = CrearPlantillaPersona();
             recursos.Add("PersonasTutorTemplateB", personasTutorTemplateB);
 
             Resources = recursos;

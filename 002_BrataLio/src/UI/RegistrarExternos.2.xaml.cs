@@ -1,6 +1,5 @@
 using System;
 using BrataLio.Core;
-using BrataLio.Resources;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
