@@ -142,7 +142,9 @@ namespace Stubs.Anfitrion
         /// <summary>Un evento del sensor de ese tipo, entregado en el hilo principal a quien escucha.</summary>
         public static void EventoSensor(SensorType tipo, params float[] valores)
         {
-            foreach (var (escucha, sensor) in EscuchasSensor.ToArray())
+            (ISensorEventListener, Sensor)[] escuchas;
+            lock (EscuchasSensor) escuchas = EscuchasSensor.ToArray();
+            foreach (var (escucha, sensor) in escuchas)
                 if (sensor.Type == tipo)
                     Publica(() => escucha.OnSensorChanged(new SensorEvent(sensor, valores)));
         }
