@@ -231,7 +231,7 @@ namespace BrataLio.Core
                         // ValidaTokenServer. Throws if CuentaActual has no entry in
                         // CuentasRegistradas; the catch below then shows the message in an alert.
                         TokenServer = await Seguridad.GetToken(CuentasRegistradas[CuentaActual].UID);
-                        return TokenServer != null;
+                        return tokenServer != null;
                     }
                 return false;
             }
