@@ -1,5 +1,7 @@
 // El servidor de autorización sustituto: registro del dispositivo con usuario y contraseña del
 // portal, emisión del token y validación/baja del registro (lo que llama AuthServerUtils).
+using System.Security.Cryptography;
+using System.Text;
 using ResourceAPI.Entidades;
 using static Servidor.Estado;
 
@@ -26,7 +28,7 @@ namespace Servidor
                 throw new Rechazo(404, "No existe la institución indicada.");
             var c = D.Cuentas.Find(x => string.Equals(x.Usuario, req.Login.UserName, StringComparison.OrdinalIgnoreCase) && x.Password == req.Login.Password)
                 ?? throw new Rechazo(401, "Usuario o contraseña incorrectos.");
-            string uid = Guid.NewGuid().ToString();
+            string uid = IdRegistro(c.Persona);
             Registros[uid] = new Registro
             {
                 Persona = c.Persona,
@@ -52,7 +54,7 @@ namespace Servidor
             string uid = q.Texto("UID") ?? "";
             if (string.IsNullOrEmpty(q.Texto("Secret")))
                 throw new Rechazo(401, "Falta el secreto de la aplicación.");
-            if (!Registros.TryGetValue(uid, out var r) || r.Cuenta.Status != 1)
+            if (Buscar(uid) is not { } r || r.Cuenta.Status != 1)
                 throw new Rechazo(401, "El registro móvil no es válido.");
             var p = Persona(r.Persona);
             long ahora = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -64,8 +66,32 @@ namespace Servidor
             return new TokenResponse { StatusCode = 200, Message = "", access_token = token, token_type = "bearer", expires_in = Vigencia.ToString() };
         }
 
+        /// <summary>
+        /// El id de registro es "persona.id.firma", firmado con LlaveRegistros de datos.json: vale aun
+        /// después de reiniciar el servidor. Registros guarda los de este proceso (y sus bajas).
+        /// </summary>
+        static string IdRegistro(string persona)
+        {
+            string datos = persona + "." + Guid.NewGuid().ToString("N");
+            return datos + "." + Firma(datos);
+        }
+
+        static string Firma(string datos) => Convert.ToHexString(HMACSHA256.HashData(Encoding.UTF8.GetBytes(D.LlaveRegistros), Encoding.UTF8.GetBytes(datos)));
+
+        static Registro Buscar(string uid)
+        {
+            if (Registros.TryGetValue(uid, out var r)) return r;
+            var p = uid.Split('.');
+            var c = p.Length == 3 && p[2] == Firma(p[0] + "." + p[1]) ? D.Cuentas.Find(x => x.Persona == p[0]) : null;
+            return c == null ? null : Registros[uid] = new Registro
+            {
+                Persona = c.Persona, Usuario = c.Usuario,
+                Cuenta = new CuentaMobil { Id = uid, Fecha = DateTime.Now, Status = 1, Portal = D.Portal },
+            };
+        }
+
         static Registro RegistroVivo(Peticion q) =>
-            Registros.TryGetValue(q.Texto("RegistroMobil") ?? "", out var r) && r.Cuenta.Status == 1 && r.Persona == q.Texto("Persona")
+            Buscar(q.Texto("RegistroMobil") ?? "") is { } r && r.Cuenta.Status == 1 && r.Persona == q.Texto("Persona")
             && string.Equals(q.Texto("Portal"), D.Portal, StringComparison.OrdinalIgnoreCase) ? r : null;
 
         /// <summary>

@@ -8,11 +8,12 @@ using ResourceAPI.Entidades;
 namespace Servidor
 {
     /// <summary>
-    /// Forma de datos.json: un portal con sus cuentas, personas, alumnos, puertas, catálogos y ajustes.
+    /// Forma de datos.json: un portal con sus cuentas, personas, alumnos, puertas, catálogos y ajustes;
+    /// LlaveRegistros firma los ids de registro móvil.
     /// </summary>
     public sealed class Datos
     {
-        public string Portal, PortalNombre;
+        public string Portal, PortalNombre, LlaveRegistros;
         public Apariencia Apariencia;
         public Dictionary<string, string> Variables;
         public List<TipoUsuario> Roles;

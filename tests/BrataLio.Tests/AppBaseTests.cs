@@ -52,7 +52,7 @@ namespace BrataLio.Tests
         [Fact]
         public async Task ArchivoDeCuentas_SeGuardaYSeLeeIgual()
         {
-            Assert.Null((await Utils.CargaArchivoDatosPrincipales()).CuentasRegistradas);
+            Assert.Empty((await Utils.CargaArchivoDatosPrincipales()).CuentasRegistradas);
 
             long exp = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 600;
             var datos = new DatosAplicacion

@@ -95,8 +95,8 @@ namespace BrataLio.Core
 
         public static Task<bool> GuardaArchivoDatosPrincipales(DatosAplicacion datos) => Task.Run(() => GuardaArchivoDatosPrincipalesSync(datos));
 
-        /// <summary>Lee las cuentas; sin archivo devuelve unos datos vacíos.</summary>
-        public static DatosAplicacion CargaArchivoDatosPrincipalesSync() => CargaJson<DatosAplicacion>(null, ArchivoDatosPrincipales) ?? new DatosAplicacion();
+        /// <summary>Lee las cuentas; sin archivo, unos datos vacíos con la lista de cuentas vacía (el login crea la primera).</summary>
+        public static DatosAplicacion CargaArchivoDatosPrincipalesSync() => CargaJson<DatosAplicacion>(null, ArchivoDatosPrincipales) ?? new DatosAplicacion { CuentasRegistradas = new Dictionary<string, Cuenta>() };
 
         public static Task<DatosAplicacion> CargaArchivoDatosPrincipales() => Task.Run(() => CargaArchivoDatosPrincipalesSync());
 

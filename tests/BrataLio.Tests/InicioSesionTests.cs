@@ -1,0 +1,87 @@
+// Pruebas de los trabajos J0 (arranque con sesión recordada) y J1 (inicio de sesión) por el anfitrión
+// (stubs/Host, Sesion): MainActivity junta App y LoginPage sobre el sustituto de Android, contra el
+// servidor sustituto (ServidorPrueba).
+using System;
+using System.IO;
+using Stubs.Host;
+using Xunit;
+
+namespace BrataLio.Tests
+{
+    public class InicioSesionTests : IDisposable
+    {
+        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-sesion-" + Guid.NewGuid().ToString("N"));
+        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
+
+        public InicioSesionTests()
+        {
+            ServidorPrueba.Instancia.Reiniciar();
+            Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
+            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
+        }
+
+        /// <summary>Un arranque en una carpeta de datos nueva; la sesión empieza en el login.</summary>
+        Sesion Arranca(string subcarpeta = "")
+        {
+            Environment.SetEnvironmentVariable("BRATALIO_DATOS", Path.Combine(carpeta, subcarpeta));
+            var s = new Sesion();
+            Assert.StartsWith("== LoginPage ==", s.Iniciar());
+            return s;
+        }
+
+        static string Entra(Sesion s, string usuario, string clave, bool recordar = false)
+        {
+            s.Ejecutar("type eInstitucion demo");
+            s.Ejecutar("type eUsuario " + usuario);
+            s.Ejecutar("type eContrasena " + clave);
+            if (recordar) s.Ejecutar("toggle swRecordar");
+            return s.Ejecutar("tap Iniciar sesión");
+        }
+
+        [Fact]
+        public void J0_TrasEntrarRecordandoElSiguienteArranqueEntraSolo()
+        {
+            Assert.StartsWith("== InicioPage > MenuPage", Entra(Arranca(), "padre", "padre123", recordar: true));
+
+            // El servidor se reinicia (olvida lo que tenía en memoria) y la app vuelve a arrancar.
+            ServidorPrueba.Instancia.Reiniciar();
+            string inicio = new Sesion().Iniciar();
+            Assert.StartsWith("== InicioPage > MenuPage", inicio);
+            Assert.Contains("Jorge Ramírez Soto", inicio);
+            Assert.DoesNotContain("[Error]", inicio);
+        }
+
+        [Fact]
+        public void J1_CadaRolLlegaASuMenu_ContrasenaMalaYCampoVacioSeQuedanEnLogin()
+        {
+            foreach (var (usuario, clave, suya, ajena) in new[]
+            {
+                ("guardia", "guardia123", "Entregar alumnos", "Recoger alumnos"),
+                ("padre", "padre123", "Recoger alumnos", "Salida de grupo"),
+                ("docente", "docente123", "Salida de grupo", "Entregar alumnos"),
+            })
+            {
+                string menu = Entra(Arranca(usuario), usuario, clave);
+                Assert.StartsWith("== InicioPage > MenuPage", menu);
+                Assert.Contains(suya, menu);
+                Assert.DoesNotContain(ajena, menu);
+                Assert.DoesNotContain("[Error]", menu);
+            }
+
+            var s = Arranca("rechazos");
+            Assert.Contains("[Alerta] Atención: Datos de inicio de sesión incorrectos. {Verificar}", Entra(s, "guardia", "otra"));
+            string tras = s.Ejecutar("answer Verificar");
+            Assert.StartsWith("== LoginPage ==", tras);
+            Assert.Contains("Entry eContrasena: \"\"", tras);
+            s.Ejecutar("answer Entendido");
+
+            Assert.Contains("[Alerta] Atención: Favor de llenar todos los datos. {Entendido}", s.Ejecutar("tap Iniciar sesión"));
+            Assert.StartsWith("== LoginPage ==", s.Ejecutar("answer Entendido"));
+        }
+    }
+}
