@@ -57,7 +57,7 @@ namespace Stubs.Host
                     foreach (var h in t.Children)
                         l.Add(new Control { Elemento = h, Tipo = "Pestaña", Texto = h.Title + (h == t.CurrentPage ? " *" : "") });
                 foreach (var ti in p.ToolbarItems)
-                    l.Add(new Control { Elemento = ti, Tipo = "Barra", Texto = ti.Text });
+                    l.Add(new Control { Elemento = ti, Tipo = "Barra", Texto = ti.Text ?? Archivo(ti.IconImageSource) });
             }
             if (camino.OfType<FlyoutPage>().LastOrDefault() is FlyoutPage md && !md.IsPresented)
                 l.Add(new Control { Elemento = md, Tipo = "Barra", Texto = "menú" });
@@ -102,12 +102,15 @@ namespace Stubs.Host
                 ZXing.Net.Mobile.Forms.ZXingBarcodeImageView q => new Control { Tipo = "QR", Texto = q.BarcodeValue },
                 _ => null,
             };
-            if (c == null && toca) c = new Control { Tipo = "Toca" };
+            if (c == null && toca) c = new Control { Tipo = "Toca", Texto = n == null ? Archivo((e as Image)?.Source) : null };
             if (c != null) { c.Elemento = e; c.Nombre = n; c.EnFila = enFila; l.Add(c); }
             if (e is ListView lv) { Filas(lv, n, l, nombres); return; }
             if (c != null && !(c.Tipo == "Toca" || e is Kit.CheckBox)) return;
             foreach (var h in ((IElementController)e).LogicalChildren.ToList()) Recorre(h, l, nombres, enFila);
         }
+
+        /// <summary>El archivo de una imagen (lo único que dice un icono o una imagen sin texto).</summary>
+        static string Archivo(ImageSource i) => (i as FileImageSource)?.File;
 
         static string Campo(string texto, string ayuda) => "\"" + texto + "\"" + (string.IsNullOrEmpty(ayuda) ? "" : " (" + ayuda + ")");
 

@@ -38,7 +38,7 @@ namespace Stubs.Host
         public const string Ayuda =
             "órdenes: tap <nombre|texto> | type <nombre> <texto> | enter <nombre> | pick <nombre> <índice|texto> | toggle <nombre>\n" +
             "  back | answer <botón|texto> | scan <texto> | photo <archivo> | gps <lat> <lon> | thermo <bytes hex>\n" +
-            "  push <json> | notification <n> | sensor <valor> | show | quit";
+            "  push <json> | notification <n> | sensor <valor> | show | quit   (nombre#n: el n-ésimo de los que se repiten)";
 
         /// <summary>Se da por asentada la app tras este tiempo sin trabajo en la cola ni HTTP en curso.</summary>
         public int MsQuieto { get; set; } = 300;
@@ -234,7 +234,7 @@ namespace Stubs.Host
         {
             Button b => b.Text,
             Label la => la.Text ?? la.FormattedText?.ToString(),
-            ToolbarItem t => t.Text,
+            ToolbarItem t => c.Texto,
             Entry e => e.Placeholder,
             Editor e => e.Placeholder,
             SearchBar s => s.Placeholder,
@@ -245,14 +245,19 @@ namespace Stubs.Host
             _ => c.Texto,
         };
 
-        /// <summary>El control por su x:Name; si no, por su texto (igual, o que lo contenga).</summary>
+        /// <summary>El control por su x:Name; si no, por su texto (igual, o que lo contenga); si no, por
+        /// su tipo (Check, Segmentos...). «texto#n»: el n-ésimo (desde 1) con ese nombre, texto o tipo.</summary>
         static Control Busca(string x, Func<Control, bool> sirve)
         {
             List<Control> l = null;
             EnHilo(() => l = Pantalla.Controles(Pantalla.Camino()).Where(sirve).ToList());
+            int n = x.LastIndexOf('#');
+            if (n > 0 && int.TryParse(x.Substring(n + 1), out int k))
+                return l.Where(c => Igual(c.Nombre, x.Substring(0, n)) || Igual(Rotulo(c), x.Substring(0, n)) || Igual(c.Tipo, x.Substring(0, n))).ElementAtOrDefault(k - 1);
             return l.FirstOrDefault(c => c.Nombre == x) ?? l.FirstOrDefault(c => Igual(c.Nombre, x))
                 ?? l.FirstOrDefault(c => Igual(Rotulo(c), x))
-                ?? l.FirstOrDefault(c => Rotulo(c)?.IndexOf(x, StringComparison.OrdinalIgnoreCase) >= 0);
+                ?? l.FirstOrDefault(c => Rotulo(c)?.IndexOf(x, StringComparison.OrdinalIgnoreCase) >= 0)
+                ?? l.FirstOrDefault(c => Igual(c.Tipo, x));
         }
 
         /// <summary>Lo que hace tocar el control: el botón, el elemento de la barra, el gesto (suyo o

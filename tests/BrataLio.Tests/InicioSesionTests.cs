@@ -34,7 +34,7 @@ namespace BrataLio.Tests
             return s;
         }
 
-        static string Entra(Sesion s, string usuario, string clave, bool recordar = false)
+        internal static string Entra(Sesion s, string usuario, string clave, bool recordar = false)
         {
             s.Ejecutar("type eInstitucion demo");
             s.Ejecutar("type eUsuario " + usuario);
