@@ -131,7 +131,7 @@ namespace Stubs.Anfitrion
         public static string TokenFirebase { get; set; }
         public static BuildVersionCodes VersionSdk { get; set; } = BuildVersionCodes.Q;
 
-        /// <summary>Datos que llegan del dispositivo USB: a cada puerto abierto que escucha.</summary>
+        /// <summary>Datos que llegan de los dispositivos USB: a cada uno, el último puerto que empezó a leerlo.</summary>
         public static void RecibeUsb(byte[] datos)
         {
             Action<byte[]>[] lectores;

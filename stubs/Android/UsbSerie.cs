@@ -2,8 +2,8 @@
 // (Com.Hoho.Android.Usbserial.Driver/.Util) and the C# port (Hoho.Android.UsbSerial.Driver/
 // .Extensions). Their probers find the devices in Telefono.DispositivosUsb (the Java one every
 // attached device, the C# one those in its probe table); a port's writes go to
-// Telefono.EscriturasUsb and Telefono.RecibeUsb delivers the device's data to the open port's
-// listener (Java) or DataReceived (C#).
+// Telefono.EscriturasUsb and Telefono.RecibeUsb delivers the device's data to the listener (Java) or
+// DataReceived (C#) of the port that last started reading from that device (it claims the device).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,7 +81,7 @@ namespace Com.Hoho.Android.Usbserial.Util
         /// <summary>Empieza a leer: lo que llega al puerto abierto va a OnNewData (fuera del hilo principal).</summary>
         public void Start()
         {
-            lock (Telefono.LectoresUsb) Telefono.LectoresUsb[puerto] = datos => { if (puerto.IsOpen) escucha.OnNewData(datos); };
+            lock (Telefono.LectoresUsb) Telefono.LectoresUsb[puerto.Driver.Device.DeviceName] = datos => { if (puerto.IsOpen) escucha.OnNewData(datos); };
         }
 
         public interface IListener
@@ -164,7 +164,7 @@ namespace Hoho.Android.UsbSerial.Extensions
         {
             if (usbManager.OpenDevice(puerto.Driver.Device) == null) throw new Java.IO.IOException("Failed to open device");
             IsOpen = true;
-            lock (Telefono.LectoresUsb) Telefono.LectoresUsb[puerto] = datos => DataReceived?.Invoke(this, new SerialDataReceivedArgs(datos));
+            lock (Telefono.LectoresUsb) Telefono.LectoresUsb[puerto.Driver.Device.DeviceName] = datos => DataReceived?.Invoke(this, new SerialDataReceivedArgs(datos));
         }
     }
 

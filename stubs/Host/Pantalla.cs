@@ -32,7 +32,8 @@ namespace Stubs.Host
         public static List<Page> Camino()
         {
             var camino = new List<Page>();
-            var popups = PopupNavigation.Instance.PopupStack;
+            // Un popup oculto (IsVisible = false) no tapa lo de abajo.
+            var popups = PopupNavigation.Instance.PopupStack.Where(p => p.IsVisible).ToList();
             if (popups.Count > 0) { camino.Add(popups[popups.Count - 1]); return camino; }
             var raiz = Application.Current?.MainPage;
             if (raiz == null) return camino;

@@ -18,6 +18,7 @@ using System.Xml.Linq;
 using Android.App;
 using Android.Content;
 using Android.Hardware;
+using Android.Hardware.Usb;
 using Firebase.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -63,10 +64,13 @@ namespace Stubs.Host
             tipoActividad = ensamblado.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             // Lo que quedó abierto de otra sesión en este proceso no es de esta.
             foreach (var o in Abiertos()) viejos.Add(o);
+            while (PopupNavigation.Instance.PopupStack.Count > 0) EnHilo(() => PopupNavigation.Instance.PopAsync());
             avisos = cargaDesde = Anfitrion.Anfitrion.Avisos.Count;
             hablados = Telefono.Hablado.Count; uris = Telefono.UrisAbiertas.Count;
             notificaciones = Telefono.Notificaciones.Count; terminadas = Telefono.Terminadas.Count;
             salida = Telefono.SalidaPedida;
+            // El termómetro USB está conectado desde el arranque: un CDC-ACM de la tabla de la app (1b4f:0008).
+            lock (Telefono.DispositivosUsb) Telefono.DispositivosUsb.TryAdd("/dev/bus/usb/001/002", new UsbDevice("/dev/bus/usb/001/002", 0x1b4f, 0x0008));
             Lanza(null);
             Asienta();
             return Muestra();

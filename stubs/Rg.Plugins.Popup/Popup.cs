@@ -35,6 +35,7 @@ namespace Rg.Plugins.Popup.Services
         {
             var app = Application.Current;
             page.Parent = app;
+            page.IsPlatformEnabled = true; // tiene su vista nativa: sus alertas se muestran
             if (app?.MainPage != null && page.Navigation is NavigationProxy proxy) proxy.Inner = app.MainPage.Navigation;
             pila.Add(page);
             page.SendAppearing();
