@@ -149,6 +149,7 @@ namespace BrataLio.Tests
 
             // Mientras se ve el aviso la página no toma otra lectura.
             Assert.DoesNotContain("[Alerta]", Hasta(s, p => !p.Contains("[Alerta]")));
+            Assert.DoesNotContain("[Diálogo]", s.Ejecutar("answer Entendido"));
             Termometro(s, "T Object: 37.");
             Assert.StartsWith("== AlertaTemperatura ==", Termometro(s, "125 C, weak low"));
             Assert.Equal(37.1f, IngresosDe(1003).Single().Temperatura);
