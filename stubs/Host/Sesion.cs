@@ -137,7 +137,8 @@ namespace Stubs.Host
 
         /// <summary>
         /// Bombea la cola hasta que pasen MsQuieto sin trabajo, sin HTTP en curso ni tareas del
-        /// anfitrión (mientras se muestra "cargando", hasta que haya algo que contestar), o MsMaximo.
+        /// anfitrión (mientras se muestra "cargando", hasta que haya algo que contestar; el escáner,
+        /// que vuelve a esperar tras cada lectura, no cuenta), o MsMaximo.
         /// </summary>
         void Asienta()
         {
@@ -157,7 +158,7 @@ namespace Stubs.Host
                     hubo |= segundoPlano.Count > 0;
                 }
                 if (hubo || Http.EnCurso > 0) quieto = reloj.ElapsedMilliseconds;
-                else if (reloj.ElapsedMilliseconds - quieto >= MsQuieto && (Cargando() == null || Abiertos().Any())) break;
+                else if (reloj.ElapsedMilliseconds - quieto >= MsQuieto && (Cargando() == null || Abiertos().Any(o => !(o is Peticion p && p.Tipo == "escaneo")))) break;
                 Thread.Sleep(5);
             }
         }
