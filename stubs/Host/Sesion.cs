@@ -166,12 +166,15 @@ namespace Stubs.Host
         #region Appearing y Disappearing
         Page mainVista, raizVista;
         readonly Dictionary<Page, Page[]> hijosVistos = new Dictionary<Page, Page[]>();
+        readonly HashSet<FlyoutPage> conRenderer = new HashSet<FlyoutPage>();
 
         /// <summary>
         /// Como Android: cambiar MainPage quita la vista de todo el árbol viejo (LoadApplication ya
         /// avisa a la raíz); un modal encima sólo hace desaparecer la raíz de abajo (y quitarlo,
         /// desaparecer él y aparecer ella); dentro de Flyout/Navigation/Tabbed, el hijo que se cambia
-        /// desaparece y el nuevo aparece. Dice si mandó algo.
+        /// desaparece y el nuevo aparece; y, como FlyoutPageRenderer, lo que aparece o desaparece en un
+        /// Flyout lo pasa a su menú y su detalle (al quitar un modal, la página del detalle reaparece).
+        /// Dice si mandó algo.
         /// </summary>
         bool Apariciones()
         {
@@ -200,6 +203,11 @@ namespace Stubs.Host
 
         bool Hijos(Page p)
         {
+            if (p is FlyoutPage fp && conRenderer.Add(fp))
+            {
+                fp.Appearing += (s, e) => { fp.Flyout?.SendAppearing(); fp.Detail?.SendAppearing(); };
+                fp.Disappearing += (s, e) => { fp.Flyout?.SendDisappearing(); fp.Detail?.SendDisappearing(); };
+            }
             Page[] h = p is FlyoutPage f ? new[] { f.Flyout, f.Detail } : p is IPageContainer<Page> c ? new[] { c.CurrentPage } : null;
             if (h == null) return false;
             bool hubo = false;

@@ -205,7 +205,7 @@ namespace BrataLio.Tests
             s.Ejecutar("type BuscaPersona ana");
             Assert.Contains("0. Ramírez Méndez Ana", s.Ejecutar("enter BuscaPersona"));
             s.Ejecutar("pick lvBPersonas 0");
-            s.Ejecutar("tap Guardar");
+            Assert.Contains("Label: Ramírez Méndez Ana", s.Ejecutar("tap Guardar"));
             s.Ejecutar("type eTelefono 5512345678");
             s.Ejecutar("type eCorreoElectronico elena@example.com");
             Assert.Contains("[Alerta] Se guardó registro exitosamente", s.Ejecutar("tap Aceptar"));
