@@ -77,7 +77,14 @@ namespace Xamarin.Forms.Platform.Android
             application.DescendantAdded += (s, e) => Habilita(e.Element);
             application.ModalPushing += (s, e) => { Habilita(e.Modal); e.Modal.DescendantAdded += (s2, e2) => Habilita(e2.Element); };
             application.PropertyChanging += (s, e) => { if (e.PropertyName == nameof(Application.MainPage)) application.MainPage?.SendDisappearing(); };
-            application.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Application.MainPage) && application.MainPage != null) { Habilita(application.MainPage); application.MainPage.SendAppearing(); } };
+            // Como Platform.SetPage de Android, la raíz nueva no conserva los modales de la anterior.
+            application.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName != nameof(Application.MainPage) || application.MainPage == null) return;
+                for (var n = application.MainPage.Navigation; n.ModalStack.Count > 0;) n.PopModalAsync(false);
+                Habilita(application.MainPage);
+                application.MainPage.SendAppearing();
+            };
             application.SendStart();
             application.MainPage?.SendAppearing();
         }

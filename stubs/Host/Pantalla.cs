@@ -105,6 +105,10 @@ namespace Stubs.Host
             };
             if (c == null && toca) c = new Control { Tipo = "Toca", Texto = n == null ? Archivo((e as Image)?.Source) : null };
             if (c != null) { c.Elemento = e; c.Nombre = n; c.EnFila = enFila; l.Add(c); }
+            // Los tramos de texto con gesto propio se tocan por su texto.
+            if (e is Label { FormattedText: { } ft })
+                foreach (var sp in ft.Spans.Where(x => x.GestureRecognizers.OfType<TapGestureRecognizer>().Any()))
+                    l.Add(new Control { Elemento = sp, Tipo = "Toca", Texto = sp.Text, EnFila = enFila });
             if (e is ListView lv) { Filas(lv, n, l, nombres); return; }
             if (c != null && !(c.Tipo == "Toca" || e is Kit.CheckBox)) return;
             foreach (var h in ((IElementController)e).LogicalChildren.ToList()) Recorre(h, l, nombres, enFila);
@@ -133,7 +137,8 @@ namespace Stubs.Host
 
         static void Fila(ListView lv, int g, int i, Cell celda, List<Control> l, Dictionary<object, string> nombres)
         {
-            var c = new Control { Tipo = "Fila", Lista = lv, Grupo = g, Fila = i, Celda = celda, Elemento = celda };
+            // Una celda inactiva (IsEnabled false) no se puede tocar, como en Android: se escribe como encabezado.
+            var c = new Control { Tipo = celda.IsEnabled ? "Fila" : "Encabezado", Lista = lv, Grupo = g, Fila = i, Celda = celda, Elemento = celda };
             l.Add(c);
             c.Texto = TextoCelda(celda, l, nombres);
         }
@@ -172,7 +177,7 @@ namespace Stubs.Host
             {
                 if (c.EnFila || c.Tipo == "Barra" || c.Tipo == "Pestaña") continue;
                 if (c.Tipo == "Fila") sb.Append("    ").Append(c.Fila).Append(". ").Append(c.Texto).Append('\n');
-                else if (c.Tipo == "Grupo") sb.Append("   [").Append(c.Texto).Append("]\n");
+                else if (c.Tipo == "Grupo" || c.Tipo == "Encabezado") sb.Append("   [").Append(c.Texto).Append("]\n");
                 else sb.Append("  ").Append(c).Append('\n');
             }
             return sb.ToString();

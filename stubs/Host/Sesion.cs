@@ -279,6 +279,8 @@ namespace Stubs.Host
         {
             switch (c.Elemento)
             {
+                case Cell { IsEnabled: false }: return null;
+                case Span sp: return () => sp.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(r => r.SendTapped((View)sp.Parent.Parent));
                 case Button b: return b.SendClicked;
                 case ImageButton ib: return ib.SendClicked;
                 case ToolbarItem t: return ((IMenuItemController)t).Activate;

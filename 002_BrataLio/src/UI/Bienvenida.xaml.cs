@@ -72,7 +72,7 @@ namespace BrataLio.UI{
 
                 if (confirm)
                 {
-                    DependencyService.Get<CerrarApp>().Cerrar();
+                    DependencyService.Get<ICloseApplication>().closeApplication();
 
                 }
             });

@@ -735,7 +735,7 @@ namespace BrataLio.UI
             {
                 if (await App.Current.MainPage.DisplayAlert(AppIdioma.Salir, AppIdioma.SeguroDeseaSalir, AppIdioma.Aceptar, AppIdioma.Cancelar))
                 {
-                    DependencyService.Get<CerrarApp>().Cerrar();
+                    DependencyService.Get<ICloseApplication>().closeApplication();
                 }
             });
         }

@@ -773,8 +773,8 @@ namespace BrataLio.UI
 
         void MinimizarAplicacion()
         {
-            var mainteroid = DependencyService.Get<BrataLio.Core.Interfaces.CerrarApp>();
-            mainteroid.Cerrar();
+            var mainteroid = DependencyService.Get<BrataLio.Core.Interfaces.ICloseApplication>();
+            mainteroid.closeApplication();
         }
     }
 }
