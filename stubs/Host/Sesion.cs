@@ -290,6 +290,7 @@ namespace Stubs.Host
             }
             for (var e = c.Elemento as Element; e != null && !(e is Page); e = e.Parent)
             {
+                if (e is Cell { IsEnabled: false }) return null;
                 if (e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() is var g && g.Count > 0)
                     return () => g.ForEach(r => r.SendTapped(v));
                 if (e is Cell celda && e.Parent is ListView lv)
