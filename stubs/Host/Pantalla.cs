@@ -101,6 +101,7 @@ namespace Stubs.Host
                 TimePicker tp => new Control { Tipo = "Hora", Texto = tp.Time.ToString(@"hh\:mm") },
                 SegmentedControl sc => new Control { Tipo = "Segmentos", Texto = string.Join(" | ", sc.Children.Select((x, i) => i + ":" + x.Text + (i == sc.SelectedSegment ? " *" : ""))) },
                 ZXing.Net.Mobile.Forms.ZXingBarcodeImageView q => new Control { Tipo = "QR", Texto = q.BarcodeValue },
+                ActivityIndicator ai when ai.IsRunning && !enFila => new Control { Tipo = "Girando" },
                 _ => null,
             };
             if (c == null && toca) c = new Control { Tipo = "Toca", Texto = n == null ? Archivo((e as Image)?.Source) : null };

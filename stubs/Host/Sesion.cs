@@ -137,8 +137,8 @@ namespace Stubs.Host
 
         /// <summary>
         /// Bombea la cola hasta que pasen MsQuieto sin trabajo, sin HTTP en curso ni tareas del
-        /// anfitrión (mientras se muestra "cargando", hasta que haya algo que contestar; el escáner,
-        /// que vuelve a esperar tras cada lectura, no cuenta), o MsMaximo.
+        /// anfitrión (mientras se muestra "cargando" o gira un indicador, hasta que haya algo que
+        /// contestar; el escáner, que vuelve a esperar tras cada lectura, no cuenta), o MsMaximo.
         /// </summary>
         void Asienta()
         {
@@ -158,7 +158,7 @@ namespace Stubs.Host
                     hubo |= segundoPlano.Count > 0;
                 }
                 if (hubo || Http.EnCurso > 0) quieto = reloj.ElapsedMilliseconds;
-                else if (reloj.ElapsedMilliseconds - quieto >= MsQuieto && (Cargando() == null || Abiertos().Any(o => !(o is Peticion p && p.Tipo == "escaneo")))) break;
+                else if (reloj.ElapsedMilliseconds - quieto >= MsQuieto && (Cargando() == null && !Girando() || Abiertos().Any(o => !(o is Peticion p && p.Tipo == "escaneo")))) break;
                 Thread.Sleep(5);
             }
         }
@@ -543,6 +543,14 @@ namespace Stubs.Host
             Peticion p => "[Espera " + p.Tipo + "] " + p.Texto + " (" + (p.Tipo switch { "escaneo" => "scan <texto>", "gps" => "gps <lat> <lon>", _ => "photo <archivo>" }) + ")",
             _ => d.ToString(),
         };
+
+        /// <summary>Un indicador de actividad a la vista (fuera de las filas): la página sigue ocupada.</summary>
+        static bool Girando()
+        {
+            bool g = false;
+            EnHilo(() => g = Pantalla.Controles(Pantalla.Camino()).Any(c => c.Tipo == "Girando"));
+            return g;
+        }
 
         string Cargando()
         {
