@@ -91,7 +91,7 @@ namespace Stubs.Host
                 Editor ed => new Control { Tipo = "Editor", Texto = Campo(ed.Text, ed.Placeholder) },
                 SearchBar sb => new Control { Tipo = "Buscar", Texto = Campo(sb.Text, sb.Placeholder) },
                 Button b => new Control { Tipo = "Button", Texto = b.Text + (b.IsEnabled ? "" : " [inactivo]") },
-                ImageButton ib => new Control { Tipo = "Button", Texto = ib.IsEnabled ? null : "[inactivo]" },
+                ImageButton ib => new Control { Tipo = "Button", Texto = ib.IsEnabled ? Archivo(ib.Source) : "[inactivo]" },
                 Switch s => new Control { Tipo = "Switch", Texto = s.IsToggled ? "sí" : "no" },
                 CheckBox cb => new Control { Tipo = "Check", Texto = cb.IsChecked ? "[x]" : "[ ]" },
                 Kit.CheckBox kc => new Control { Tipo = "Check", Texto = (kc.IsChecked ? "[x] " : "[ ] ") + kc.Text },

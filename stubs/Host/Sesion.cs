@@ -282,7 +282,7 @@ namespace Stubs.Host
                 case Cell { IsEnabled: false }: return null;
                 case Span sp: return () => sp.GestureRecognizers.OfType<TapGestureRecognizer>().ToList().ForEach(r => r.SendTapped((View)sp.Parent.Parent));
                 case Button b: return b.SendClicked;
-                case ImageButton ib: return ib.SendClicked;
+                case ImageButton ib: return () => { ib.SendPressed(); ib.SendReleased(); ib.SendClicked(); };
                 case ToolbarItem t: return ((IMenuItemController)t).Activate;
                 case FlyoutPage md: return () => md.IsPresented = true;
                 case Page tab when tab.Parent is TabbedPage tp: return () => tp.CurrentPage = tab;

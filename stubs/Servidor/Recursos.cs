@@ -59,13 +59,12 @@ namespace Servidor
 
         /// <summary>
         /// Datos de la cuenta para recoger alumnos: sus alumnos (con el estado de hoy), quiénes más
-        /// pueden recogerlos, puertas, geocercas y horarios. Con comoAlumno, un alumno se lista a sí mismo.
+        /// pueden recogerlos, puertas, geocercas y horarios. Con paraEntregar (datosrecogerconqr), Alumnos
+        /// es null si no tiene alumnos y Autorizados sólo va (con quienes pueden recogerlo) si es alumno.
         /// </summary>
-        static DatosCuentaVPT DatosVPT(Persona p, bool banner, bool fotos, bool comoAlumno)
+        static DatosCuentaVPT DatosVPT(Persona p, bool banner, bool fotos, bool paraEntregar)
         {
             var ids = AlumnosDe(p.Id);
-            if (ids.Count == 0 && comoAlumno && Alumno(p.Id) != null)
-                ids.Add(p.Id);
             var persona = Clonar(p);
             if (!fotos)
                 persona.Foto = persona.FotoMicro = null;
@@ -74,8 +73,8 @@ namespace Servidor
                 Apariencia = new Apariencia { Color = D.Apariencia.Color, Banner = banner ? D.Apariencia.Banner : null },
                 Persona = persona,
                 PortalNombre = D.PortalNombre,
-                Alumnos = ids.Select(Alumno).Where(a => a != null).Select(a => AlumnoRecoger(a, fotos)).ToList(),
-                Autorizados = ids.Concat(Alumno(p.Id) != null ? new[] { p.Id } : new string[0]).SelectMany(ResponsablesDe)
+                Alumnos = paraEntregar && ids.Count == 0 ? null : ids.Select(Alumno).Where(a => a != null).Select(a => AlumnoRecoger(a, fotos)).ToList(),
+                Autorizados = paraEntregar && Alumno(p.Id) == null ? null : ids.Concat(Alumno(p.Id) != null ? new[] { p.Id } : new string[0]).SelectMany(ResponsablesDe)
                     .Where(x => x.Id != p.Id).DistinctBy(x => x.Id).Select(x => Vpt(x, fotos)).ToList(),
                 Geocercas = D.Geocercas,
                 Puertas = D.Puertas,
@@ -318,7 +317,7 @@ namespace Servidor
 
         /// <summary>
         /// Personas por "IdPersonas" y/o por "Filtro" (cada palabra debe estar en el nombre completo,
-        /// sin distinguir mayúsculas ni acentos), y por "TipoUsuario" si se da.
+        /// sin distinguir mayúsculas ni acentos), y por "TipoUsuario" si se da; con "IdPersonas", en su orden.
         /// </summary>
         static IEnumerable<Persona> Buscar(Peticion q)
         {
@@ -326,7 +325,7 @@ namespace Servidor
             string tipo = q.Texto("TipoUsuario");
             var palabras = Normaliza(q.Texto("Filtro")).Split(' ', StringSplitOptions.RemoveEmptyEntries);
             return D.Personas.Where(p => (ids == null || ids.Contains(p.Id)) && (string.IsNullOrEmpty(tipo) || p.Roles?.Contains(tipo) == true)
-                && palabras.All(w => Normaliza(Nombre(p)).Contains(w)));
+                && palabras.All(w => Normaliza(Nombre(p)).Contains(w))).OrderBy(p => ids?.IndexOf(p.Id) ?? 0);
         }
 
         /// <summary>

@@ -70,6 +70,14 @@ namespace ZXing.Net.Mobile.Forms
             peticion?.Dispose();
             base.OnDisappearing();
         }
+
+        // Quitada de la pila de navegación (p. ej. PopAsync tras leer un código), la cámara se cierra.
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            if (Parent == null)
+                peticion?.Dispose();
+        }
     }
 
     public class ZXingBarcodeImageView : Image

@@ -1,4 +1,4 @@
-// Archivo nuevo (faltaba): lectura de puntos "lat,lon" (punto decimal, cultura invariante) y
+// Archivo nuevo (faltaba): lectura de puntos "lat,lon" o "lat lon" (punto decimal, cultura invariante) y
 // distancia entre dos puntos.
 using System;
 using System.Collections.Generic;
@@ -8,15 +8,12 @@ namespace Geolocalizacion
 {
     public class Utilerias
     {
-        /// <summary>Las dos partes de "lat,lon" sin espacios; arreglo vacío si no hay texto.</summary>
+        /// <summary>Las dos partes de "lat,lon", "lat, lon" o "lat lon" (la que manda Recoger); arreglo vacío si no hay texto.</summary>
         public string[] Cadena2LatitudLongitud(string cadena)
         {
             if (string.IsNullOrEmpty(cadena))
                 return new string[0];
-            string[] partes = cadena.Split(',');
-            for (int i = 0; i < partes.Length; i++)
-                partes[i] = partes[i].Trim();
-            return partes;
+            return cadena.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         /// <summary>El punto de "lat,lon"; null si faltan partes, excepción si un número no se lee.</summary>
