@@ -60,6 +60,9 @@ namespace Stubs.Host
                 foreach (var ti in p.ToolbarItems)
                     l.Add(new Control { Elemento = ti, Tipo = "Barra", Texto = ti.Text ?? Archivo(ti.IconImageSource) });
             }
+            // La flecha de la barra de una NavigationPage con páginas debajo (regresa con PopAsync).
+            if (camino.OfType<NavigationPage>().LastOrDefault() is NavigationPage np && np.Navigation.NavigationStack.Count > 1 && NavigationPage.GetHasBackButton(np.CurrentPage))
+                l.Add(new Control { Elemento = np, Tipo = "Barra", Texto = "←" });
             if (camino.OfType<FlyoutPage>().LastOrDefault() is FlyoutPage md && !md.IsPresented)
                 l.Add(new Control { Elemento = md, Tipo = "Barra", Texto = "menú" });
             Nombra(actual, nombres);

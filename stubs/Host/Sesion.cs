@@ -254,6 +254,7 @@ namespace Stubs.Host
             Kit.CheckBox k => k.Text,
             Kit.RadioButton r => r.Text,
             FlyoutPage => "menú",
+            NavigationPage when c.Tipo == "Barra" => c.Texto,
             Page p => p.Title,
             _ => c.Texto,
         };
@@ -285,6 +286,7 @@ namespace Stubs.Host
                 case ImageButton ib: return () => { ib.SendPressed(); ib.SendReleased(); ib.SendClicked(); };
                 case ToolbarItem t: return ((IMenuItemController)t).Activate;
                 case FlyoutPage md: return () => md.IsPresented = true;
+                case NavigationPage np when c.Tipo == "Barra": return () => np.PopAsync();
                 case Page tab when tab.Parent is TabbedPage tp: return () => tp.CurrentPage = tab;
                 case Cell celda: return () => { if (c.Grupo >= 0) c.Lista.NotifyRowTapped(c.Grupo, c.Fila, celda); else c.Lista.NotifyRowTapped(c.Fila, celda); };
             }

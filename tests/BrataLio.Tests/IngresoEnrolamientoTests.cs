@@ -65,7 +65,7 @@ namespace BrataLio.Tests
         static string Termometro(Sesion s, string texto) => s.Ejecutar("thermo " + Convert.ToHexString(Encoding.UTF8.GetBytes(texto)));
 
         /// <summary>Repite "show" hasta que la pantalla cumpla (las alertas se cierran solas tras unos segundos).</summary>
-        static string Hasta(Sesion s, Func<string, bool> listo, int ms = 10000)
+        internal static string Hasta(Sesion s, Func<string, bool> listo, int ms = 10000)
         {
             var reloj = Stopwatch.StartNew();
             string p;
