@@ -442,7 +442,7 @@ namespace Servidor
 
         /// <summary>
         /// Guarda o actualiza cada proceso (clave: portal, día y alumno; lo que llega en null no borra
-        /// lo guardado) y devuelve los procesos guardados.
+        /// lo guardado; TutorNombre sigue a Tutor) y devuelve los procesos guardados.
         /// </summary>
         static object AgregaEntregas(Peticion q)
         {
@@ -466,7 +466,7 @@ namespace Servidor
                     Entregas.Add(nuevo);
                 nuevo.AlumnoNombre ??= Nombre(alumno);
                 nuevo.Grupo ??= Alumno(alumno.Id)?.Grupo;
-                if (nuevo.TutorNombre == null && Persona(nuevo.Tutor.ToString()) is { } tutor)
+                if (Persona(nuevo.Tutor.ToString()) is { } tutor)
                     nuevo.TutorNombre = Nombre(tutor);
                 guardados.Add(nuevo);
             }

@@ -91,18 +91,20 @@ namespace BrataLio.Tests
         [Fact]
         public void PorNombreDelAlumnoConSuDetalleYLlamada_YDeshacerLaEntregaLaRegresaALaPuerta()
         {
+            EnElArea(2002, 1001);
             var s = Guardia();
+            Assert.Contains("0. Ramírez Méndez Luis [toca] · 2A · Ramírez Soto Jorge", IngresoEnrolamientoTests.Hasta(s, p => p.Contains("0. Ramírez")));
             s.Ejecutar("tap Buscar tutor");
             s.Ejecutar("type BuscaPersona luis");
             s.Ejecutar("enter BuscaPersona");
-            // Un alumno lleva a EntregarNombre con quienes pueden recogerlo; se elige a Laura.
+            // Un alumno lleva a EntregarNombre con quienes pueden recogerlo; vino Laura.
             string nombre = s.Ejecutar("pick lvBPersonas 0");
             Assert.StartsWith("== InicioPage > EntregarNombre", nombre);
             Assert.Contains("Label: Ramírez Soto Jorge\n  Button: done.png\n  Label: Méndez Ortiz Laura\n  Button: done.png\n  Label: Soto Vega Rosa", nombre);
             s.Ejecutar("tap done.png#2");
             var e = EntregaDe(2002);
             Assert.Equal(((short)ProcesoEntregaStatus.EnPerimetro, 1002L, 1), (e.Status.Value, e.Tutor, e.PuntoEntrega.Value));
-            Assert.Contains("0. Ramírez Méndez Luis [toca] · 2A · Méndez Ortiz Laura", IngresoEnrolamientoTests.Hasta(s, p => p.Contains("0. Ramírez")));
+            Assert.Contains("0. Ramírez Méndez Luis [toca] · 2A · Méndez Ortiz Laura", IngresoEnrolamientoTests.Hasta(s, p => p.Contains("Laura")));
 
             string detalle = s.Ejecutar("tap Ramírez Méndez Luis");
             Assert.Contains("Label AluNombre: Luis", detalle);
