@@ -37,6 +37,9 @@ namespace Stubs.Anfitrion
 
         public static bool EsHiloPrincipal => Thread.CurrentThread == hiloPrincipal;
 
+        /// <summary>Métodos async void empezados en el hilo principal que aún no terminan.</summary>
+        public static int AsyncEnCurso => Volatile.Read(ref cola.EnCurso);
+
         /// <summary>Pone la acción al final de la cola del hilo principal.</summary>
         public static void Publica(Action accion) => cola.Post(_ => accion(), null);
 
@@ -92,6 +95,9 @@ namespace Stubs.Anfitrion
             }
 
             public override SynchronizationContext CreateCopy() => this;
+            internal int EnCurso;
+            public override void OperationStarted() => Interlocked.Increment(ref EnCurso);
+            public override void OperationCompleted() => Interlocked.Decrement(ref EnCurso);
             internal bool Saca(out Action accion) { lock (pendientes) return pendientes.TryDequeue(out accion); }
             internal void Espera(TimeSpan t) { lock (pendientes) if (pendientes.Count == 0) Monitor.Wait(pendientes, t); }
         }

@@ -44,6 +44,9 @@ namespace Stubs.Host
         /// <summary>Se da por asentada la app tras este tiempo sin trabajo en la cola ni HTTP en curso.</summary>
         public int MsQuieto { get; set; } = 300;
         public int MsMaximo { get; set; } = 8000;
+        /// <summary>Tras el último trabajo, se espera hasta este tiempo a los métodos async void en curso
+        /// (las esperas de la app; la de cerrar sola una alerta es de 3 s).</summary>
+        public int MsEspera { get; set; } = 3500;
         public bool Terminada { get; private set; }
         public Activity Actividad { get; private set; }
 
@@ -53,7 +56,7 @@ namespace Stubs.Host
         readonly Dictionary<object, long> orden = new Dictionary<object, long>();
         readonly List<string> sucesos = new List<string>();
         readonly List<Task> segundoPlano = new List<Task>();
-        int avisos, hablados, uris, notificaciones, terminadas, cargaDesde;
+        int avisos, hablados, uris, notificaciones, terminadas, cargaDesde, asyncAntes;
         long contador;
         bool salida;
 
@@ -68,10 +71,17 @@ namespace Stubs.Host
             avisos = cargaDesde = Anfitrion.Anfitrion.Avisos.Count;
             hablados = Telefono.Hablado.Count; uris = Telefono.UrisAbiertas.Count;
             notificaciones = Telefono.Notificaciones.Count; terminadas = Telefono.Terminadas.Count;
-            salida = Telefono.SalidaPedida;
+            salida = Telefono.SalidaPedida; asyncAntes = Telefono.AsyncEnCurso;
             // El termómetro USB está conectado desde el arranque: un CDC-ACM de la tabla de la app (1b4f:0008).
             lock (Telefono.DispositivosUsb) Telefono.DispositivosUsb.TryAdd("/dev/bus/usb/001/002", new UsbDevice("/dev/bus/usb/001/002", 0x1b4f, 0x0008));
+            // Firebase guarda su token en los datos de la app; la primera vez emite uno y se lo da a
+            // los servicios de la app poco después del arranque.
+            string archivoToken = Path.Combine(Stubs.DatosApp.Carpeta, "firebase-token");
+            bool tokenNuevo = !File.Exists(archivoToken);
+            if (tokenNuevo) File.WriteAllText(archivoToken, Guid.NewGuid().ToString("N"));
+            Telefono.TokenFirebase = File.ReadAllText(archivoToken);
             Lanza(null);
+            if (tokenNuevo) DaToken();
             Asienta();
             return Muestra();
         }
@@ -139,11 +149,13 @@ namespace Stubs.Host
         /// Bombea la cola hasta que pasen MsQuieto sin trabajo, sin HTTP en curso ni tareas del
         /// anfitrión (mientras se muestra "cargando" o gira un indicador, hasta que haya algo que
         /// contestar; el escáner, que vuelve a esperar tras cada lectura, no cuenta), o MsMaximo.
+        /// Un método async void del hilo principal sin terminar (p. ej. en un Task.Delay) cuenta como
+        /// trabajo hasta MsEspera después del último, salvo con una respuesta o un popup a la vista.
         /// </summary>
         void Asienta()
         {
             var reloj = Stopwatch.StartNew();
-            long quieto = 0;
+            long quieto = 0, trabajo = 0;
             while (reloj.ElapsedMilliseconds < MsMaximo)
             {
                 bool hubo = false;
@@ -157,7 +169,8 @@ namespace Stubs.Host
                     segundoPlano.RemoveAll(t => t.IsCompleted);
                     hubo |= segundoPlano.Count > 0;
                 }
-                if (hubo || Http.EnCurso > 0) quieto = reloj.ElapsedMilliseconds;
+                if (hubo || Http.EnCurso > 0) quieto = trabajo = reloj.ElapsedMilliseconds;
+                else if (Telefono.AsyncEnCurso > asyncAntes && reloj.ElapsedMilliseconds - trabajo < MsEspera && !Abiertos().Any() && PopupNavigation.Instance.PopupStack.Count == 0) quieto = reloj.ElapsedMilliseconds;
                 else if (reloj.ElapsedMilliseconds - quieto >= MsQuieto && (Cargando() == null && !Girando() || Abiertos().Any(o => !(o is Peticion p && p.Tipo == "escaneo")))) break;
                 Thread.Sleep(5);
             }
@@ -479,6 +492,33 @@ namespace Stubs.Host
             return null;
         }
 
+        /// <summary>Los servicios de la app de ese tipo a los que el manifiesto da esa acción.</summary>
+        IEnumerable<T> Servicios<T>(string accion)
+        {
+            XNamespace a = "http://schemas.android.com/apk/res/android";
+            var manifiesto = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"));
+            var nombres = manifiesto.Descendants("service")
+                .Where(s => s.Descendants("action").Any(x => (string)x.Attribute(a + "name") == accion))
+                .Select(s => (string)s.Attribute(a + "name")).ToList();
+            return ensamblado.GetTypes().Where(t => typeof(T).IsAssignableFrom(t)
+                && nombres.Contains(t.GetCustomAttribute<ServiceAttribute>()?.Name ?? t.Namespace.ToLowerInvariant() + "." + t.Name))
+                .Select(t => (T)Activator.CreateInstance(t)).ToList();
+        }
+
+        /// <summary>Un token nuevo, como Firebase: NEW_TOKEN al servicio de mensajes (OnNewToken) y
+        /// OnTokenRefresh a los de INSTANCE_ID_EVENT.</summary>
+        void DaToken()
+        {
+            foreach (var s in Servicios<FirebaseMessagingService>(FirebaseMessagingService.AccionMensaje))
+            {
+                var intent = new Intent(FirebaseMessagingService.AccionToken);
+                intent.Extras.PutString("token", Telefono.TokenFirebase);
+                EnSegundoPlano(() => s.HandleIntent(intent));
+            }
+            foreach (var s in Servicios<Firebase.Iid.FirebaseInstanceIdService>("com.google.firebase.INSTANCE_ID_EVENT"))
+                EnSegundoPlano(s.OnTokenRefresh);
+        }
+
         /// <summary>Un mensaje de Firebase con esos datos, al servicio que el manifiesto le da.</summary>
         string Push(string json)
         {
@@ -486,15 +526,8 @@ namespace Stubs.Host
             var intent = new Intent(FirebaseMessagingService.AccionMensaje);
             foreach (var p in datos.Properties())
                 intent.Extras.PutString(p.Name, p.Value.Type == JTokenType.String ? (string)p.Value : p.Value.ToString(Formatting.None));
-            XNamespace a = "http://schemas.android.com/apk/res/android";
-            var manifiesto = XDocument.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"));
-            var nombres = manifiesto.Descendants("service")
-                .Where(s => s.Descendants("action").Any(x => (string)x.Attribute(a + "name") == FirebaseMessagingService.AccionMensaje))
-                .Select(s => (string)s.Attribute(a + "name")).ToList();
-            var tipo = ensamblado.GetTypes().FirstOrDefault(t => typeof(FirebaseMessagingService).IsAssignableFrom(t)
-                && nombres.Contains(t.GetCustomAttribute<ServiceAttribute>()?.Name ?? t.Namespace.ToLowerInvariant() + "." + t.Name));
-            if (tipo == null) return "el manifiesto no da el mensaje a ningún servicio";
-            var servicio = (FirebaseMessagingService)Activator.CreateInstance(tipo);
+            var servicio = Servicios<FirebaseMessagingService>(FirebaseMessagingService.AccionMensaje).FirstOrDefault();
+            if (servicio == null) return "el manifiesto no da el mensaje a ningún servicio";
             EnSegundoPlano(() => servicio.HandleIntent(intent));
             return null;
         }
@@ -511,11 +544,16 @@ namespace Stubs.Host
             if (pi == null || canceladas.Contains(pi)) return null;
             if (pi.Flags.HasFlag(PendingIntentFlags.OneShot)) canceladas.Add(pi);
             var intent = pi.Intent;
+            string extras = string.Join(", ", intent.Extras.KeySet().Select(k => k + "=" + intent.Extras.GetString(k)));
             if (intent.Component == tipoActividad && Actividad != null && !Actividad.IsFinishing && intent.Flags.HasFlag(ActivityFlags.SingleTop))
+            {
+                Anota("[Inicia] " + tipoActividad.Name + " (ya arriba: vuelve al frente) " + extras);
                 Actividad.PerformResume();
+            }
             else if (intent.Component != null && typeof(Activity).IsAssignableFrom(intent.Component))
             {
                 if (intent.Component != tipoActividad) return "se abriría " + intent.Component.Name;
+                Anota("[Inicia] " + tipoActividad.Name + " " + extras);
                 Lanza(intent);
             }
             return null;

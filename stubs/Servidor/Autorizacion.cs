@@ -35,6 +35,7 @@ namespace Servidor
                 Usuario = c.Usuario,
                 Cuenta = new CuentaMobil { Id = uid, Fecha = DateTime.Now, Tecnologia = req.Tecnologia, NombreDispositivo = req.NombreDispositivo, NumeroSerie = req.NumeroSerie, RegistroPush = req.RegistroPush, Status = 1, Portal = D.Portal },
             };
+            Console.WriteLine($"[registro] {c.Usuario}: dispositivo registrado, token push {(string.IsNullOrEmpty(req.RegistroPush) ? "(ninguno)" : req.RegistroPush)}");
             var p = Persona(c.Persona);
             return new MobilRegistroResponse
             {

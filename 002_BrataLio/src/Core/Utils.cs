@@ -165,7 +165,7 @@ namespace BrataLio.Core
             return cuenta.Roles != null && cuenta.Roles.Any(r => r.Descripcion == rol);
         }
 
-        /// <summary>Nombre del rol por su Id de TipoUsuario; "" si no se conoce.</summary>
+        /// <summary>Nombre del rol por su Id de TipoUsuario (Cuestionario del tutor ya da el nombre: queda igual); "" si no se conoce.</summary>
         public static string ObtenNombreRol(string tipoUsuario)
         {
             switch (tipoUsuario)
@@ -176,7 +176,7 @@ namespace BrataLio.Core
                 case "50": return "Alumno";
                 case "70": return "Padre de familia";
                 case "100": return "Visitante";
-                default: return "";
+                default: return tipoUsuario != null && !tipoUsuario.All(char.IsDigit) ? tipoUsuario : "";
             }
         }
         #endregion
