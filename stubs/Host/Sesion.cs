@@ -47,6 +47,8 @@ namespace Stubs.Host
         /// <summary>Tras el último trabajo, se espera hasta este tiempo a los métodos async void en curso
         /// (las esperas de la app; la de cerrar sola una alerta es de 3 s).</summary>
         public int MsEspera { get; set; } = 3500;
+        /// <summary>Lo mismo con una respuesta o un popup a la vista (que la app puede cerrar sola más tarde).</summary>
+        public int MsEsperaConAlgoAbierto { get; set; } = 1000;
         public bool Terminada { get; private set; }
         public Activity Actividad { get; private set; }
 
@@ -150,7 +152,8 @@ namespace Stubs.Host
         /// anfitrión (mientras se muestra "cargando" o gira un indicador, hasta que haya algo que
         /// contestar; el escáner, que vuelve a esperar tras cada lectura, no cuenta), o MsMaximo.
         /// Un método async void del hilo principal sin terminar (p. ej. en un Task.Delay) cuenta como
-        /// trabajo hasta MsEspera después del último, salvo con una respuesta o un popup a la vista.
+        /// trabajo hasta MsEspera después del último (MsEsperaConAlgoAbierto con una respuesta o un popup
+        /// a la vista, para que se vean antes de que la app los cierre sola).
         /// </summary>
         void Asienta()
         {
@@ -170,7 +173,7 @@ namespace Stubs.Host
                     hubo |= segundoPlano.Count > 0;
                 }
                 if (hubo || Http.EnCurso > 0) quieto = trabajo = reloj.ElapsedMilliseconds;
-                else if (Telefono.AsyncEnCurso > asyncAntes && reloj.ElapsedMilliseconds - trabajo < MsEspera && !Abiertos().Any() && PopupNavigation.Instance.PopupStack.Count == 0) quieto = reloj.ElapsedMilliseconds;
+                else if (Telefono.AsyncEnCurso > asyncAntes && reloj.ElapsedMilliseconds - trabajo < (Abiertos().Any() || PopupNavigation.Instance.PopupStack.Count > 0 ? MsEsperaConAlgoAbierto : MsEspera)) quieto = reloj.ElapsedMilliseconds;
                 else if (reloj.ElapsedMilliseconds - quieto >= MsQuieto && (Cargando() == null && !Girando() || Abiertos().Any(o => !(o is Peticion p && p.Tipo == "escaneo")))) break;
                 Thread.Sleep(5);
             }
