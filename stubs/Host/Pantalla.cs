@@ -105,8 +105,8 @@ namespace Stubs.Host
                 SegmentedControl sc => new Control { Tipo = "Segmentos", Texto = string.Join(" | ", sc.Children.Select((x, i) => i + ":" + x.Text + (i == sc.SelectedSegment ? " *" : ""))) },
                 ZXing.Net.Mobile.Forms.ZXingBarcodeImageView q => new Control { Tipo = "QR", Texto = q.BarcodeValue },
                 ActivityIndicator ai when ai.IsRunning && !enFila => new Control { Tipo = "Girando" },
-                // Una foto guardada por la app (no un recurso): su carpeta y archivo.
-                Image im when im.Source is FileImageSource f && System.IO.Path.IsPathRooted(f.File) => new Control { Tipo = "Foto", Texto = System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(f.File)) + "/" + System.IO.Path.GetFileName(f.File) + (toca ? " [toca]" : "") },
+                // Una foto guardada por la app (no un recurso) en una vista con nombre: su carpeta y archivo.
+                Image im when n != null && !enFila && im.Source is FileImageSource f && System.IO.Path.IsPathRooted(f.File) => new Control { Tipo = "Foto", Texto = System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(f.File)) + "/" + System.IO.Path.GetFileName(f.File) + (toca ? " [toca]" : "") },
                 _ => null,
             };
             if (c == null && toca) c = new Control { Tipo = "Toca", Texto = n == null ? Archivo((e as Image)?.Source) : null };
