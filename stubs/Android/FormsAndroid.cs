@@ -93,8 +93,25 @@ namespace Xamarin.Forms.Platform.Android
         // XF guarda las alertas de la página sin enviarlas.
         static void Habilita(Element e)
         {
-            if (e is VisualElement v) v.IsPlatformEnabled = true;
+            if (e is VisualElement v) { v.IsPlatformEnabled = true; Platform.CreaRenderer(v); }
             foreach (var hijo in ((IElementController)e).LogicalChildren) Habilita(hijo);
+        }
+    }
+
+    /// <summary>Los renderers que Android crea para las vistas con uno registrado ([ExportRenderer]).</summary>
+    public static class Platform
+    {
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<VisualElement, object> renderers = new System.Runtime.CompilerServices.ConditionalWeakTable<VisualElement, object>();
+
+        public static object GetRenderer(VisualElement element) => renderers.TryGetValue(element, out var r) ? r : null;
+
+        internal static void CreaRenderer(VisualElement v)
+        {
+            var tipo = Registrar.Registered.GetHandlerType(v.GetType());
+            if (tipo == null || GetRenderer(v) != null || tipo.GetMethod("SetElement") == null) return;
+            var r = Activator.CreateInstance(tipo, Forms.Context);
+            renderers.Add(v, r);
+            tipo.GetMethod("SetElement").Invoke(r, new object[] { v });
         }
     }
 
@@ -228,10 +245,28 @@ namespace Xamarin.Forms.Maps.Android
 
         /// <summary>El mapa nativo, listo en cuanto el renderer tiene su mapa de Forms.</summary>
         protected GoogleMap NativeMap { get; private set; }
+        /// <summary>Anfitrión: lo dibujado (marcadores y polígonos).</summary>
+        public GoogleMap MapaNativo => NativeMap;
 
+        /// <summary>Como Android: un marcador por cada pin (con CreateMarker), al día con la colección Pins.</summary>
         protected override void OnElementChanged(Platform.Android.ElementChangedEventArgs<Map> e)
         {
-            if (e.NewElement != null && NativeMap == null) NativeMap = new GoogleMap();
+            if (e.OldElement?.Pins is System.Collections.Specialized.INotifyCollectionChanged viejos) viejos.CollectionChanged -= PinesCambiaron;
+            if (e.NewElement == null) return;
+            NativeMap ??= new GoogleMap();
+            PinesCambiaron(null, null);
+            ((System.Collections.Specialized.INotifyCollectionChanged)e.NewElement.Pins).CollectionChanged += PinesCambiaron;
+        }
+
+        void PinesCambiaron(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        {
+            if (e?.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Add)
+                foreach (Pin p in e.NewItems) NativeMap.AddMarker(CreateMarker(p));
+            else
+            {
+                NativeMap.Marcadores.Clear();
+                foreach (var p in Element.Pins) NativeMap.AddMarker(CreateMarker(p));
+            }
         }
 
         protected virtual MarkerOptions CreateMarker(Pin pin) =>

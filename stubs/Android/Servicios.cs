@@ -52,6 +52,8 @@ namespace Android.Gms.Maps
         public IInfoWindowAdapter AdaptadorInfo { get; private set; }
         public IOnMarkerClickListener EscuchaMarcador { get; private set; }
         public List<PolygonOptions> Poligonos { get; } = new List<PolygonOptions>();
+        public List<Marker> Marcadores { get; } = new List<Marker>();
+        public Marker AddMarker(MarkerOptions options) { var m = new Marker(options); Marcadores.Add(m); return m; }
 
         public void SetInfoWindowAdapter(IInfoWindowAdapter adapter) => AdaptadorInfo = adapter;
         public void SetOnMarkerClickListener(IOnMarkerClickListener listener) => EscuchaMarcador = listener;
@@ -89,7 +91,8 @@ namespace Android.Gms.Maps.Model
 
     public class Marker : Java.Lang.Object
     {
-        public Marker(MarkerOptions options) { Title = options.Title; Snippet = options.Snippet; Position = options.Position; }
+        public Marker(MarkerOptions options) { Title = options.Title; Snippet = options.Snippet; Position = options.Position; Icono = options.Icon; }
+        public BitmapDescriptor Icono { get; }
         public string Title { get; set; }
         public string Snippet { get; set; }
         public LatLng Position { get; set; }

@@ -4,6 +4,7 @@
 // escribe en pocas líneas. Las órdenes de Sesion buscan en esos mismos controles.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -107,6 +108,7 @@ namespace Stubs.Host
                 ActivityIndicator ai when ai.IsRunning && !enFila => new Control { Tipo = "Girando" },
                 // Una foto guardada por la app (no un recurso) en una vista con nombre: su carpeta y archivo.
                 Image im when n != null && !enFila && im.Source is FileImageSource f && System.IO.Path.IsPathRooted(f.File) => new Control { Tipo = "Foto", Texto = System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(f.File)) + "/" + System.IO.Path.GetFileName(f.File) + (toca ? " [toca]" : "") },
+                Xamarin.Forms.Maps.Map m => new Control { Tipo = "Mapa", Texto = Mapa(m) },
                 _ => null,
             };
             if (c == null && toca) c = new Control { Tipo = "Toca", Texto = n == null ? Archivo((e as Image)?.Source) : null };
@@ -122,6 +124,21 @@ namespace Stubs.Host
 
         /// <summary>El archivo de una imagen (lo único que dice un icono o una imagen sin texto).</summary>
         static string Archivo(ImageSource i) => (i as FileImageSource)?.File;
+
+        /// <summary>Lo que dibujó el renderer del mapa: marcadores (título, ícono, posición) y polígonos.</summary>
+        static string Mapa(Xamarin.Forms.Maps.Map m)
+        {
+            static string Punto(double lat, double lon) => lat.ToString("0.#####", CultureInfo.InvariantCulture) + "," + lon.ToString("0.#####", CultureInfo.InvariantCulture);
+            var sb = new StringBuilder(m.VisibleRegion == null ? "" : "centro " + Punto(m.VisibleRegion.Center.Latitude, m.VisibleRegion.Center.Longitude));
+            if (!(Xamarin.Forms.Platform.Android.Platform.GetRenderer(m) is Xamarin.Forms.Maps.Android.MapRenderer r)) return sb.Append(" (sin renderer)").ToString();
+            var iconos = Type.GetType("BrataLio.Droid.Resource+Drawable, BrataLioDroid")?.GetFields();
+            foreach (var k in r.MapaNativo.Marcadores)
+                sb.Append("\n      marcador ").Append(k.Title).Append(" [").Append(iconos?.FirstOrDefault(f => k.Icono != null && Equals(f.GetValue(null), k.Icono.Recurso))?.Name)
+                    .Append("] ").Append(Punto(k.Position.Latitude, k.Position.Longitude));
+            foreach (var p in r.MapaNativo.Poligonos)
+                sb.Append("\n      polígono #").Append(p.FillColor.ToString("X8")).Append(": ").Append(string.Join(" ", p.Points.Select(x => Punto(x.Latitude, x.Longitude))));
+            return sb.ToString();
+        }
 
         static string Campo(string texto, string ayuda) => "\"" + texto + "\"" + (string.IsNullOrEmpty(ayuda) ? "" : " (" + ayuda + ")");
 

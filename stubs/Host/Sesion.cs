@@ -37,7 +37,7 @@ namespace Stubs.Host
     public sealed class Sesion
     {
         public const string Ayuda =
-            "órdenes: tap <nombre|texto> | type <nombre> <texto> | enter <nombre> | pick <nombre> <índice|texto> | toggle <nombre>\n" +
+            "órdenes: tap <nombre|texto> | type <nombre> <texto> | enter <nombre> | pick <nombre> <índice|texto> | toggle <nombre> | toggle <lista> <fila>\n" +
             "  back | answer <botón|texto> | scan <texto> | photo <archivo> | gps <lat> <lon> | thermo <bytes hex>\n" +
             "  push <json> | notification <n> | sensor <valor> | show | quit   (nombre#n: el n-ésimo de los que se repiten)";
 
@@ -58,7 +58,7 @@ namespace Stubs.Host
         readonly Dictionary<object, long> orden = new Dictionary<object, long>();
         readonly List<string> sucesos = new List<string>();
         readonly List<Task> segundoPlano = new List<Task>();
-        int avisos, hablados, uris, notificaciones, terminadas, cargaDesde, asyncAntes;
+        int avisos, hablados, uris, actividades, notificaciones, terminadas, cargaDesde, asyncAntes;
         long contador;
         bool salida;
 
@@ -71,7 +71,7 @@ namespace Stubs.Host
             foreach (var o in Abiertos()) viejos.Add(o);
             while (PopupNavigation.Instance.PopupStack.Count > 0) EnHilo(() => PopupNavigation.Instance.PopAsync());
             avisos = cargaDesde = Anfitrion.Anfitrion.Avisos.Count;
-            hablados = Telefono.Hablado.Count; uris = Telefono.UrisAbiertas.Count;
+            hablados = Telefono.Hablado.Count; uris = Telefono.UrisAbiertas.Count; actividades = Telefono.ActividadesIniciadas.Count;
             notificaciones = Telefono.Notificaciones.Count; terminadas = Telefono.Terminadas.Count;
             salida = Telefono.SalidaPedida; asyncAntes = Telefono.AsyncEnCurso;
             // El termómetro USB está conectado desde el arranque: un CDC-ACM de la tabla de la app (1b4f:0008).
@@ -382,9 +382,25 @@ namespace Stubs.Host
             return error;
         }
 
+        /// <summary>El control que sirve dentro de la fila «lista índice|texto» (p. ej. su interruptor).</summary>
+        static Control EnFila(string x, Func<Control, bool> sirve)
+        {
+            var (lista, fila) = Dos(x);
+            Control r = null;
+            EnHilo(() =>
+            {
+                var l = Pantalla.Controles(Pantalla.Camino());
+                var lv = l.FirstOrDefault(k => k.Tipo == "Lista" && Igual(k.Nombre, lista))?.Lista;
+                int i = l.FindIndex(k => k.Tipo == "Fila" && k.Lista == lv && lv != null && (int.TryParse(fila, out int n) ? k.Fila == n : k.Texto.Contains(fila, StringComparison.OrdinalIgnoreCase)));
+                if (i >= 0) r = l.Skip(i + 1).TakeWhile(k => k.EnFila).FirstOrDefault(sirve);
+            });
+            return r;
+        }
+
         string Cambia(string nombre)
         {
-            var c = Busca(nombre, k => k.Elemento is Switch || k.Elemento is CheckBox || k.Elemento is Kit.CheckBox || k.Elemento is Kit.RadioButton || k.Elemento is SwitchCell);
+            Func<Control, bool> sirve = k => k.Elemento is Switch || k.Elemento is CheckBox || k.Elemento is Kit.CheckBox || k.Elemento is Kit.RadioButton || k.Elemento is SwitchCell;
+            var c = Busca(nombre, sirve) ?? EnFila(nombre, sirve);
             if (c == null) return "no hay interruptor ni casilla «" + nombre + "»";
             EnHilo(() =>
             {
@@ -626,6 +642,7 @@ namespace Stubs.Host
             }
             foreach (var h in Nuevos(Telefono.Hablado, ref hablados)) sb.Append("  [Voz] ").Append(h).Append('\n');
             foreach (var u in Nuevos(Telefono.UrisAbiertas, ref uris)) sb.Append("  [Abre] ").Append(u).Append('\n');
+            foreach (var i in Nuevos(Telefono.ActividadesIniciadas, ref actividades)) sb.Append("  [Abre] ").Append(i.Action ?? i.Component?.Name).Append('\n');
             int primera = notificaciones;
             foreach (var n in Nuevos(Telefono.Notificaciones, ref notificaciones))
                 sb.Append("  [Notificación ").Append(primera++).Append("] ").Append(n.Titulo).Append(": ").Append(n.Texto).Append('\n');

@@ -1,7 +1,8 @@
 // Stands in for Xamarin.Essentials (served, but it throws here): Preferences and SecureStorage are
 // files in the app's data folder ("preferencias.txt", "almacen-seguro.txt"); Browser, Launcher and
 // TextToSpeech are handed to the host as notices; Geolocation reads the host's GPS; permissions
-// are granted (this machine asks for none).
+// are granted unless the host lists them in Permissions.Negados (a request then asks the host).
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Stubs.Anfitrion;
@@ -70,7 +71,7 @@ namespace Xamarin.Essentials
         }
     }
 
-    public enum PermissionStatus { Granted }
+    public enum PermissionStatus { Denied, Granted }
 
     public static class Permissions
     {
@@ -79,10 +80,21 @@ namespace Xamarin.Essentials
         public class LocationAlways : BasePermission { }
         public class StorageWrite : BasePermission { }
 
+        /// <summary>Anfitrión: los permisos (por nombre de clase, p. ej. "LocationAlways") que el usuario aún no concede.</summary>
+        public static readonly HashSet<string> Negados = new HashSet<string>();
+
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new() =>
-            Task.FromResult(PermissionStatus.Granted);
-        public static Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new() =>
-            Task.FromResult(PermissionStatus.Granted);
+            Task.FromResult(Negados.Contains(typeof(TPermission).Name) ? PermissionStatus.Denied : PermissionStatus.Granted);
+
+        /// <summary>Un permiso no concedido se pide al usuario (alerta del anfitrión: Permitir o Denegar).</summary>
+        public static async Task<PermissionStatus> RequestAsync<TPermission>() where TPermission : BasePermission, new()
+        {
+            string nombre = typeof(TPermission).Name;
+            if (Negados.Contains(nombre) && await Anfitrion.Pedir("alerta", "¿Permitir a BrataLio el permiso " + nombre + "?", "Permitir", "Denegar").Respuesta != "Permitir")
+                return PermissionStatus.Denied;
+            Negados.Remove(nombre);
+            return PermissionStatus.Granted;
+        }
     }
 
     public class SpeechOptions

@@ -457,6 +457,9 @@ namespace Servidor
                 var nuevo = e;
                 if (i >= 0)
                 {
+                    // El avance que sigue mandando la app del tutor no mueve un proceso ya entregado.
+                    if (Entregas[i].Status == (short)ProcesoEntregaStatus.Entregado && q.Sesion.sub == Entregas[i].Tutor.ToString())
+                        e.Status = null;
                     var junto = JObject.FromObject(Entregas[i]);
                     junto.Merge(JObject.FromObject(e), new JsonMergeSettings { MergeNullValueHandling = MergeNullValueHandling.Ignore });
                     nuevo = junto.ToObject<ProcesoEntrega>();
@@ -469,6 +472,7 @@ namespace Servidor
                 if (Persona(nuevo.Tutor.ToString()) is { } tutor)
                     nuevo.TutorNombre = Nombre(tutor);
                 guardados.Add(nuevo);
+                Console.WriteLine($"[entrega] {nuevo.AlumnoNombre}: {(ProcesoEntregaStatus?)nuevo.Status} (tutor {nuevo.Tutor} en {nuevo.TutorPosicion}, a {nuevo.TutorDistancia} m)");
             }
             return guardados;
         }

@@ -101,7 +101,7 @@ namespace BrataLio.UI
                 // onVerPagina.
                 if (App.stutPestanaActiva.Equals("stAlumnosR"))
                     onVerPagina(btAlumnosR, EventArgs.Empty);
-                else if (App.stutPestanaActiva.Equals("btMapaR"))
+                else if (App.stutPestanaActiva.Equals("btMapa"))
                     onVerPagina(btMapa, EventArgs.Empty);
 
                 // When the page reappears on a later day, the delivery state is checked again for
