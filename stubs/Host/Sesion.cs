@@ -69,7 +69,8 @@ namespace Stubs.Host
             tipoActividad = ensamblado.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             // Lo que quedó abierto de otra sesión en este proceso no es de esta.
             foreach (var o in Abiertos()) viejos.Add(o);
-            while (PopupNavigation.Instance.PopupStack.Count > 0) EnHilo(() => PopupNavigation.Instance.PopAsync());
+            // PopAsync se encola en el hilo principal: se bombea para que quite el popup.
+            while (PopupNavigation.Instance.PopupStack.Count > 0) { EnHilo(() => PopupNavigation.Instance.PopAsync()); Telefono.Bombea(); }
             avisos = cargaDesde = Anfitrion.Anfitrion.Avisos.Count;
             hablados = Telefono.Hablado.Count; uris = Telefono.UrisAbiertas.Count; actividades = Telefono.ActividadesIniciadas.Count;
             notificaciones = Telefono.Notificaciones.Count; terminadas = Telefono.Terminadas.Count;

@@ -34,10 +34,12 @@ namespace BrataLio.Tests
             if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
         }
 
+        /// <summary>Cada posición espera a sus manejadores (dos segundos o más): con la máquina cargada, más margen.</summary>
+        Sesion Nueva() => s = new Sesion { MsMaximo = 30000 };
+
         string AbreRecoger()
         {
-            s = new Sesion();
-            s.Iniciar();
+            Nueva().Iniciar();
             Assert.StartsWith("== InicioPage > MenuPage", InicioSesionTests.Entra(s, "padre", "padre123"));
             return s.Ejecutar("tap Recoger alumnos");
         }
@@ -120,8 +122,7 @@ namespace BrataLio.Tests
         [Fact]
         public void Recoger_SinPermisoDeUbicacionLoPide_ConGpsApagadoAbreSusAjustes_FueraDeHorarioLoDice()
         {
-            s = new Sesion();
-            s.Iniciar();
+            Nueva().Iniciar();
             InicioSesionTests.Entra(s, "padre", "padre123");
             Xamarin.Essentials.Permissions.Negados.Add("LocationAlways");
             string aviso = s.Ejecutar("tap Recoger alumnos");
