@@ -32,10 +32,14 @@ namespace Xamarin.Forms
     {
         public static global::Android.Content.Context Context { get; private set; }
 
+        static Platform.Android.ServiciosPlataforma servicios;
+
         public static void Init(global::Android.Content.Context activity, global::Android.OS.Bundle bundle)
         {
             Context = activity;
-            Device.PlatformServices = new Platform.Android.ServiciosPlataforma();
+            // Un arranque nuevo es otro proceso: los relojes de la app anterior ya no corren.
+            servicios?.Detiene();
+            Device.PlatformServices = servicios = new Platform.Android.ServiciosPlataforma();
             Device.Info = new Platform.Android.InfoDispositivo();
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlags(new string[0]);
@@ -68,9 +72,10 @@ namespace Xamarin.Forms.Platform.Android
             if (!suscrito)
             {
                 suscrito = true;
-                MessagingCenter.Subscribe<Page, AlertArguments>(suscriptor, "Xamarin.SendAlert", (p, a) => Telefono.Anota(Telefono.Dialogos, (object)a));
-                MessagingCenter.Subscribe<Page, ActionSheetArguments>(suscriptor, "Xamarin.ShowActionSheet", (p, a) => Telefono.Anota(Telefono.Dialogos, (object)a));
-                MessagingCenter.Subscribe<Page, PromptArguments>(suscriptor, "Xamarin.SendPrompt", (p, a) => Telefono.Anota(Telefono.Dialogos, (object)a));
+                // Lo que pide una página de una app anterior (otro proceso, ya terminado) no se ve.
+                MessagingCenter.Subscribe<Page, AlertArguments>(suscriptor, "Xamarin.SendAlert", (p, a) => { if (DeEstaApp(p)) Telefono.Anota(Telefono.Dialogos, (object)a); });
+                MessagingCenter.Subscribe<Page, ActionSheetArguments>(suscriptor, "Xamarin.ShowActionSheet", (p, a) => { if (DeEstaApp(p)) Telefono.Anota(Telefono.Dialogos, (object)a); });
+                MessagingCenter.Subscribe<Page, PromptArguments>(suscriptor, "Xamarin.SendPrompt", (p, a) => { if (DeEstaApp(p)) Telefono.Anota(Telefono.Dialogos, (object)a); });
             }
             Application.SetCurrentApplication(application);
             Habilita(application);
@@ -87,6 +92,12 @@ namespace Xamarin.Forms.Platform.Android
             };
             application.SendStart();
             application.MainPage?.SendAppearing();
+        }
+
+        static bool DeEstaApp(Element e)
+        {
+            while (e.Parent != null) e = e.Parent;
+            return !(e is Application a) || a == Application.Current;
         }
 
         // Android da por "en la plataforma" cada elemento al que crea su vista nativa; sin eso
@@ -163,7 +174,7 @@ namespace Xamarin.Forms.Platform.Android
     sealed class ServiciosPlataforma : IPlatformServices
     {
         static readonly HttpClient cliente = new HttpClient();
-        static readonly System.Collections.Generic.HashSet<Timer> relojes = new System.Collections.Generic.HashSet<Timer>();
+        readonly System.Collections.Generic.HashSet<Timer> relojes = new System.Collections.Generic.HashSet<Timer>();
 
         public bool IsInvokeRequired => !Telefono.EsHiloPrincipal;
         public OSAppTheme RequestedTheme => OSAppTheme.Light;
@@ -190,6 +201,8 @@ namespace Xamarin.Forms.Platform.Android
             NamedSize.Subtitle => 16, _ => 14,
         };
 
+        internal void Detiene() { lock (relojes) { foreach (var r in relojes) r.Dispose(); relojes.Clear(); } }
+
         /// <summary>Cada tic encola el callback en el hilo principal; sigue mientras devuelva true.</summary>
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
@@ -198,7 +211,7 @@ namespace Xamarin.Forms.Platform.Android
             {
                 bool sigue = callback();
                 lock (relojes)
-                    if (sigue) reloj.Change(interval, Timeout.InfiniteTimeSpan);
+                    if (sigue && relojes.Contains(reloj)) reloj.Change(interval, Timeout.InfiniteTimeSpan);
                     else { relojes.Remove(reloj); reloj.Dispose(); }
             }));
             lock (relojes) { relojes.Add(reloj); reloj.Change(interval, Timeout.InfiniteTimeSpan); }
