@@ -23,20 +23,15 @@ namespace BrataLio.Tests
     /// automático, los roles, el horario de operación y la geocerca del colegio.
     /// </summary>
     [Collection("AppBase")]
-    public class AppBaseTests : IDisposable
+    public class AppBaseTests : PruebaConDatos
     {
-        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-pruebas-" + Guid.NewGuid().ToString("N"));
-        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
         readonly string servidorAntes = Environment.GetEnvironmentVariable("BRATALIO_SERVIDOR");
 
-        public AppBaseTests() => Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
-
-        public void Dispose()
+        public override void Dispose()
         {
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
             Environment.SetEnvironmentVariable("BRATALIO_SERVIDOR", servidorAntes);
             Configuracion.ConfiguracionBSE = null;
-            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
+            base.Dispose();
         }
 
         static string Segmento(object o) =>

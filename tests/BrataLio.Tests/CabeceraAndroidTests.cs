@@ -11,19 +11,8 @@ using Xunit;
 
 namespace BrataLio.Tests
 {
-    public class CabeceraAndroidTests : IDisposable
+    public class CabeceraAndroidTests : PruebaConDatos
     {
-        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-droid-" + Guid.NewGuid().ToString("N"));
-        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
-
-        public CabeceraAndroidTests() => Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
-            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
-        }
-
         static MainActivity Arranca()
         {
             var antes = Application.Current;

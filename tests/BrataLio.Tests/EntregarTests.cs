@@ -13,23 +13,11 @@ using static Servidor.Estado;
 
 namespace BrataLio.Tests
 {
-    public class EntregarTests : IDisposable
+    public class EntregarTests : PruebaConDatos
     {
         const string QRPadre = "scan demo,1001,Ramírez,Soto,Jorge,,,B4523671";
-        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-entregar-" + Guid.NewGuid().ToString("N"));
-        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
 
-        public EntregarTests()
-        {
-            ServidorPrueba.Instancia.Reiniciar();
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
-            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
-        }
+        public EntregarTests() => ServidorPrueba.Instancia.Reiniciar();
 
         /// <summary>Lo que escribe Recoger cuando el tutor entra al perímetro de la puerta del alumno.</summary>
         static void EnElArea(long alumno, long tutor) =>

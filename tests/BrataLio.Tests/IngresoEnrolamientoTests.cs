@@ -17,22 +17,9 @@ using static Servidor.Estado;
 
 namespace BrataLio.Tests
 {
-    public class IngresoEnrolamientoTests : IDisposable
+    public class IngresoEnrolamientoTests : PruebaConDatos
     {
-        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-ingreso-" + Guid.NewGuid().ToString("N"));
-        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
-
-        public IngresoEnrolamientoTests()
-        {
-            ServidorPrueba.Instancia.Reiniciar();
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
-            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
-        }
+        public IngresoEnrolamientoTests() => ServidorPrueba.Instancia.Reiniciar();
 
         static Sesion Guardia(string modulo)
         {

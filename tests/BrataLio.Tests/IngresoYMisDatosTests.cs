@@ -13,22 +13,9 @@ using Xunit;
 
 namespace BrataLio.Tests
 {
-    public class IngresoYMisDatosTests : IDisposable
+    public class IngresoYMisDatosTests : PruebaConDatos
     {
-        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-ingreso-" + Guid.NewGuid().ToString("N"));
-        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
-
-        public IngresoYMisDatosTests()
-        {
-            ServidorPrueba.Instancia.Reiniciar();
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
-            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
-        }
+        public IngresoYMisDatosTests() => ServidorPrueba.Instancia.Reiniciar();
 
         static Sesion Entra(string usuario, string clave)
         {

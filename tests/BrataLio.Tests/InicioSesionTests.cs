@@ -8,22 +8,9 @@ using Xunit;
 
 namespace BrataLio.Tests
 {
-    public class InicioSesionTests : IDisposable
+    public class InicioSesionTests : PruebaConDatos
     {
-        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-sesion-" + Guid.NewGuid().ToString("N"));
-        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
-
-        public InicioSesionTests()
-        {
-            ServidorPrueba.Instancia.Reiniciar();
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
-            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
-        }
+        public InicioSesionTests() => ServidorPrueba.Instancia.Reiniciar();
 
         /// <summary>Un arranque en una carpeta de datos nueva; la sesión empieza en el login.</summary>
         Sesion Arranca(string subcarpeta = "")

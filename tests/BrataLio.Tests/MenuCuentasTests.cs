@@ -12,18 +12,9 @@ using static BrataLio.Tests.InicioSesionTests;
 
 namespace BrataLio.Tests
 {
-    public class MenuCuentasTests : IDisposable
+    public class MenuCuentasTests : PruebaConDatos
     {
-        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-menu-" + Guid.NewGuid().ToString("N"));
-        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
-
         public MenuCuentasTests() => ServidorPrueba.Instancia.Reiniciar();
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
-            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
-        }
 
         /// <summary>Un arranque en la carpeta de datos «sub», que empieza en el login.</summary>
         Sesion Arranca(string sub)

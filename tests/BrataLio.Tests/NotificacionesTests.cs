@@ -12,22 +12,9 @@ using Xunit;
 
 namespace BrataLio.Tests
 {
-    public class NotificacionesTests : IDisposable
+    public class NotificacionesTests : PruebaConDatos
     {
-        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-push-" + Guid.NewGuid().ToString("N"));
-        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
-
-        public NotificacionesTests()
-        {
-            ServidorPrueba.Instancia.Reiniciar();
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
-            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
-        }
+        public NotificacionesTests() => ServidorPrueba.Instancia.Reiniciar();
 
         static string Push(Sesion s, int tipoModulo, string titulo, string mensaje, object parametros)
         {

@@ -12,26 +12,19 @@ using Xunit;
 
 namespace BrataLio.Tests
 {
-    public class RecogerTests : IDisposable
+    public class RecogerTests : PruebaConDatos
     {
-        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-recoger-" + Guid.NewGuid().ToString("N"));
-        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
         Sesion s;
 
-        public RecogerTests()
-        {
-            ServidorPrueba.Instancia.Reiniciar();
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
-        }
+        public RecogerTests() => ServidorPrueba.Instancia.Reiniciar();
 
-        public void Dispose()
+        public override void Dispose()
         {
             // Salir de Recoger con atrás suelta el GPS, como en el teléfono.
             s?.Ejecutar("back");
             Xamarin.Essentials.Permissions.Negados.Clear();
             Telefono.GpsActivo = true;
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
-            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
+            base.Dispose();
         }
 
         /// <summary>Cada posición espera a sus manejadores (dos segundos o más): con la máquina cargada, más margen.</summary>

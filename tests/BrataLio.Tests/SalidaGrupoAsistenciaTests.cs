@@ -15,24 +15,17 @@ using Estado = Servidor.Estado;
 
 namespace BrataLio.Tests
 {
-    public class SalidaGrupoAsistenciaTests : IDisposable
+    public class SalidaGrupoAsistenciaTests : PruebaConDatos
     {
-        readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-docente-" + Guid.NewGuid().ToString("N"));
-        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
         static readonly FieldInfo reloj = typeof(SalidaGrupo).GetField("aTimer", BindingFlags.NonPublic | BindingFlags.Static);
 
-        public SalidaGrupoAsistenciaTests()
-        {
-            ServidorPrueba.Instancia.Reiniciar();
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
-        }
+        public SalidaGrupoAsistenciaTests() => ServidorPrueba.Instancia.Reiniciar();
 
-        public void Dispose()
+        public override void Dispose()
         {
             // El temporizador de SalidaGrupo es estático: que no siga refrescando en otras pruebas.
             (reloj.GetValue(null) as System.Timers.Timer)?.Stop();
-            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
-            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
+            base.Dispose();
         }
 
         static Sesion Docente()

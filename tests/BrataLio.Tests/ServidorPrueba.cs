@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using ResourceAPI.Entidades;
@@ -10,6 +11,24 @@ using Xunit;
 
 namespace BrataLio.Tests
 {
+    /// <summary>
+    /// Base de las pruebas que arrancan la app: cada una con su carpeta de datos (BRATALIO_DATOS),
+    /// que se borra al terminar.
+    /// </summary>
+    public abstract class PruebaConDatos : IDisposable
+    {
+        protected readonly string carpeta = Path.Combine(Path.GetTempPath(), "bratalio-pruebas-" + Guid.NewGuid().ToString("N"));
+        readonly string datosAntes = Environment.GetEnvironmentVariable("BRATALIO_DATOS");
+
+        protected PruebaConDatos() => Environment.SetEnvironmentVariable("BRATALIO_DATOS", carpeta);
+
+        public virtual void Dispose()
+        {
+            Environment.SetEnvironmentVariable("BRATALIO_DATOS", datosAntes);
+            if (Directory.Exists(carpeta)) Directory.Delete(carpeta, true);
+        }
+    }
+
     /// <summary>
     /// Ayuda de pruebas: arranca stubs/Servidor dentro del proceso una sola vez por corrida, en un
     /// puerto libre de 127.0.0.1, y pone BRATALIO_SERVIDOR apuntando a él (antes de que se toque
