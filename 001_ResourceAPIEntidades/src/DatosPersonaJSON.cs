@@ -97,7 +97,7 @@ namespace ResourceAPI.Entidades
 
         public String ObtenerCadenaConsolidadaConTitulos()
         {
-            return String.Format("Portal:{0},Id:{1},ApPaterno:{2},ApMaterno:{3},Nombre:{4},Matricula:{5},ClavePersonal:{6},", Portal, Id, ApPaterno, ApMaterno, Nombre, Matricula, ClavePersonal);
+            return String.Format("Portal:{0},Id:{1},ApPaterno:{2},ApMaterno:{3},Nombre:{4},Matricula{5},ClavePersonal:{6},", Portal, Id, ApPaterno, ApMaterno, Nombre, Matricula, ClavePersonal);
         }
 
         /// <summary>

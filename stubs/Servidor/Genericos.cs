@@ -1,8 +1,9 @@
 // Servicios de 001 que la app no llama (cuaderno, red social, reporteador, conversaciones, pagos,
 // notificaciones, documentos, calificaciones), atendidos de forma genérica para que cada llamada de
 // 001 vaya y vuelva con sus propios tipos. Cada ruta tiene una colección: las escrituras guardan ahí
-// lo que llega y las lecturas devuelven lo guardado, o lo que datos.json trae en "Genericos", o un
-// objeto/lista vacío del tipo correcto.
+// lo que llega (con las claves simples de la petición) y las lecturas devuelven, de lo guardado y de
+// lo que datos.json trae en "Genericos", lo que coincide con la petición, o un objeto/lista vacío del
+// tipo correcto.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ResourceAPI.Entidades;
@@ -113,7 +114,18 @@ namespace Servidor
         static JObject Objeto(Peticion q)
         {
             var objetos = q.P.Properties().Where(p => p.Value is JObject).ToList();
-            return (JObject)(objetos.Count == 1 ? objetos[0].Value : q.P).DeepClone();
+            return ConClaves((JObject)(objetos.Count == 1 ? objetos[0].Value : q.P).DeepClone(), q);
+        }
+
+        /// <summary>
+        /// Agrega al objeto las claves simples de la petición que no trae (Clase, IdPersona...), para
+        /// que las lecturas con esas claves lo encuentren.
+        /// </summary>
+        static JObject ConClaves(JObject o, Peticion q)
+        {
+            foreach (var p in q.P.Properties().Where(p => p.Value is JValue && o[p.Name] == null))
+                o[p.Name] = p.Value.DeepClone();
+            return o;
         }
 
         /// <summary>
@@ -127,7 +139,7 @@ namespace Servidor
         }
 
         static IEnumerable<JObject> Elementos(Peticion q, string col) =>
-            Coleccion(col).Where(e => Coincide(e, q.P)).Concat(D.Genericos?.GetValueOrDefault(col)?.OfType<JObject>() ?? Enumerable.Empty<JObject>());
+            Coleccion(col).Concat(D.Genericos?.GetValueOrDefault(col)?.OfType<JObject>() ?? Enumerable.Empty<JObject>()).Where(e => Coincide(e, q.P));
 
         static T Lectura<T>(Peticion q, string col)
         {
@@ -141,7 +153,7 @@ namespace Servidor
         /// </summary>
         static T Creacion<T>(Peticion q, string col)
         {
-            var o = JObject.FromObject(Objeto(q).ToObject<T>());
+            var o = ConClaves(JObject.FromObject(Objeto(q).ToObject<T>()), q);
             if (o["Id"] is JValue id && (id.Value == null || id.ToString() is "" or "0"))
                 o["Id"] = JToken.FromObject(id.Type == JTokenType.Integer ? (object)++Consecutivo : (++Consecutivo).ToString());
             Coleccion(col).RemoveAll(e => e["Id"]?.ToString() == o["Id"]?.ToString());

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ResourceAPI.Entidades;
+using ResourceAPI.Entidades.Cuaderno;
+using ResourceAPI.Entidades.RedSocial;
 using ResourceAPI.Entidades.Utils;
 using Xunit;
 
@@ -34,6 +36,7 @@ namespace BrataLio.Tests
             Assert.Equal(new[] { "2001", "2002" }, datos.Data.Alumnos.Select(a => a.ID));
             Assert.Contains(datos.Data.Autorizados, a => a.Id == "1003" && a.Telefonos.Count == 2);
             Assert.NotNull(datos.Data.Apariencia.Banner);
+            Assert.Equal(datos.Data.Alumnos.Select(a => a.ID), BioSafeServerUtils.GetDatosCuentaBSEAsync(token, P(("IdPersona", "1001"))).Result.Data.Alumnos.Select(a => a.ID));
 
             Assert.Equal(200, AuthServerUtils.MobilRegistroValidar("demo", "1001", registro.IdMobilRegistro, ServidorPrueba.Autorizacion).StatusCode);
             Assert.Equal(200, AuthServerUtils.MobilRegistroBorrar("demo", 1001, registro.IdMobilRegistro, token, ServidorPrueba.Autorizacion).StatusCode);
@@ -171,6 +174,92 @@ namespace BrataLio.Tests
             Assert.Equal(new int?[] { 1, 0 }, leido.Asistencia.Select(a => a.Asistencia));
             pedir["Sesion"] = "2";
             Assert.Null(ResoursesServerUtils.GetRegistroDeAsistencia(docente, pedir).Data.Id);
+        }
+
+        [Fact]
+        public void Calificaciones_EvaluacionesYCapturaPorClase()
+        {
+            var docente = servidor.Entrar("docente", "docente123");
+            Assert.Equal("Examen", ResoursesServerUtils.GetEvaluaciones(docente, P(("Colegio", "demo"), ("Clase", "MAT-1A"))).Data.Single().Detalles[0].Evaluacion);
+            Assert.Equal("Lectura", ResoursesServerUtils.GetEvaluaciones(docente, P(("Colegio", "demo"), ("Clase", "ESP-2A"))).Data.Single().Detalles[0].Evaluacion);
+            Assert.Empty(ResoursesServerUtils.GetEvaluaciones(docente, P(("Colegio", "demo"), ("Clase", "HIS-3A"))).Data);
+
+            var captura = new CapCalifDatosClase { Alumnos = new[] { new CapCalifAlumno { Matricula = "A-2001", Resultados = new[] { new CapCalifResultado { Valor = 9.5 } } } } };
+            Assert.True(ResoursesServerUtils.GetGuardaCalificaciones(docente, P(("Colegio", "demo"), ("Clase", "MAT-1A"), ("Calificaciones", captura))).Data);
+            Assert.Equal("A-2001", ResoursesServerUtils.GetCapturaCalificaciones(docente, P(("Colegio", "demo"), ("Clase", "MAT-1A"))).Data.Alumnos.Single().Matricula);
+            Assert.Null(ResoursesServerUtils.GetCapturaCalificaciones(docente, P(("Colegio", "demo"), ("Clase", "ESP-2A"))).Data.Alumnos);
+        }
+
+        [Fact]
+        public void Cuaderno_CapturasPorClase()
+        {
+            var docente = servidor.Entrar("docente", "docente123");
+            foreach (var (clase, titulo) in new[] { ("MAT-1A", "Tarea 1"), ("ESP-2A", "Lectura 1") })
+                Assert.NotNull(CuadernoServerUtils.GetAgregarCaptura(docente, P(("Plantel", "P1"), ("Ciclo", "2025"), ("IdClase", clase), ("Periodo", "1"), ("Captura", new CapturaCuaderno { Titulo = titulo }))).Data.Id);
+            Assert.Equal("Tarea 1", CuadernoServerUtils.GetCapturas(docente, P(("IdClase", "MAT-1A"), ("Periodo", "1"))).Data.Single().Titulo);
+            Assert.Equal("Lectura 1", CuadernoServerUtils.GetCapturas(docente, P(("IdClase", "ESP-2A"), ("Periodo", "1"))).Data.Single().Titulo);
+        }
+
+        [Fact]
+        public void RedSocial_MiembrosPorGrupo()
+        {
+            var docente = servidor.Entrar("docente", "docente123");
+            Assert.True(RedSocialServerUtils.GetSincronizarMiembro(docente, P(("IdGrupo", "1"), ("Miembro", new MobilRSMiembro { Persona = 2001, Nombre = "Ana", Rol = "Alumno" }))).Data);
+            Assert.True(RedSocialServerUtils.GetSincronizarMiembro(docente, P(("IdGrupo", "2"), ("Miembro", new MobilRSMiembro { Persona = 2002, Nombre = "Luis", Rol = "Alumno" }))).Data);
+            Assert.Equal(2001, RedSocialServerUtils.GetRedSocialMiembrosGrupo(docente, P(("IdGrupo", "1"))).Data.Single().Persona);
+            Assert.Equal(2002, RedSocialServerUtils.GetMiembrosGrupoRS(docente, P(("IdGrupo", "2"))).Data.Single().Persona);
+        }
+
+        [Fact]
+        public void Conversaciones_PorTipoYPorId()
+        {
+            var docente = servidor.Entrar("docente", "docente123");
+            var grupo = ResoursesServerUtils.GetCrearConversacion(docente, P(("Colegio", "demo"), ("Conversacion", new Mobil_Conversacion { Nombre = "Primero A", Autor = 4001, TipoParticipantes = 1 }))).Data;
+            var padres = ResoursesServerUtils.GetCrearConversacion(docente, P(("Colegio", "demo"), ("Conversacion", new Mobil_Conversacion { Nombre = "Padres de 2° A", Autor = 4001, TipoParticipantes = 2 }))).Data;
+            Assert.NotEqual(grupo.Id, padres.Id);
+            Assert.Equal("Primero A", ResoursesServerUtils.GetConversacionesTipo(docente, P(("TipoParticipantes", 1))).Data.Single().Nombre);
+            Assert.Equal("Padres de 2° A", ResoursesServerUtils.GetConversacion(docente, P(("Id", padres.Id))).Data.Nombre);
+        }
+
+        [Fact]
+        public void Reportes_PorTipoDeUsuario()
+        {
+            var docente = servidor.Entrar("docente", "docente123");
+            var reportes = ReporteadorServerUtils.GetReportesPorTipoUsuario(docente, P(("Colegio", "demo"), ("TipoUsuario", "20"))).Data.SelectMany(c => c.Reportes).ToList();
+            Assert.Equal(new[] { "Asistencia por clase", "Calificaciones por clase" }, reportes.Select(r => r.Descripcion));
+            Assert.Equal("Asistencia de mis hijos", ReporteadorServerUtils.GetReportesPorTipoUsuario(docente, P(("TipoUsuario", "70"))).Data.Single().Reportes.Single().Descripcion);
+            Assert.Empty(ReporteadorServerUtils.GetReportesPorTipoUsuario(docente, P(("TipoUsuario", "100"))).Data);
+
+            Assert.Equal(new[] { "MAT-1A", "ESP-2A" }, ReporteadorServerUtils.GetFiltroOpciones(docente, P(("Reporte", reportes[0].Id), ("Filtro", "Clase"))).Data.Select(o => o.Clave));
+            Assert.Equal("AsistenciaPorClase.csv", ReporteadorServerUtils.GenerarReporte(docente, P(("Reporte", reportes[0].Id))).Data.Nombre);
+            Assert.Equal("CalificacionesPorClase.csv", ReporteadorServerUtils.GenerarReporte(docente, P(("Reporte", reportes[1].Id))).Data.Nombre);
+        }
+
+        [Fact]
+        public void Notificaciones_CategoriasPorPersonaYEventosPorCategoria()
+        {
+            var padre = servidor.Entrar("padre", "padre123");
+            var categorias = ResoursesServerUtils.GetNotificacionesCategorias(padre, P(("portal", "demo"), ("persona", 1001))).Data;
+            Assert.Equal(new[] { "Entregas", "Ingreso" }, categorias.Select(c => c.nombre));
+            Assert.Equal("Asistencia", ResoursesServerUtils.GetNotificacionesCategorias(padre, P(("portal", "demo"), ("persona", 4001))).Data.Single().nombre);
+            Assert.Equal(new[] { "Tutor en el perímetro", "Alumno entregado" }, ResoursesServerUtils.GetNotificacionesEventos(padre, P(("categoria", categorias[0].id))).Data.Select(e => e.nombre));
+            Assert.Equal(new[] { "Ingreso registrado", "Temperatura alta" }, ResoursesServerUtils.GetNotificacionesEventos(padre, P(("categoria", categorias[1].id))).Data.Select(e => e.nombre));
+        }
+
+        [Fact]
+        public void DocumentosYEstadoDeCuenta_PorAlumno()
+        {
+            var padre = servidor.Entrar("padre", "padre123");
+            string Texto(Archivo a) => System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(a.Data));
+            Assert.Contains("Ramírez Méndez Ana", Texto(ResoursesServerUtils.GetAlumnoCredencial(padre, P(("Colegio", "demo"), ("IdPersona", "2001"))).Data));
+            Assert.Contains("Ramírez Méndez Luis", Texto(ResoursesServerUtils.GetAlumnoCredencial(padre, P(("Colegio", "demo"), ("IdPersona", "2002"))).Data));
+            Assert.Contains("(A-2001)", Texto(ResoursesServerUtils.GetAlumnoBoleta(padre, P(("IdPersona", "2001"))).Data));
+            Assert.Null(ResoursesServerUtils.GetAlumnoBoleta(padre, P(("IdPersona", "9999"))).Data.Data);
+
+            Assert.Equal(2800, ResoursesServerUtils.GetEstadoCuentaDetalle(padre, P(("Colegio", "demo"), ("IdPersona", "2001"))).Data.TotalSaldo);
+            var luis = ResoursesServerUtils.GetEstadoCuentaDetalle(padre, P(("Colegio", "demo"), ("IdPersona", "2002"))).Data;
+            Assert.Equal((0, 560), (luis.TotalSaldo, luis.TotalDescuento));
+            Assert.Null(ResoursesServerUtils.GetEstadoCuentaDetalle(padre, P(("IdPersona", "9999"))).Data.Detalles);
         }
     }
 }

@@ -62,7 +62,9 @@ namespace ResourceAPI.Entidades.Utils
         }
 
         /// <summary>
-        /// Async counterpart of GetDatosCuentaBSE: same route, body and error text.
+        /// Async counterpart of GetDatosCuentaBSE, but it posts to the bratalio/datoscuenta route,
+        /// not biosafe/datoscuenta. The two methods are not interchangeable even though they return
+        /// the same type and error text.
         /// </summary>
         public static async Task<ResponseGenerico<DatosCuentaVPT>> GetDatosCuentaBSEAsync(Token token, Dictionary<string, object> oParams)
         {
@@ -71,7 +73,7 @@ namespace ResourceAPI.Entidades.Utils
             try
             {
                 SendRequest sendRequest = new SendRequest();
-                sendRequest.Url = string.Format("{0}/Mobil/SEWResourcesApi/api/biosafe/datoscuenta", token.Payload.urlresources);
+                sendRequest.Url = string.Format("{0}/Mobil/SEWResourcesApi/api/bratalio/datoscuenta", token.Payload.urlresources);
                 sendRequest.Method = "POST";
                 sendRequest.Data = JsonConvert.SerializeObject(oParams);
                 sendRequest.ContentType = "application/json";
