@@ -1,9 +1,9 @@
 // Servicios de 001 que la app no llama (cuaderno, red social, reporteador, conversaciones, pagos,
 // notificaciones, documentos, calificaciones), atendidos de forma genérica para que cada llamada de
 // 001 vaya y vuelva con sus propios tipos. Cada ruta tiene una colección: las escrituras guardan ahí
-// lo que llega (con las claves simples de la petición) y las lecturas devuelven, de lo guardado y de
-// lo que datos.json trae en "Genericos", lo que coincide con la petición, o un objeto/lista vacío del
-// tipo correcto.
+// lo que llega (con las claves simples de la petición) y las lecturas devuelven, de lo que datos.json
+// trae en "Genericos" y de lo guardado después, lo que coincide con la petición (una lectura de un
+// solo objeto da lo último), o un objeto/lista vacío del tipo correcto.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using ResourceAPI.Entidades;
@@ -139,7 +139,7 @@ namespace Servidor
         }
 
         static IEnumerable<JObject> Elementos(Peticion q, string col) =>
-            Coleccion(col).Concat(D.Genericos?.GetValueOrDefault(col)?.OfType<JObject>() ?? Enumerable.Empty<JObject>()).Where(e => Coincide(e, q.P));
+            (D.Genericos?.GetValueOrDefault(col)?.OfType<JObject>() ?? Enumerable.Empty<JObject>()).Concat(Coleccion(col)).Where(e => Coincide(e, q.P));
 
         static T Lectura<T>(Peticion q, string col)
         {
