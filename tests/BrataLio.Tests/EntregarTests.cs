@@ -74,6 +74,18 @@ namespace BrataLio.Tests
             Assert.Equal(((short)ProcesoEntregaStatus.Entregado, 3001L), (e.Status.Value, e.Entrgo.Value));
             Assert.Contains("0. Ramírez Méndez Ana · Tutor: Jorge Ramírez Soto · Entregado", s.Ejecutar("tap Historia"));
             Assert.Contains("Entregó: Pedro Castillo Ruiz", IngresoEnrolamientoTests.Hasta(s, p => p.Contains("Entregó")));
+
+            // En la puerta norte, el QR de Ana (alumna) lleva a quienes pueden recogerla; vino Laura.
+            s.Ejecutar("tap Alumnos");
+            s.Ejecutar("tap Punto");
+            s.Ejecutar("answer Puerta norte");
+            s.Ejecutar("gps 19.43400 -99.13300");
+            s.Ejecutar("tap Código QR");
+            string alumna = s.Ejecutar("scan demo,2001,Ramírez,Méndez,Ana,,,79F81C2D");
+            Assert.Contains("Label: Seleccione el tutor\n  Lista lvTutores\n    0. Ramírez Soto Jorge\n    1. Méndez Ortiz Laura\n    2. Soto Vega Rosa", alumna);
+            s.Ejecutar("tap Méndez Ortiz Laura");
+            e = EntregaDe(2001);
+            Assert.Equal((1002L, 2, "19.43400,-99.13300"), (e.Tutor, e.PuntoEntrega.Value, e.TutorPosicion));
         }
 
         [Fact]

@@ -393,8 +393,8 @@ namespace BrataLio.UI
 
         /// <summary>
         /// Lets the user pick the pickup point from the door descriptions. pos follows the list
-        /// index, so PosPuertaActual and PuertaEscogidaID always refer to the same door. The
-        /// refresh timer is stopped while the choice is made.
+        /// index, so PosPuertaActual, PosPuertaEscogida and PuertaEscogidaID always refer to the
+        /// same door. The refresh timer is stopped while the choice is made.
         /// </summary>
         private async void ToolbarPuerta(object sender, EventArgs e)
         {
@@ -429,6 +429,7 @@ namespace BrataLio.UI
                         PosPuertaActual = pos;
                         Title = action;
                         PuertaEscogidaID = VariablesGlobales.State.DatosActuales.Puertas[pos].ID;
+                        PosPuertaEscogida = pos;
                         NombrePuertaEscogida = action;
 
                         await generaGeocercaPerimetro();

@@ -64,8 +64,32 @@ namespace BrataLio.UI
             listaAlumnos = new ObservableCollection<AlumnoARecoger>();
             listaAlumnosND = new ObservableCollection<AlumnoARecoger>();
 
-            stllTutor.IsVisible = true;
+            stllTutor.IsVisible = esTutor;
+            stllAlumno.IsVisible = !esTutor;
             idTutor = datosCuenta.Persona.Id;
+
+            // A scanned student is handed to one of the adults authorized to pick them up, chosen
+            // from lvTutores (photo, name and ID in Texto1, Texto2 and Texto3).
+            if (!esTutor)
+            {
+                idAlumno = datosCuenta.Persona.Id;
+                listaTutores = new ObservableCollection<GeneralItem>();
+                foreach (PersonaVPT unTutor in datosCuenta.Autorizados)
+                {
+                    if (!string.IsNullOrEmpty(unTutor.Foto))
+                    {
+                        await Utils.GuardarArchivoBinario(new Archivo
+                        {
+                            Nombre = "FotoEntregar.jpg",
+                            Data = unTutor.Foto,
+                        }, $"{VariablesGlobales.State.DatosGen.CuentaActual}-{unTutor.Id}");
+                    }
+                    listaTutores.Add(new GeneralItem(Utils.ObtenRutaArchivoSync("FotoEntregar.jpg", $"{VariablesGlobales.State.DatosGen.CuentaActual}-{unTutor.Id}") ?? "usuario.png",
+                        Utils.Core_UppercaseWords((unTutor.ApPaterno + " " + unTutor.ApMaterno + " " + unTutor.Nombre).ToLower()), unTutor.Id));
+                }
+                lvTutores.ItemsSource = listaTutores;
+                lblError3.IsVisible = listaTutores.Count == 0;
+            }
 
             if (datosCuenta.Alumnos != null)
             {
