@@ -84,20 +84,17 @@ namespace BrataLio.Droid
             sensorDeProximidad = administradorDeSensores.GetDefaultSensor(SensorType.Proximity);
             administradorDeSensores.RegisterListener(this, sensorDeProximidad, SensorDelay.Normal);
 
-            // Runs without awaiting, before State is created at 137. Its account cleanup takes
-            // effect only in the call from IniciaAplicacion.
-            VerificarA2F();
-
             ZXing.Net.Mobile.Forms.Android.Platform.Init();
 
             var permisos = CrossPermissions.Current;
             var t = await IniciaAplicacion();
             LoadApplication(new App(destino, State));
         }
-        private async void VerificarA2F()
+        private async Task VerificarA2F()
         {
             // A non-empty "2FA" value marks a sign-in whose second factor was never confirmed. The
-            // flag is cleared first, so the cleanup runs only once.
+            // flag is cleared first, so the cleanup runs only once. It is awaited once State is
+            // loaded, so the account is gone before autologin picks one.
             string noConfirmado = await SecureStorage.GetAsync("2FA");
 
             if (!string.IsNullOrEmpty(noConfirmado))
@@ -136,7 +133,7 @@ namespace BrataLio.Droid
                 try
                 {
                     State.DatosGen = Core.Utils.CargaArchivoDatosPrincipalesSync();
-                    VerificarA2F();
+                    await VerificarA2F();
                 }
                 catch (System.Exception es)
                 {

@@ -19,7 +19,18 @@ namespace Xamarin.Essentials
     public static class SecureStorage
     {
         static readonly Stubs.Almacen almacen = new Stubs.Almacen("almacen-seguro.txt");
-        public static Task<string> GetAsync(string key) => Task.FromResult(almacen.Obtener(key));
+        /// <summary>
+        /// Como en el teléfono, la lectura termina después: en la cola del hilo principal si se pide
+        /// desde él, y quien la espera sigue ahí cuando el hilo queda libre.
+        /// </summary>
+        public static Task<string> GetAsync(string key)
+        {
+            var lectura = new TaskCompletionSource<string>();
+            var hilo = SynchronizationContext.Current;
+            if (hilo != null) hilo.Post(_ => lectura.SetResult(almacen.Obtener(key)), null);
+            else Task.Run(() => lectura.SetResult(almacen.Obtener(key)));
+            return lectura.Task;
+        }
         public static Task SetAsync(string key, string value)
         {
             almacen.Poner(key, value);

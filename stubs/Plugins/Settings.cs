@@ -1,6 +1,7 @@
 // Stands in for Plugin.Settings (Xam.Plugins.Settings): CrossSettings.Current with the string, bool
 // and int values that Service/Configuracion reads and writes, kept in "ajustes.txt" in the app's
-// data folder (Stubs.DatosApp.Carpeta).
+// data folder (Stubs.DatosApp.Carpeta). A string set to "" or null clears its key, so the key's
+// default comes back (LoginPage clears the chosen door that way).
 using System.Globalization;
 using Plugin.Settings.Abstractions;
 
@@ -34,7 +35,7 @@ namespace Plugin.Settings
         public int GetValueOrDefault(string key, int defaultValue) =>
             int.TryParse(almacen.Obtener(key), NumberStyles.Integer, CultureInfo.InvariantCulture, out int v) ? v : defaultValue;
 
-        public void AddOrUpdateValue(string key, string value) => almacen.Poner(key, value);
+        public void AddOrUpdateValue(string key, string value) => almacen.Poner(key, string.IsNullOrEmpty(value) ? null : value);
         public void AddOrUpdateValue(string key, bool value) => almacen.Poner(key, value.ToString());
         public void AddOrUpdateValue(string key, int value) => almacen.Poner(key, value.ToString(CultureInfo.InvariantCulture));
     }

@@ -350,12 +350,25 @@ namespace Servidor
             return true;
         }
 
+        /// <summary>
+        /// El QR de cada persona va a su correo o, si se piden tutelados ("Tutoreado"), al de su tutor
+        /// (quien pide, si es uno de ellos). Si a alguna no hay a quién enviarlo, no se envía nada.
+        /// </summary>
         static object EnviarQR(Peticion q)
         {
-            foreach (string id in q.Obj<List<string>>("Personas") ?? new())
-                Console.WriteLine($"[correo] código QR de {Nombre(PersonaPermitida(q, id))} enviado");
+            var envios = (q.Obj<List<string>>("Personas") ?? new()).Select(id => PersonaPermitida(q, id)).Select(p =>
+            {
+                var tutores = D.Personas.Where(t => q.Bool("Tutoreado") && t.Asociados?.Any(a => a.EsTutor && a.Persona.ToString() == p.Id) == true)
+                    .OrderBy(t => t.Id != q.Sesion.sub).ToList();
+                string correo = (tutores.Count > 0 ? tutores : new List<Persona> { p }).Select(Correo).FirstOrDefault(c => !string.IsNullOrEmpty(c));
+                return (p, correo ?? throw new Rechazo(400, $"No hay correo al cual enviar el código QR de {Nombre(p)}."));
+            }).ToList();
+            foreach (var (p, correo) in envios)
+                Console.WriteLine($"[correo] código QR de {Nombre(p)} enviado a {correo}");
             return true;
         }
+
+        static string Correo(Persona p) => p.CuentasWeb?.FirstOrDefault(c => c.Tipo?.Replace("-", "").ToUpperInvariant() == "EMAIL")?.Cuenta;
 
         #endregion
 

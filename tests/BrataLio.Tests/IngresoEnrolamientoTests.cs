@@ -30,10 +30,13 @@ namespace BrataLio.Tests
             return s;
         }
 
-        /// <summary>Elige puerta y termómetro en el popup PuntoControl.</summary>
+        /// <summary>
+        /// Elige puerta y termómetro en el popup PuntoControl, que la primera vez tras entrar se abre
+        /// solo (el login borra la puerta).
+        /// </summary>
         static string PuntoControl(Sesion s, int puerta, int termometro, bool porNombre = false)
         {
-            s.Ejecutar("tap btnPuntoControl");
+            Assert.StartsWith("== PuntoControl ==", s.Ejecutar("show"));
             s.Ejecutar("pick PPuntoControl " + puerta);
             s.Ejecutar("pick PTermometro " + termometro);
             if (porNombre) s.Ejecutar("toggle swRecNombre");
@@ -91,10 +94,12 @@ namespace BrataLio.Tests
         public void J9_ThermoDockConSensorYFiebrePorNombre_ElSiguienteIntentoSeDeniega()
         {
             var s = Guardia("Recibir personas");
-            // ThermoDock pide configurarse: Configurar tapa el popup, enciende el sensor e inicializa el puerto.
+            // ThermoDock pide configurarse: Configurar tapa el popup, enciende el sensor y la lectura
+            // manual (TomaTemperatura muestra btnLeer) e inicializa el puerto.
             Assert.Contains("[Alerta] Atención: Favor de configurar ThermoDoc.", PuntoControl(s, 1, 3, porNombre: true));
             Assert.Contains("Configurar \"Configurar ThermoDock\"", s.Ejecutar("answer Entendido"));
             s.Ejecutar("toggle swUsarProximidad");
+            s.Ejecutar("toggle swActivarManual");
             s.Ejecutar("tap btnProbar");
             Assert.StartsWith("== PuntoControl ==", s.Ejecutar("tap btnGuardar"));
             Assert.Contains("Label miPuntoControl: Puerta norte", s.Ejecutar("tap Aceptar"));
@@ -103,7 +108,7 @@ namespace BrataLio.Tests
             s.Ejecutar("type BuscaPersona rosa");
             Assert.Contains("0. Soto Vega Rosa", s.Ejecutar("enter BuscaPersona"));
             s.Ejecutar("pick lvBPersonas 0");
-            Assert.Contains("TomaTemperatura", Cuestionario(s));
+            Assert.Contains("Button btnLeer: Tomar temperatura", Cuestionario(s));
             s.Ejecutar("sensor 0");
             string alerta = s.Ejecutar("thermo 00 00 00 00 00 00 00 01 7E");
             Assert.Contains("Temperatura: 38.2 °C", alerta);
@@ -125,6 +130,11 @@ namespace BrataLio.Tests
         {
             var s = Guardia("Recibir personas");
             PuntoControl(s, 0, 2);  // K3 modelo 3: puerto Com.Hoho, tramas juntadas en OnNewData
+            // Al volver a "Recibir personas" se elige otra vez el termómetro guardado, sin el selector.
+            s.Ejecutar("tap menú");
+            s.Ejecutar("pick ListViewMenu Mis datos");
+            s.Ejecutar("tap menú");
+            Assert.StartsWith("== InicioPage > RecibirPersonas", s.Ejecutar("pick ListViewMenu Recibir personas"));
             s.Ejecutar("tap btnEscanear");
             s.Ejecutar("scan demo,1003,Soto,Vega,Rosa,,,BDC2B112");
             Cuestionario(s);

@@ -115,7 +115,16 @@ namespace BrataLio.Tests
             Assert.Contains("QR: demo,2001,Ramírez,Méndez,Ana,A-2001,," + codigo, datos);
             Assert.Contains("Nació: 14/05/2018", datos);
 
-            Assert.Contains("[Alerta] : El código QR se ha enviado al correo. {Entendido}", s.Ejecutar("tap Enviar a correo"));
+            // El de Ana, tutelada, va al correo de su tutor; Ana sola no tiene correo al cual enviarlo.
+            var consola = Console.Out;
+            var escrito = new StringWriter();
+            Console.SetOut(escrito);
+            try { Assert.Contains("[Alerta] : El código QR se ha enviado al correo. {Entendido}", s.Ejecutar("tap Enviar a correo")); }
+            finally { Console.SetOut(consola); }
+            Assert.Contains("[correo] código QR de Ramírez Méndez Ana enviado a jorge.ramirez@demo.example", escrito.ToString());
+            var sinCorreo = BioSafeServerUtils.GetEnviarQR(ServidorPrueba.Instancia.Entrar("alumno", "alumno123"),
+                new Dictionary<string, object> { ["Colegio"] = "demo", ["Personas"] = new[] { "2001" }, ["Tutoreado"] = false });
+            Assert.Equal((400, "No hay correo al cual enviar el código QR de Ramírez Méndez Ana."), (sinCorreo.StatusCode, sinCorreo.Message));
         }
     }
 }

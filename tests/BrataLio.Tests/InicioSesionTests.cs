@@ -31,16 +31,26 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J0_TrasEntrarRecordandoElSiguienteArranqueEntraSolo()
+        public void J0_TrasEntrarRecordandoElSiguienteArranqueEntraSolo_J2SinConfirmarElDobleFactorNo()
         {
             Assert.StartsWith("== InicioPage > MenuPage", Entra(Arranca(), "padre", "padre123", recordar: true));
 
             // El servidor se reinicia (olvida lo que tenía en memoria) y la app vuelve a arrancar.
             ServidorPrueba.Instancia.Reiniciar();
-            string inicio = new Sesion().Iniciar();
+            var s = new Sesion();
+            string inicio = s.Iniciar();
             Assert.StartsWith("== InicioPage > MenuPage", inicio);
             Assert.Contains("Jorge Ramírez Soto", inicio);
             Assert.DoesNotContain("[Error]", inicio);
+
+            // Se agrega madre recordándola y la app se cierra con el código de doble factor sin
+            // confirmar: el siguiente arranque la quita y entra la cuenta recordada que ya estaba.
+            s.Ejecutar("pick ListViewMenu Mis cuentas");
+            s.Ejecutar("tap Agregar cuenta");
+            Assert.StartsWith("== DobleFactor ==", Entra(s, "madre", "madre123", recordar: true));
+            inicio = new Sesion().Iniciar();
+            Assert.Contains("Jorge Ramírez Soto", inicio);
+            Assert.DoesNotContain("demo-madre", File.ReadAllText(Path.Combine(carpeta, "DatosAplicacion.json")));
         }
 
         [Fact]

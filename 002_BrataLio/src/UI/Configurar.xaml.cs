@@ -108,9 +108,8 @@ namespace BrataLio.UI
             }
             else
             {
-                // This compares the global configured type with 2, not this page's TipoTermometro,
-                // so a reading is requested only when the saved type is 2.
-                if (Service.Configuracion.TipoTermometro.Equals(2)) MessagingCenter.Send<Button>((Button)sender, "TDLeer");
+                // A reading is requested only for ThermoDock (type 3).
+                if (TipoTermometro.Equals(3)) MessagingCenter.Send<Button>((Button)sender, "TDLeer");
             }
         }
 

@@ -83,9 +83,9 @@ namespace BrataLio.UI
                 miPuntoControl.Text = Configuracion.NombrePuertaEscogida;
             }
 
-            // A TipoTermometro of -1 means no thermometer. Values 0 to 2 map to a model, and any
-            // other value sends nothing. The second message appears to trigger a connection test
-            // for the selected device.
+            // A TipoTermometro of -1 means no thermometer. Values 0 to 3 map to a model, in the
+            // order of PuntoControl's list. The second message appears to trigger a connection
+            // test for the selected device.
             if (Configuracion.TipoTermometro != -1)
             {
                 TermometroModel tmn = null;
@@ -98,6 +98,9 @@ namespace BrataLio.UI
                         tmn = new TermometroModel() { Nombre = "K3-2", Tipo = 2 };
                         break;
                     case 2:
+                        tmn = new TermometroModel() { Nombre = "K3-3", Tipo = 3, BaudRate = 115200 };
+                        break;
+                    case 3:
                         tmn = new TermometroModel() { Nombre = "ThermoDock", Tipo = 4 };
                         break;
                 }

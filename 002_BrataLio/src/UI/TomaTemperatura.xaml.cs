@@ -77,9 +77,9 @@ namespace BrataLio.UI
 
             Nombre.Text = nombre;
 
-            // Manual triggering of the reader applies only to thermometer type 2 when TDManual is
+            // Manual triggering of the reader applies only to ThermoDock (type 3) when TDManual is
             // set; otherwise readings arrive on their own or are typed in.
-            if(Configuracion.TipoTermometro == 2 && Configuracion.TDManual)
+            if(Configuracion.TipoTermometro == 3 && Configuracion.TDManual)
             {
                 btnLeer.IsVisible = true;
             }
@@ -343,8 +343,8 @@ namespace BrataLio.UI
         private void btnLeer_Clicked(object sender, EventArgs e)
         {
             // Asks the thermometer integration to take a reading. The result comes back as a
-            // "TemperaturaLeida" message. The button is shown only for thermometer type 2 with
-            // TDManual on.
+            // "TemperaturaLeida" message. The button is shown only for thermometer type 3
+            // (ThermoDock) with TDManual on.
             MessagingCenter.Send((Button)sender, "TDLeer");
         }
     }
