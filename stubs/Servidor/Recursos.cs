@@ -351,14 +351,15 @@ namespace Servidor
         }
 
         /// <summary>
-        /// El QR de cada persona va a su correo o, si se piden tutelados ("Tutoreado"), al de su tutor
-        /// (quien pide, si es uno de ellos). Si a alguna no hay a quién enviarlo, no se envía nada.
+        /// El QR de cada persona va a su correo o, si se piden tutelados ("Tutoreado") o quien pide es
+        /// su tutor, al de su tutor (quien pide, si es uno de ellos). Si a alguna no hay a quién
+        /// enviarlo, no se envía nada.
         /// </summary>
         static object EnviarQR(Peticion q)
         {
             var envios = (q.Obj<List<string>>("Personas") ?? new()).Select(id => PersonaPermitida(q, id)).Select(p =>
             {
-                var tutores = D.Personas.Where(t => q.Bool("Tutoreado") && t.Asociados?.Any(a => a.EsTutor && a.Persona.ToString() == p.Id) == true)
+                var tutores = D.Personas.Where(t => (q.Bool("Tutoreado") || t.Id == q.Sesion.sub) && t.Asociados?.Any(a => a.EsTutor && a.Persona.ToString() == p.Id) == true)
                     .OrderBy(t => t.Id != q.Sesion.sub).ToList();
                 string correo = (tutores.Count > 0 ? tutores : new List<Persona> { p }).Select(Correo).FirstOrDefault(c => !string.IsNullOrEmpty(c));
                 return (p, correo ?? throw new Rechazo(400, $"No hay correo al cual enviar el código QR de {Nombre(p)}."));

@@ -107,6 +107,9 @@ namespace BrataLio.Tests
             string lista = s.Ejecutar("tap Mis datos");
             Assert.Contains("0. Ramírez Soto Jorge", lista);
             Assert.Contains("2. Ramírez Méndez Luis", lista);
+            // Desde la lista, los QR del tutor y de sus alumnos van al correo del tutor, que los pide.
+            Assert.Contains("[Alerta] : Los códigos QR se han enviado al correo del tutor. {Entendido}", s.Ejecutar("tap Enviar a correo"));
+            s.Ejecutar("answer Entendido");
 
             string datos = s.Ejecutar("pick lvPersonasTutor 1");
             Assert.Contains("Label Nombre: Ana Ramírez Méndez", datos);
