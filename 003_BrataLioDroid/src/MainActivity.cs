@@ -529,9 +529,11 @@ namespace BrataLio.Droid
         {
             try
             {
-                // puertoSerialUsb is set only in the type-3 branch at 337; before that it is null,
-                // and the exception is caught as a failure.
-                if (puertoSerialUsb.IsOpen)
+                // ThermoDock (type 4) is opened on puertoSerialUsb2; puertoSerialUsb is set only in
+                // the type-3 branch, and while it is null the exception is caught as a failure.
+                if (termometro != null && termometro.Tipo == 4)
+                    puertoSerialUsb2.Write(data, WRITE_WAIT_MILLIS);
+                else if (puertoSerialUsb.IsOpen)
                     puertoSerialUsb.Write(data, WRITE_WAIT_MILLIS);
                 return true;
             }
@@ -565,7 +567,7 @@ namespace BrataLio.Droid
             }
         }
 
-        // Sends the read-temperature command on the Com.Hoho port. If the write fails,
+        // Sends the read-temperature command to the thermometer. If the write fails,
         // "BotonProbarClick" is raised to reopen the port and the user is asked to retry.
         private bool ActivarLecturaThermoDoc()
         {

@@ -102,7 +102,14 @@ namespace Hoho.Android.UsbSerial.Driver
 
     public abstract class UsbSerialPort
     {
+        internal bool Abierto;
         public abstract IUsbSerialDriver Driver { get; }
+        public int Write(byte[] src, int timeoutMillis)
+        {
+            if (!Abierto) throw new Java.IO.IOException("Port not open");
+            Telefono.Anota(Telefono.EscriturasUsb, (byte[])src.Clone());
+            return src.Length;
+        }
     }
 
     public class ProbeTable
@@ -163,7 +170,7 @@ namespace Hoho.Android.UsbSerial.Extensions
         public void Open(UsbManager usbManager)
         {
             if (usbManager.OpenDevice(puerto.Driver.Device) == null) throw new Java.IO.IOException("Failed to open device");
-            IsOpen = true;
+            IsOpen = puerto.Abierto = true;
             lock (Telefono.LectoresUsb) Telefono.LectoresUsb[puerto.Driver.Device.DeviceName] = datos => DataReceived?.Invoke(this, new SerialDataReceivedArgs(datos));
         }
     }

@@ -109,7 +109,11 @@ namespace BrataLio.Tests
             Assert.Contains("0. Soto Vega Rosa", s.Ejecutar("enter BuscaPersona"));
             s.Ejecutar("pick lvBPersonas 0");
             Assert.Contains("Button btnLeer: Tomar temperatura", Cuestionario(s));
+            // El botón y el sensor piden la lectura al ThermoDock por su puerto.
+            int escritas = Stubs.Anfitrion.Telefono.EscriturasUsb.Count;
+            Assert.DoesNotContain("reinicializó", s.Ejecutar("tap btnLeer"));
             s.Ejecutar("sensor 0");
+            Assert.Contains(Stubs.Anfitrion.Telefono.EscriturasUsb.Skip(escritas), e => Convert.ToHexString(e) == "F00400010003F4EA");
             string alerta = s.Ejecutar("thermo 00 00 00 00 00 00 00 01 7E");
             Assert.Contains("Temperatura: 38.2 °C", alerta);
             Assert.Contains("Temperatura alta: no puede ingresar.", alerta);
