@@ -47,11 +47,11 @@ namespace ResourceAPI.Entidades
         }
 
         /// <summary>
-        /// Hash is by object identity, so instances with the same Id still hash differently.
+        /// Hash is by Id, so instances with the same Id hash alike, matching Equals.
         /// </summary>
         public int GetHashCode(Mobil_Conversacion obj)
         {
-            return obj.GetHashCode();
+            return obj.Id.GetHashCode();
         }
     }
 }
