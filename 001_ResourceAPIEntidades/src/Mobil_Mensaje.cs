@@ -33,11 +33,11 @@ namespace ResourceAPI.Entidades
         }
 
         /// <summary>
-        /// Hash is by object identity, not by Id, so it does not agree with Equals.
+        /// Hash is by Id, so it agrees with Equals.
         /// </summary>
         public int GetHashCode(Mobil_Mensaje obj)
         {
-            return obj.GetHashCode();
+            return obj.Id.GetHashCode();
         }
     }
 }
