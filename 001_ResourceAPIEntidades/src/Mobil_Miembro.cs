@@ -35,12 +35,12 @@ namespace ResourceAPI.Entidades
         }
 
         /// <summary>
-        /// Falls back to object identity, so members that are equal by name still get different
-        /// hashes in hashed collections.
+        /// Hashes by Nombre with the same culture rules as Equals, so members that are equal by
+        /// name get the same hash in hashed collections.
         /// </summary>
         public int GetHashCode(Mobil_Miembro obj)
         {
-            return obj.GetHashCode();
+            return obj.Nombre == null ? 0 : StringComparer.CurrentCulture.GetHashCode(obj.Nombre);
         }
     }
 }
