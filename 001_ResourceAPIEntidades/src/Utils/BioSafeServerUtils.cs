@@ -561,11 +561,12 @@ namespace ResourceAPI.Entidades.Utils
                 sendResponse = HttpComunication.Send(sendRequest);
                 if (sendResponse.StatusCode == (int)HttpStatusCode.OK)
                 {
-                    response = JsonConvert.DeserializeObject<ResponseGenerico<List<PersonaIngreso>>>(sendResponse.Data);
+                    ResponseGenerico<List<PersonaIngreso>> parsed = JsonConvert.DeserializeObject<ResponseGenerico<List<PersonaIngreso>>>(sendResponse.Data);
                     // If the body parsed to null, this line throws a NullReferenceException. The
                     // catch then reports 400 even though the HTTP call succeeded.
-                    response.StatusCode = (int)HttpStatusCode.OK;
-                    response.Message = "";
+                    parsed.StatusCode = (int)HttpStatusCode.OK;
+                    parsed.Message = "";
+                    response = parsed;
                 }
                 else
                 {
