@@ -200,17 +200,16 @@ namespace BrataLio
                 // unset DateTime has year 1, so it fails this check and the 06:30 default stays.
                 if (Configuracion.ConfiguracionBSE.OperacionInicio.Year > 2000)
                 {
-                    // The whole configured DateTime is copied, date included, and the later
-                    // comparisons use the full value. The date stored with OperacionInicio
-                    // therefore takes part, not only its hour and minute.
-                    HI = Configuracion.ConfiguracionBSE.OperacionInicio;
+                    // Only the configured time of day is used, placed on today's date. The date
+                    // stored with OperacionInicio does not take part.
+                    HI = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, HII.Hour, HII.Minute, HII.Second);
                 }
                 DateTime HFF = Configuracion.ConfiguracionBSE.OperacionFin;
                 if (Configuracion.ConfiguracionBSE.OperacionFin.Year > 2000)
                 {
-                    // Same rule as the start: the full configured DateTime, date included, is what
+                    // Same rule as the start: the configured time of day on today's date is what
                     // localTime is compared against.
-                    HF = Configuracion.ConfiguracionBSE.OperacionFin;
+                    HF = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, HFF.Hour, HFF.Minute, HFF.Second);
                 }
             }
 
