@@ -268,8 +268,8 @@ namespace BrataLio.Core
             catch
             {
             }
-            // Only a null result falls back to the platform default path.
-            if (NombreDeLaFoto != null)
+            // Only a null or empty result falls back to the platform default path.
+            if (!string.IsNullOrEmpty(NombreDeLaFoto))
             {
                 this.NombreFoto = NombreDeLaFoto;
             }
@@ -350,7 +350,7 @@ namespace BrataLio.Core
             catch
             {
             }
-            if (NombreDeLaFoto != null)
+            if (!string.IsNullOrEmpty(NombreDeLaFoto))
             {
                 this.NombreFoto = NombreDeLaFoto;
             }
