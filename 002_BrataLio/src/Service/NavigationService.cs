@@ -113,7 +113,6 @@ namespace BrataLio.Service
             // the pending mark is cleared so this runs once.
             if (VariablesGlobales.State.DatosGen.CuentaTutor != null)
             {
-                VariablesGlobales.State.DatosGen.CuentaActual = VariablesGlobales.State.DatosGen.CuentaTutor;
                 await CambiaCuenta(VariablesGlobales.State.DatosGen.CuentaTutor,
                     VariablesGlobales.State.DatosGen.CuentasRegistradas[VariablesGlobales.State.DatosGen.CuentaTutor].IDPersona, TipoCuenta.Cuenta, false);
                 VariablesGlobales.State.DatosGen.CuentaTutor = null;
@@ -285,6 +284,7 @@ namespace BrataLio.Service
         {
             // Kept so the previous account can be restored if this one turns out unlinked.
             string CuentaAnterior = VariablesGlobales.State.DatosGen.CuentaActual;
+            bool DatosObtenidos = false;
             VariablesGlobales.State.DatosGen.CuentaActual = cuenta;
             
             if(await Utils.HayInternet() == true)
@@ -301,6 +301,7 @@ namespace BrataLio.Service
                             VariablesGlobales.State.DatosGen.CuentasRegistradas[cuenta].UID))
                         {
                             VariablesGlobales.State.DatosGen.CuentaActual = CuentaAnterior;
+                            return true;
                         }
                         else
                         {
@@ -339,6 +340,7 @@ namespace BrataLio.Service
                     if (Datos.SinError)
                     {
                         VariablesGlobales.State.DatosActuales = Datos.Data;
+                        DatosObtenidos = true;
                         await Utils.GuardaArchivoDatosCuenta(Datos.Data, cuenta);
                     }
                     else
@@ -350,7 +352,7 @@ namespace BrataLio.Service
 
 
             // Only when nothing was fetched is the cached file loaded; it can still be null.
-            if (VariablesGlobales.State.DatosActuales == null)
+            if (!DatosObtenidos)
             {
                 VariablesGlobales.State.DatosActuales = await Utils.CargaArchivoDatosCuenta(cuenta);
             }
