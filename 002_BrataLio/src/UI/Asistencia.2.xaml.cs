@@ -169,11 +169,15 @@ namespace BrataLio.UI
                 string nombreAlumno = "";
                 foreach (var item in DataRAsistencia.Asistencia)
                 {
-                    // When any part of the name is missing, the previous student's name is reused,
-                    // or the empty initial value for the first row.
+                    // When any part of the name is missing, the name is built from the parts that
+                    // are present.
                     if (item.ApMaterno != null && item.ApPaterno != null && item.Nombre != null)
                     {
                         nombreAlumno = Utils.Core_UppercaseWords(item.ApPaterno.ToLower() + " " + item.ApMaterno.ToLower() + " " + item.Nombre.ToLower());
+                    }
+                    else
+                    {
+                        nombreAlumno = Utils.Core_UppercaseWords(string.Join(" ", new[] { item.ApPaterno, item.ApMaterno, item.Nombre }.Where(p => p != null)).ToLower());
                     }
                     AgregarAlumnos(nombreAlumno, mFila, 0);
                     AgregarBAsistencia(item, mFila, 1);
@@ -261,11 +265,12 @@ namespace BrataLio.UI
             {
                 // The stored value is used as the segment index: 0 = P, 1 = R, 2 = FJ, 3 = FI,
                 // matching the order of the options added above. A null value shows P selected,
-                // but the model keeps null until the user picks.
+                // and the model is set to P to match.
                 segmented.SelectedSegment = item.Asistencia.Value;
             }
             else
             {
+                item.Asistencia = 0;
                 segmented.SelectedSegment = 0;
             }
             GridAlumnos2.Children.Add(segmented, mCol, mRow);
