@@ -76,7 +76,7 @@ namespace BrataLio.UI
                     if (!es)
                         Planteles.Remove(elemento);
                 }
-                PPlantel.ItemsSource = Planteles;
+                PPlantel.ItemsSource = Planteles.ToList();
                 PPlantel.SelectedIndex = 0;
                 PPlantel.IsVisible = lblPlantel.IsVisible = true;
             }
@@ -226,7 +226,8 @@ namespace BrataLio.UI
             }
             else if (Grupos.Count > 1)
             {
-                PGrupo.IsVisible = lblGrupo.IsVisible = GridCapturar.IsVisible = false;
+                PGrupo.IsVisible = lblGrupo.IsVisible = true;
+                GridCapturar.IsVisible = false;
             }
         }
 
@@ -292,6 +293,8 @@ namespace BrataLio.UI
                 {
                     Horarios = Obtener.ObtenerHorarios(Colegio.Url, Grupo.Id, Clase.Id);
                     Obtener.SubirHorariosLocales(Horarios);
+                    GruposDeAsistencia = Obtener.ObtenerGruposAsistencia(Colegio.Url, Clase.Id);
+                    Obtener.SubirGruposAsistenciaLocales(GruposDeAsistencia);
                 });
 
                 // Entendido runs after the schedules are stored, and before pTipo is forced to
@@ -357,8 +360,22 @@ namespace BrataLio.UI
                     {
                         App.CambiandoHora = true;
                         tFecha = Obtener.ObtenerFecha(DateTime.Now.Date);
-                        PFecha.Date = Obtener.ObtenerFecha(DateTime.Now.Date, tFecha);
-                        PHora.Time = DateTime.Now.TimeOfDay;
+                        var fecha = Obtener.ObtenerFecha(DateTime.Now.Date, tFecha);
+                        var hora = DateTime.Now.TimeOfDay;
+                        TaskCompletionSource<bool> hecho = new TaskCompletionSource<bool>();
+                        Dispositivo.BeginInvokeOnMainThread(new Action(delegate
+                        {
+                            try
+                            {
+                                PFecha.Date = fecha;
+                                PHora.Time = hora;
+                            }
+                            finally
+                            {
+                                hecho.SetResult(true);
+                            }
+                        }));
+                        hecho.Task.Wait();
                     }
                     App.CambiandoHora = false;
                 });
