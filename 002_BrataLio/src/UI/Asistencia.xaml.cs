@@ -216,12 +216,14 @@ namespace BrataLio.UI
                     this.DataRAsistencia.Clase = null;
                 }
                 lTituloTipo.Text = "Grupo";
+                btnCapturar.IsEnabled = PGrupo.SelectedIndex != -1;
                 PGrupo.IsVisible = true;
                 PClase.IsVisible = false;
             }
             else //Clase
             {
                 lTituloTipo.Text = "Clase";
+                btnCapturar.IsEnabled = false;
                 PGrupo.IsVisible = false;
                 PClase.IsVisible = true;
                 RecipienteGenerico<List<Clase>> rClases = await ServidorRecursos.ObtenClasesProfesor(await DatosCuentaHelper.ObtenParametrosClasesProfesor(VariablesGlobales.State.DatosGen.CuentasRegistradas[VariablesGlobales.State.DatosGen.CuentaActual].Institucion, VariablesGlobales.State.DatosActuales.Persona.Id, items.Planteles[Plantel].Clave), VariablesGlobales.State.DatosGen.TokenServer);
@@ -239,6 +241,7 @@ namespace BrataLio.UI
                     }
                     PClase.ItemsSource = Clases;
                 }
+                btnCapturar.IsEnabled = PClase.SelectedIndex != -1;
             }
             //Activo los metodos de captura
             lTituloTipo.IsVisible = true;
@@ -456,6 +459,10 @@ namespace BrataLio.UI
                         }
                     }
 
+                }
+                else
+                {
+                    UserDialogs.Instance.HideLoading();
                 }
             }
             else
