@@ -188,15 +188,17 @@ namespace BrataLio.UI
             UserDialogs.Instance.ShowLoading("Obteniendo información...");
             await System.Threading.Tasks.Task.Delay(300);
 
-            // Name is shown as given names then surnames, each word capitalized; item.Nombre and
-            // both surnames must be non-null or ToLower throws.
-            var nombre = Utils.Core_UppercaseWords(item.Nombre.ToLower() + " " + item.ApellidoPaterno.ToLower() + " " + item.ApellidoMaterno.ToLower());
+            // Name is shown as given names then surnames, each word capitalized; a null name part
+            // is left empty.
+            var nombre = Utils.Core_UppercaseWords(item.Nombre?.ToLower() + " " + item.ApellidoPaterno?.ToLower() + " " + item.ApellidoMaterno?.ToLower());
             // .Result blocks the UI thread until the parameters task finishes.
             var parametros = DatosCuentaHelper.ObtenParametrosDatosRecogerConQR(VariablesGlobales.State.DatosGen.TokenServer.Payload.colegio, item.Id, true).Result;
 
             var resultado = await ServidorRecursos.ObtenDatosRecogerConQRAsync(VariablesGlobales.State.DatosGen.TokenServer, parametros);
             if (resultado.SinError)
             {
+                if (resultado.Data == null)
+                    UserDialogs.Instance.HideLoading();
                 if (resultado.Data != null)
                 {
                     datos = resultado.Data;
@@ -286,7 +288,7 @@ namespace BrataLio.UI
                     Persona alumno = item;
                     // Here the order is surnames first, then given name, unlike the hand-over
                     // flow.
-                    string nombre = Utils.Core_UppercaseWords($"{alumno.ApellidoPaterno.ToLower()} {alumno.ApellidoMaterno.ToLower()} {alumno.Nombre.ToLower()}");
+                    string nombre = Utils.Core_UppercaseWords($"{alumno.ApellidoPaterno?.ToLower()} {alumno.ApellidoMaterno?.ToLower()} {alumno.Nombre?.ToLower()}");
 
                     var dParams = await DatosCuentaHelper.ObtenParametrosFlujo(VariablesGlobales.State.DatosGen.TokenServer.Payload.colegio, alumno.Id, Configuracion.ConfiguracionBSE, true);
 
