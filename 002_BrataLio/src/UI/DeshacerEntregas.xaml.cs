@@ -35,6 +35,8 @@ namespace BrataLio.UI
             {
                 Device.BeginInvokeOnMainThread(async () =>
                 {
+                    try
+                    {
                     UserDialogs.Instance.ShowLoading();
                     await Task.Delay(100);
                     List<BrataLio.Core.AlumnoHistoria> LAlumnoHistoria = new List<BrataLio.Core.AlumnoHistoria>();
@@ -88,6 +90,11 @@ namespace BrataLio.UI
                     {
                         UserDialogs.Instance.HideLoading();
                         await DisplayAlert("Error", Rrec.Mensaje, "Entendido");
+                    }
+                    }
+                    catch
+                    {
+                        UserDialogs.Instance.HideLoading();
                     }
                 });
 
