@@ -153,7 +153,7 @@ namespace BrataLio.UI
             {
                 // Does nothing until a waiting list has been loaded, since ListaProcesoEntrega is
                 // only set by ObtenAlumnosEntregar.
-                if (ListaProcesoEntrega.Count > 0)
+                if (ListaProcesoEntrega != null && ListaProcesoEntrega.Count > 0)
                 {
                     if (!inicioPlay)
                     {
@@ -339,6 +339,9 @@ namespace BrataLio.UI
             {
                 cts.Cancel();
             }
+            inicioPlay = false;
+            PlayItem.IconImageSource = iconoPlay;
+            PlayItem.Text = "Iniciar";
             TimerIni = false;
             base.OnDisappearing();
         }
@@ -447,12 +450,11 @@ namespace BrataLio.UI
                             await ObtenAlumnosEntregar();
                         }
 
+                        TimerIni = true;
+                        RevisarAlumnosEntregar();
+                        UserDialogs.Instance.HideLoading();
                     }
                     pos++;
-
-                    TimerIni = true;
-                    RevisarAlumnosEntregar();
-                    UserDialogs.Instance.HideLoading();
                 }
             }
             else //Si no escogió una puerta, le dejamos el último título
@@ -467,6 +469,12 @@ namespace BrataLio.UI
                 }
                 
 
+            }
+
+            if (!TimerIni && !String.IsNullOrEmpty(NombrePuertaEscogida))
+            {
+                TimerIni = true;
+                RevisarAlumnosEntregar();
             }
 
             // The flags are set false and then true so their change handlers fire even when they
@@ -881,6 +889,7 @@ namespace BrataLio.UI
             }
             catch (Exception ex)
             {
+                bentregando = false;
                 if(mostrarBanderas)
                 {
                     await DisplayAlert("Error interno en acciones", ex.Message, "Aceptar");
@@ -1062,6 +1071,7 @@ namespace BrataLio.UI
             }
             catch (Exception ex)
             {
+                bentregando = false;
                 if(mostrarBanderas)
                 {
                     await DisplayAlert("Error interno Entregar", ex.Message, "Aceptar");
@@ -1074,6 +1084,8 @@ namespace BrataLio.UI
         {
             bProcAlEnt = true;
 
+            try
+            {
             string sColegio = VariablesGlobales.State.DatosGen.TokenServer.Payload.colegio;
             string iPuertaEscogida = PuertaEscogidaID;
             string GeocercaID = VariablesGlobales.State.DatosActuales.Puertas[PosPuertaActual].IDGeocerca;
@@ -1090,8 +1102,6 @@ namespace BrataLio.UI
             // (cancelado) with the same parameter builder.
             Dictionary<string, object> oParams = await DatosCuentaHelper.ObtenParametrosAlumnosAEntregar(sColegio, iPuertaEscogida, DateTime.Now, new int[] { 1 }, sTimeZone);
 
-            try
-            {
                 var alumnosX = await ServidorRecursos.ObtenAlumnosAEntregarAsync(VariablesGlobales.State.DatosGen.TokenServer, oParams);
                 string sStatus = JsonConvert.SerializeObject(oParams);
                 if (alumnosX.SinError)
@@ -2008,12 +2018,12 @@ namespace BrataLio.UI
             {
                 if (DatosModulo != null)
                 {
-                    // This clamp writes the field, not a local. With the setting at 10 and only 4
-                    // rows, the count drops to 4 and stays there, even if the list grows, until
-                    // OnAppearing reads the setting again.
-                    if (DatosModulo.Count < iNmAlumnosAVocear)
+                    // This clamp applies to the current pass only. With the setting at 10 and only
+                    // 4 rows, 4 are read, and more are read again once the list grows.
+                    int iAVocear = iNmAlumnosAVocear;
+                    if (DatosModulo.Count < iAVocear)
                     {
-                        iNmAlumnosAVocear = DatosModulo.Count;
+                        iAVocear = DatosModulo.Count;
                     }
                     if (PosicionActual < DatosModulo.Count)
                     {
@@ -2039,7 +2049,7 @@ namespace BrataLio.UI
                         // A round covers positions 0 to iNmAlumnosAVocear - 1. With a count of 4,
                         // positions 0, 1, 2 and 3 are read, then the position resets to 0 and the
                         // end-of-round work runs.
-                        if (PosicionActual < iNmAlumnosAVocear - 1)
+                        if (PosicionActual < iAVocear - 1)
                         {
                             PosicionActual += 1;
                         }
