@@ -53,7 +53,16 @@ namespace BrataLio.UI
             UserDialogs.Instance.ShowLoading(AppIdioma.Cargando);
             // The BindingContext is set only on success; on failure the page keeps its empty
             // bindings, but the loading dialog is still hidden.
-            if(await ObtenDatosPersona()==true)
+            bool obtenido = false;
+            try
+            {
+                obtenido = await ObtenDatosPersona();
+            }
+            catch (Exception)
+            {
+                obtenido = false;
+            }
+            if(obtenido==true)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -120,7 +129,11 @@ namespace BrataLio.UI
                         break;
                 }
                 // Index 0 is taken as the student and index 1 as the guardian; the list must hold
-                // at least two people in that order or this throws.
+                // at least two people in that order, otherwise no data is loaded.
+                if (ListaDePersonas == null || ListaDePersonas.Count < 2)
+                {
+                    return false;
+                }
                 AAPaterno = ListaDePersonas[0].ApPaterno;
                 AAMaterno = ListaDePersonas[0].ApMaterno;
                 ANombre = ListaDePersonas[0].Nombre;
@@ -223,7 +236,7 @@ namespace BrataLio.UI
         ObservableCollection<_Personas> Telefonos_alu, Telefonos_tutor;
         /// <summary>
         /// Builds one row per phone. IdPosicion is the phone's index in Telefonos, and a null
-        /// Telefonos throws.
+        /// Telefonos gives an empty list.
         /// </summary>
         private ObservableCollection<_Personas> LlenaLista_Alu(PersonaVPT Alumno)
         {
@@ -231,7 +244,7 @@ namespace BrataLio.UI
             string TextoColor = "#1E88E5";
 
 
-            for (int a = 0; a < Alumno.Telefonos.Count; a++)
+            for (int a = 0; Alumno.Telefonos != null && a < Alumno.Telefonos.Count; a++)
             {
                 // The list text is "Tipo: Numero"; gvAlumno_ItemSelected splits on the first colon
                 // to get the number back.
@@ -255,7 +268,7 @@ namespace BrataLio.UI
             string TextoColor = "#1E88E5";
 
 
-            for (int a = 0; a < Tutor.Telefonos.Count; a++)
+            for (int a = 0; Tutor.Telefonos != null && a < Tutor.Telefonos.Count; a++)
             {
                 _Lista.Add(new _Personas { Name = Tutor.Telefonos[a].Tipo + ": " + Tutor.Telefonos[a].Numero, IdGrupo = 1, IdPosicion = a, TextoColorAccion = TextoColor });
             }
