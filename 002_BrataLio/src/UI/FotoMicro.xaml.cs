@@ -65,6 +65,7 @@ namespace BrataLio.UI
         }
         private async void GuardarFotoMicro(object sender, EventArgs e)
         {
+            var textoBoton                   = btnGuardarFM.Text;
             try
             {                                
                 // Disabling the button first stops a second tap from starting another save while
@@ -96,7 +97,10 @@ namespace BrataLio.UI
             }
             catch (Exception)
             {                
-                
+                btnGuardarFM.Text            = textoBoton;
+                btnGuardarFM.IsEnabled       = true;
+                MFoto.IsEnabled              = true;
+                await DisplayAlert("Error", "No se pudo guardar la foto", "OK");
             }
         }
         private async void EnviarAServidor(string strBase64, bool IrARoot)
