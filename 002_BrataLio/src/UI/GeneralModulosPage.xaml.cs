@@ -383,8 +383,8 @@ namespace BrataLio.UI
                 }
                 else
                 {
-                    if (ListViewCuentas != null)
-                        ListViewCuentas.ItemsSource = CuentaItems;
+                    if (ListViewCuentas != null && CuentaItems != null)
+                        DatosModuloCuentas = CuentaItems.ConvertListCuentaItemsToObservableCollection(TipoModulo.Cuentas, VariablesGlobales.State);
                 }
             }
             // The loading dialog is hidden only for Asociados and Cuenta. For any other type it
@@ -486,6 +486,7 @@ namespace BrataLio.UI
         {
             string sMsgTxt = "";
             bool BorrarCuenta = false;
+            bool DatosCargados = false;
             string CuentaAnterior = VariablesGlobales.State.DatosGen.CuentaActual;
 
 
@@ -546,6 +547,7 @@ namespace BrataLio.UI
                     if (DatosCuentaServidorRecursos.SinError)
                     {
                         VariablesGlobales.State.DatosActuales = DatosCuentaServidorRecursos.Data;
+                        DatosCargados = true;
                         await Utils.GuardaArchivoDatosCuenta(DatosCuentaServidorRecursos.Data, cuenta);
                     }
                     else
@@ -556,15 +558,15 @@ namespace BrataLio.UI
             }
 
             // Without a network, or when the server call fails, the data saved on the device is
-            // used. This only happens if DatosActuales is already null; otherwise the previous
-            // account's data stays loaded.
-            if (VariablesGlobales.State.DatosActuales == null)
+            // used.
+            if (!DatosCargados)
             {
                 VariablesGlobales.State.DatosActuales = await Utils.CargaArchivoDatosCuenta(cuenta);
-                // This throws if CargaArchivoDatosCuenta returns null.
-                if (VariablesGlobales.State.DatosActuales.Persona == null)
+                // A null result is treated like missing data.
+                if (VariablesGlobales.State.DatosActuales?.Persona == null)
                 {
-                    sMsgTxt = "No se pudieron cargar los datos de la cuenta actual.";
+                    if (string.IsNullOrEmpty(sMsgTxt))
+                        sMsgTxt = "No se pudieron cargar los datos de la cuenta actual.";
                 }
             }
             if (VariablesGlobales.State.DatosActuales != null && VariablesGlobales.State.DatosActuales.Persona != null)
@@ -599,11 +601,10 @@ namespace BrataLio.UI
                     // page with the new account.
                     Application.Current.MainPage = new InicioPage();
 
-                    if (!Device.RuntimePlatform.Equals("UWP"))
+                    if (!Device.RuntimePlatform.Equals("UWP") && VariablesGlobales.State.DatosActuales?.Persona != null)
                     {
                         var msgTxt = AppIdioma.CambioA;
-                        // This runs even after the load-failure alert, and throws there if
-                        // DatosActuales or its Persona is null.
+                        // This is skipped when DatosActuales or its Persona is null.
                         UserDialogs.Instance.Toast(msgTxt + " " + VariablesGlobales.State.DatosActuales.Persona.Nombre + " " + VariablesGlobales.State.DatosActuales.Persona.ApellidoPaterno + " " + VariablesGlobales.State.DatosActuales.Persona.ApellidoMaterno);
                     }
                     // Marks the account to be remembered so it stays in the stored list.
