@@ -301,11 +301,11 @@ namespace BrataLio.UI
                                UnTutor = await VariablesGlobales.State.DatosActuales.Alumnos.ListNotNullorEmpty();
                             }
 
-                            // ElFlujo is static and is only overwritten when the call succeeds. On
-                            // a failed call, the flow from an earlier request, possibly for
-                            // another person, is passed on.
+                            // ElFlujo is static. It is cleared before the call, so a failed call
+                            // leaves no flow from an earlier request.
                             var param = await DatosCuentaHelper.ObtenParametrosFlujo(VariablesGlobales.State.DatosGen.TokenServer.Payload.colegio, VariablesGlobales.State.DatosActuales.Persona.Id, Configuracion.ConfiguracionBSE);
 
+                            ElFlujo = null;
                             var Flujo = await ServidorRecursos.ObtenFlujo(VariablesGlobales.State.DatosGen.TokenServer, param);
 
                             if (Flujo != null && Flujo.SinError)
@@ -345,6 +345,7 @@ namespace BrataLio.UI
 
                             var param2 = await DatosCuentaHelper.ObtenParametrosFlujo(VariablesGlobales.State.DatosGen.TokenServer.Payload.colegio, VariablesGlobales.State.DatosActuales.Persona.Id, Configuracion.ConfiguracionBSE);
 
+                            ElFlujo = null;
                             var Flujo2 = await ServidorRecursos.ObtenFlujo(VariablesGlobales.State.DatosGen.TokenServer, param2);
 
                             if (Flujo2 != null && Flujo2.SinError)
@@ -381,11 +382,11 @@ namespace BrataLio.UI
                                 parametros.Add("IdPersona", VariablesGlobales.State.DatosActuales.Persona.Id);
                                 parametros.Add("Rol", Convert.ToString(ElFlujo.TipoUsuario)); 
 
-                                // PedirCuestionario.Value throws when the flag is null. A
+                                // A null PedirCuestionario flag counts as not requested. A
                                 // questionnaire with no Valido value, or with Valido false, must
                                 // be answered. Valido true means the pupil may enter, and the
                                 // welcome page is shown in its place.
-                                if (ElFlujo.PedirCuestionario.Value)
+                                if (ElFlujo.PedirCuestionario == true)
                                 {
                                     if (!ElFlujo.Cuestionario.Valido.HasValue)
                                     {
@@ -473,10 +474,13 @@ namespace BrataLio.UI
             }
 
 
-            // An id without a case in the switch leaves nothing cached. The method returns here
-            // without hiding the loading overlay.
+            // An id without a case in the switch leaves nothing cached. The method hides the
+            // loading overlay and returns here.
             if (!MenuPages.ContainsKey(id))
-                    return;
+            {
+                UserDialogs.Instance.HideLoading();
+                return;
+            }
 
             var newPage = MenuPages[id];
             // The full page cache is shared through VariablesGlobales so other pages can reach the
