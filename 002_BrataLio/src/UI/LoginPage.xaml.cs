@@ -346,6 +346,7 @@ namespace BrataLio.UI
                 catch (Exception ex)
                 {
                     rL = ResLogin.ErrorInesperado;
+                    UserDialogs.Instance.HideLoading();
                     if (HabilitarAlertasDePrueba) await DisplayAlert("LP408", "Error al crear cuenta. " + ex.Message, AppIdioma.Entendido);
                 }
 
@@ -432,7 +433,7 @@ namespace BrataLio.UI
                             return;
                         }
                         if (HabilitarAlertasDePrueba) await DisplayAlert("LP516", "Se crea la cuenta por que habia sido desvinculada.", AppIdioma.Entendido);
-                        rL = await CrearCuenta(rL);
+                        rL = await CrearCuenta(ResLogin.CuentaInexistente);
                         if (HabilitarAlertasDePrueba) await DisplayAlert("LP522", "Termina la creación de cuenta que habia sido desvinculada.", AppIdioma.Entendido);
                     }
                     catch (Exception exc)
