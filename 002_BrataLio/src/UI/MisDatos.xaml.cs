@@ -171,6 +171,12 @@ namespace BrataLio.UI
 						if (months < 0) months += 12;
 						edadconmeses = years.ToString() + " años " + months.ToString() + " meses";
 					}
+					else
+					{
+						UserDialogs.Instance.HideLoading();
+						await DisplayAlert("Error", dtResult.Mensaje, "Entendido");
+						return;
+					}
 				}
 
 				if (!String.IsNullOrEmpty(foto))
@@ -198,7 +204,7 @@ namespace BrataLio.UI
 				Nombre.Text = nombre + " " + apellidoPaterno + " " + apellidoMaterno;
 
 				Edad.IsVisible = false;
-				// A field left null (failed lookup) is not equal to "", so it passes these checks
+				// A field left null is not equal to "", so it passes these checks
 				// and the label shows only its prefix.
 				if (edadconmeses != "")
 				{
@@ -228,8 +234,8 @@ namespace BrataLio.UI
 				}
 
 				stllDomicilio.IsVisible = false;
-				// DatosUsuario stays null when ObtenDatosCuenta fails, and this line then throws
-				// inside the main-thread callback, leaving the loading dialog shown.
+				// DatosUsuario is set here; a failed ObtenDatosCuenta returns before this point
+				// after hiding the loading dialog.
 				if (DatosUsuario.Persona.Domicilio != null)
 				{
 					Calle.IsVisible = false;
