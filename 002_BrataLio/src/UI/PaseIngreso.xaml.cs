@@ -85,8 +85,8 @@ namespace BrataLio.UI
                 // one here.
                 if(Flujo.PedirCuestionario.Value)
                 {
-                    Etiqueta.IsVisible = false;
-                    Vigencia.IsVisible = false;
+                    Etiqueta.IsVisible = true;
+                    Vigencia.IsVisible = true;
                     Vigencia.Text = "Vigente al " + DateTime.Now.ToString("dddd, dd MMMM yyyy");
                     Etiqueta.Text = "Pase de ingreso generado";
                 }
@@ -104,8 +104,11 @@ namespace BrataLio.UI
                 {
                     GTBoton.IsVisible = true;
                 }
-                // This alert is shown every time the page opens, whatever the flow says.
-                await DisplayAlert("Atención", "Cuestionario no requerido", "Entendido");
+                // This alert is shown when the page opens only if the flow does not require the questionnaire.
+                if (!Flujo.PedirCuestionario.Value)
+                {
+                    await DisplayAlert("Atención", "Cuestionario no requerido", "Entendido");
+                }
             });
         }
         #endregion Metodos de inicio
