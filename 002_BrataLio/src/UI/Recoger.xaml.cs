@@ -73,12 +73,20 @@ namespace BrataLio.UI
             FechaDeOperacion = DateTime.Now.Date;
 
             Title = AppIdioma.RecogerAlumnos;
-            // Loading runs off the UI thread. Inicio must complete before Entrada, because Entrada
-            // fills the views Inicio prepares, and its UI changes are queued to the main thread.
-            Task.Run(async () =>
+            // Inicio runs on the UI thread and Entrada then runs off it. Inicio must complete before
+            // Entrada, because Entrada fills the views Inicio prepares, and its UI changes are queued
+            // to the main thread.
+            Device.BeginInvokeOnMainThread(async () =>
             {
                 await Inicio();
-                await Entrada();
+                try
+                {
+                    await Task.Run(async () => await Entrada());
+                }
+                catch (Exception ex)
+                {
+                    UserDialogs.Instance.Toast("Advertencia: " + ex.Message);
+                }
             });
         }
 
@@ -95,6 +103,7 @@ namespace BrataLio.UI
                         DisplayAlert(AppIdioma.ErrorConexion, AppIdioma.RequiereInternet, AppIdioma.Entendido);
                     });
                 }
+                TimerIni = true;
                 RevisaHorarios();
 
                 // Restores the tab that was open last time. The stored value is a ClassId, set in
@@ -788,6 +797,7 @@ namespace BrataLio.UI
             }
             catch (Exception ex)
             {
+                bUbicandoAlu = false;
                 if (VariablesGlobales.mostrarBanderas)
                     await DisplayAlert("Error interno en Position", ex.Message, "Aceptar");
                 UserDialogs.Instance.Toast("Advertencia: " + ex.Message);
@@ -1346,6 +1356,7 @@ namespace BrataLio.UI
                                 if (VariablesGlobales.mostrarBanderas)
                                     await DisplayAlert("Proceso resultado Cancelar Entrega", ex.Message, "Aceptar");
                                 UserDialogs.Instance.Toast("Advertencia: " + ex.Message);
+                                bCancelandoTodos = false;
                                 return false;
                             }
 
@@ -1584,10 +1595,9 @@ namespace BrataLio.UI
                     // This position string uses the invariant culture and a space as separator,
                     // which differs from the format used for cancellations.
                     string sMiPunto = App.dLatitud.ToString(CultureInfo.InvariantCulture) + " " + App.dLongitud.ToString(CultureInfo.InvariantCulture);
-                    // The index is the child's position in DatosModulo. ActualizaEstadoAlumno uses
-                    // it as a position in lAlumnos, so both lists are expected to hold the same
-                    // children in the same order.
-                    var i = DatosModulo.IndexOf(unAlumno);
+                    // The index is the position of the child's own entry in lAlumnos, found by
+                    // ID; it is -1 when the child has no entry.
+                    var i = lAlumnos.FindIndex(x => x.Alumno.ToString() == unAlumno.ID);
                     // IniciarRecoger
                     await ActualizaEstadoAlumno(i, ProcesoEntregaStatus.Iniciado, sMiPunto, unAlumno.PuertaDeSalida.LatitudLongitud);
 
@@ -1665,11 +1675,11 @@ namespace BrataLio.UI
                 case (int)EstadoAlumnoARecoger.Iniciado:
                     return ProcesoEntregaStatus.Iniciado;
                 case (int)EstadoAlumnoARecoger.Entregado:
-                    return ProcesoEntregaStatus.EnPerimetro;
-                case (int)EstadoAlumnoARecoger.Cancelado:
                     return ProcesoEntregaStatus.Entregado;
-                case (int)EstadoAlumnoARecoger.EnPerimetro:
+                case (int)EstadoAlumnoARecoger.Cancelado:
                     return ProcesoEntregaStatus.Cancelado;
+                case (int)EstadoAlumnoARecoger.EnPerimetro:
+                    return ProcesoEntregaStatus.EnPerimetro;
                 default:
                     return ProcesoEntregaStatus.Iniciado;
             }
@@ -1899,7 +1909,7 @@ namespace BrataLio.UI
                             bCancelandoRecoger = true;
                             if (((AlumnoARecoger)SelectedParent).Status != (int)EstadoAlumnoARecoger.Cancelado)
                             {
-                                var indice = DatosModulo.IndexOf(SelectedParent as AlumnoARecoger);
+                                var indice = lAlumnos.FindIndex(x => x.Alumno.ToString() == ((AlumnoARecoger)SelectedParent).ID);
 
                                 //Cancelamos el alumno
                                 var nStatus = StatusEntegaAStatusAlumno(lAlumnos[indice].Status.Value);
@@ -1933,6 +1943,7 @@ namespace BrataLio.UI
                         }
                         catch (Exception ex)
                         {
+                            bCancelandoRecoger = false;
                             UserDialogs.Instance.Toast("Advertencia: " + ex.Message);
                             if (VariablesGlobales.mostrarBanderas)
                                 await DisplayAlert("Error interno switch", ex.Message, "Aceptar");
