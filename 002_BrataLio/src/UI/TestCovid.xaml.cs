@@ -106,6 +106,10 @@ namespace BrataLio.UI
                 {
                     CrearCuestionario();
                 }
+                else
+                {
+                    UserDialogs.Instance.HideLoading();
+                }
             }
 
             
