@@ -125,7 +125,7 @@ namespace BrataLio.UI
 
                 if (!string.IsNullOrEmpty(eTemperatura.Text))
                 {
-                    if ((Convert.ToDouble(eTemperatura.Text) > (double)Flujo.TempRangoBajo && Convert.ToDouble(eTemperatura.Text) < (double)Flujo.TempRangoAlto)
+                    if ((double.TryParse(eTemperatura.Text, out double lectura) && lectura > (double)Flujo.TempRangoBajo && lectura < (double)Flujo.TempRangoAlto)
                         )
                     {
                         // Admission is decided separately from the valid range: a reading inside
