@@ -86,9 +86,10 @@ namespace BrataLio.ViewModel
                     }
                     else if (TramaUTF8.Contains(", weak high"))
                     {
-                        // If "T Object" is absent, IndexOf gives -1 and i becomes 10, so i < 0
-                        // never holds here.
-                        i = TramaUTF8.IndexOf("T Object") + 11;
+                        // If "T Object" is absent, i stays negative and the frame is not
+                        // processed.
+                        i = TramaUTF8.IndexOf("T Object");
+                        i = i < 0 ? -1 : i + 11;
                         if (i < 0)
                         {
                             ProcesarTrama = false;
@@ -253,10 +254,13 @@ namespace BrataLio.ViewModel
             }
             else if (Tipo == T_THERMODOCK)
             {
-                ProcesarTrama = true;
-                // Reads bytes 7 and 8 with no length check: frames shorter than 9 bytes throw.
+                ProcesarTrama = trama.Length >= 9;
+                // Reads bytes 7 and 8; frames shorter than 9 bytes are not processed.
                 // Bits 3 and 4 of byte 7 are masked off; the result is in tenths.
-                Temperatura = (((trama[7] & 0xE7) * 256) + trama[8]) / 10.0f;
+                if (ProcesarTrama)
+                {
+                    Temperatura = (((trama[7] & 0xE7) * 256) + trama[8]) / 10.0f;
+                }
             }
             return "0";
         }
