@@ -69,12 +69,13 @@ namespace BrataLio.Droid
                     // clearing it leaves the current shapes alone.
                     if (e.PropertyName.Equals("PintaMapa") && !((CustomMap)Element).PintaMapa) return;
 
-                    // Old polygon wrappers are disposed and the list is emptied before redrawing
-                    // so the list only holds this pass's shapes.
+                    // Old polygons are removed from the map, their wrappers disposed and the list
+                    // emptied before redrawing so the map and list only hold this pass's shapes.
                     if (polygons != null && polygons.Count > 0)
                     {
                         foreach (var poly in polygons)
                         {
+                            poly.Remove();
                             poly.Dispose();
                         }
                         polygons.Clear();

@@ -57,7 +57,7 @@ namespace Android.Gms.Maps
 
         public void SetInfoWindowAdapter(IInfoWindowAdapter adapter) => AdaptadorInfo = adapter;
         public void SetOnMarkerClickListener(IOnMarkerClickListener listener) => EscuchaMarcador = listener;
-        public Polygon AddPolygon(PolygonOptions options) { Poligonos.Add(options); return new Polygon(); }
+        public Polygon AddPolygon(PolygonOptions options) { Poligonos.Add(options); return new Polygon(() => Poligonos.Remove(options)); }
         /// <summary>Anfitrión: se toca la ventana de información de un marcador.</summary>
         public void TocaInfo(Marker marker) => InfoWindowClick?.Invoke(this, new InfoWindowClickEventArgs(marker));
 
@@ -123,7 +123,13 @@ namespace Android.Gms.Maps.Model
         public MarkerOptions SetIcon(BitmapDescriptor icon) { Icon = icon; return this; }
     }
 
-    public class Polygon : Java.Lang.Object { }
+    public class Polygon : Java.Lang.Object
+    {
+        readonly Action quitar;
+        internal Polygon(Action quitar) { this.quitar = quitar; }
+        /// <summary>Quita el polígono del mapa.</summary>
+        public void Remove() => quitar();
+    }
 
     public class PolygonOptions : Java.Lang.Object
     {
