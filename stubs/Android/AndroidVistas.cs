@@ -42,6 +42,9 @@ namespace Android.Graphics
             return true;
         }
 
+        /// <summary>En Android libera los píxeles nativos; aquí los guarda el recolector de .NET.</summary>
+        public void Recycle() { }
+
         /// <summary>Escala por vecino más cercano (lo que Android hace con filter = false).</summary>
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
         {
@@ -69,6 +72,28 @@ namespace Android.Graphics
                 return new Bitmap(imagen.Width, imagen.Height, imagen.Data);
             }
             catch (Exception) { return null; }
+        }
+
+        /// <summary>Con InJustDecodeBounds sólo lee el tamaño (OutWidth/OutHeight) y devuelve null.</summary>
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length, Options opts)
+        {
+            if (!opts.InJustDecodeBounds)
+                return DecodeByteArray(data, offset, length);
+            try
+            {
+                var info = StbImageSharp.ImageInfo.FromStream(new MemoryStream(data, offset, length));
+                opts.OutWidth = info?.Width ?? -1;
+                opts.OutHeight = info?.Height ?? -1;
+            }
+            catch (Exception) { opts.OutWidth = opts.OutHeight = -1; }
+            return null;
+        }
+
+        public class Options : Java.Lang.Object
+        {
+            public bool InJustDecodeBounds { get; set; }
+            public int OutWidth { get; set; }
+            public int OutHeight { get; set; }
         }
     }
 

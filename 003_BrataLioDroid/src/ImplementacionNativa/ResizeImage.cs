@@ -9,9 +9,12 @@ namespace BrataLio.Droid.ImplementacionNativa
 
         public Xamarin.Forms.Size ObtenerDimensiones(byte[] bytes)
         {
-            Bitmap originalImage = BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length);
+            using (BitmapFactory.Options options = new BitmapFactory.Options { InJustDecodeBounds = true })
+            {
+                BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length, options);
 
-            return new Xamarin.Forms.Size(originalImage.Width, originalImage.Height);
+                return new Xamarin.Forms.Size(options.OutWidth, options.OutHeight);
+            }
         }
         /// <summary>
         /// Scales the image to fit the given box, keeping its aspect ratio, and returns JPEG bytes.
@@ -50,12 +53,25 @@ namespace BrataLio.Droid.ImplementacionNativa
 
             //Codificar bitmap  a bytes   
 
-            using (MemoryStream ms = new MemoryStream())
+            try
             {
+                using (MemoryStream ms = new MemoryStream())
+                {
 
-                // Quality 100 keeps the most detail, but the output can be larger than the input.
-                resizedImage.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
-                return ms.ToArray();
+                    // Quality 100 keeps the most detail, but the output can be larger than the input.
+                    resizedImage.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
+                    return ms.ToArray();
+                }
+            }
+            finally
+            {
+                if (!resizedImage.Equals(originalImage))
+                {
+                    originalImage.Recycle();
+                    originalImage.Dispose();
+                }
+                resizedImage.Recycle();
+                resizedImage.Dispose();
             }
 
 
