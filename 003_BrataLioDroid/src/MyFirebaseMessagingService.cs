@@ -110,9 +110,9 @@ namespace BrataLio.Droid
                 valuesForActivity.PutString("TipoModulo", "10");
                 intent.PutExtras(valuesForActivity);
             }
-            // Request code 0 is shared by every notification, so a newer intent can map onto the
-            // same PendingIntent slot. OneShot lets a tap open the activity only once.
-            pendingIntent = PendingIntent.GetActivity(this, 0 /* Request code */, intent, PendingIntentFlags.OneShot);
+            // Each notification draws its own request code so its PendingIntent keeps its own
+            // extras. OneShot lets a tap open the activity only once.
+            pendingIntent = PendingIntent.GetActivity(this, new Random().Next() /* Request code */, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
             return pendingIntent;
         }
 

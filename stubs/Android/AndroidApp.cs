@@ -116,7 +116,7 @@ namespace Android.App
     public enum NotificationVisibility { Public = 1 }
     public enum NotificationPriority { High = 1 }
     [Flags]
-    public enum PendingIntentFlags { OneShot = 0x40000000 }
+    public enum PendingIntentFlags { UpdateCurrent = 0x08000000, OneShot = 0x40000000 }
 
     public class PendingIntent : Java.Lang.Object
     {
