@@ -56,9 +56,9 @@ namespace BrataLio.Droid.Notificaciones
             bundle.PutString("Nombre", nombre);
             intent.PutExtras(bundle);
           
-            // Request code 0 is shared by every notification, so Android may treat these intents
-            // as the same pending intent; OneShot lets it fire only once.
-            var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
+            // A random request code keeps each notification's pending intent and extras separate;
+            // OneShot lets it fire only once.
+            var pendingIntent = PendingIntent.GetActivity(this, new System.Random().Next(), intent, PendingIntentFlags.OneShot);
                 
             return pendingIntent;
         }
