@@ -532,18 +532,17 @@ namespace BrataLio.UI
             {
                 var operacioninicio = Configuracion.ConfiguracionBSE.OperacionInicio;
 
-                // The configured values are full DateTimes and are compared as such. A configured
-                // time that falls on a different date than today moves the window to that date.
+                // Only the configured time of day is used, placed on today's date.
                 if (Configuracion.ConfiguracionBSE.OperacionInicio.Year > 2000)
                 {
-                    HI = Configuracion.ConfiguracionBSE.OperacionInicio;
+                    HI = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, operacioninicio.Hour, operacioninicio.Minute, operacioninicio.Second);
                 }
 
                 var operacionfin = Configuracion.ConfiguracionBSE.OperacionFin;
 
                 if (Configuracion.ConfiguracionBSE.OperacionFin.Year > 2000)
                 {
-                    HF = Configuracion.ConfiguracionBSE.OperacionFin;
+                    HF = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, operacionfin.Hour, operacionfin.Minute, operacionfin.Second);
                 }
             }
 
