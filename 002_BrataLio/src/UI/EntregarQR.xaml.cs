@@ -111,7 +111,15 @@ namespace BrataLio.UI
                 // The already-delivered history must be applied before EntregarData builds the
                 // lists, because it marks the account's students with Status 2 and the lists are
                 // derived from them.
-                AlumnosHistorial = await ObtenerAlumnosEntregados();
+                // A door without one matching geofence throws there, and counts as no history.
+                try
+                {
+                    AlumnosHistorial = await ObtenerAlumnosEntregados();
+                }
+                catch (Exception)
+                {
+                    AlumnosHistorial = null;
+                }
 
                 if (AlumnosHistorial != null)
                 {
