@@ -156,6 +156,8 @@ namespace BrataLio.UI
                     CrearCuestionario();
                 } else if (!CuestionarioCOVID.Valido.Value) {
                     CrearCuestionario();
+                } else {
+                    UserDialogs.Instance.HideLoading();
                 }
 
                 // The grid is shown after the delay, so the questions queued by CrearCuestionario
@@ -530,7 +532,7 @@ namespace BrataLio.UI
                     }
                     // Valido null or false opens a new questionnaire page in single-person mode;
                     // true only reports that the questionnaire was already answered.
-                    if (Flujo.PedirCuestionario.Value)
+                    if (Flujo.PedirCuestionario == true)
                     {
                         if (!Flujo.Cuestionario.Valido.HasValue)
                         {
