@@ -63,42 +63,54 @@ namespace BrataLio.UI
         async void GuardarFotoNormal_Clicked(object sender, System.EventArgs e)
         {
             UserDialogs.Instance.ShowLoading("");
-            // The short delay lets the loading dialog render before the JPEG encoding and resize
-            // block the UI thread.
-            await System.Threading.Tasks.Task.Delay(100);
-            btnGuardarFN.IsEnabled = false;
-            btnGuardarFN.Text = "Foto guardada";
-            App.ActualizarFotoExterno = false;
-
-            // Quality 100 keeps the crop at full JPEG quality; any size reduction happens only in
-            // the resize branch below.
-            var input = await NFoto.GetImageAsJpegAsync(100);
-
-            byte[] bytes = ReadFully(input);
-
-            Xamarin.Forms.Size size = DependencyService.Get<IResizeImage>().ObtenerDimensiones(bytes);
-            string strBase64 = "";
-
-            // Only shrinks when the crop exceeds 480×640 on either side; a 400×700 crop is
-            // resized, a 480×640 one keeps its original bytes.
-            if (size.Width > 480 || size.Height > 640)
+            var textoBoton = btnGuardarFN.Text;
+            try
             {
-                strBase64 = Convert.ToBase64String(DependencyService.Get<IResizeImage>().ResizeImage(bytes, 480, 640));
+                // The short delay lets the loading dialog render before the JPEG encoding and resize
+                // block the UI thread.
+                await System.Threading.Tasks.Task.Delay(100);
+                btnGuardarFN.IsEnabled = false;
+                btnGuardarFN.Text = "Foto guardada";
+                App.ActualizarFotoExterno = false;
+
+                // Quality 100 keeps the crop at full JPEG quality; any size reduction happens only in
+                // the resize branch below.
+                var input = await NFoto.GetImageAsJpegAsync(100);
+
+                byte[] bytes = ReadFully(input);
+
+                Xamarin.Forms.Size size = DependencyService.Get<IResizeImage>().ObtenerDimensiones(bytes);
+                string strBase64 = "";
+
+                // Only shrinks when the crop exceeds 480×640 on either side; a 400×700 crop is
+                // resized, a 480×640 one keeps its original bytes.
+                if (size.Width > 480 || size.Height > 640)
+                {
+                    strBase64 = Convert.ToBase64String(DependencyService.Get<IResizeImage>().ResizeImage(bytes, 480, 640));
+                }
+                else 
+                {
+                    byte[] bytesInput = new byte[input.Length];
+
+                    // ReadFully left the stream at its end, so it is rewound before reading the same
+                    // bytes again.
+                    input.Position = 0;
+                    input.Read(bytesInput, 0, (int)input.Length);
+
+                    strBase64 = Convert.ToBase64String(bytesInput);
+                }
+
+                EnviarAServidor(strBase64, input);
+                NFoto.IsEnabled = false;
             }
-            else 
+            catch (Exception)
             {
-                byte[] bytesInput = new byte[input.Length];
-
-                // ReadFully left the stream at its end, so it is rewound before reading the same
-                // bytes again.
-                input.Position = 0;
-                input.Read(bytesInput, 0, (int)input.Length);
-
-                strBase64 = Convert.ToBase64String(bytesInput);
+                UserDialogs.Instance.HideLoading();
+                btnGuardarFN.Text = textoBoton;
+                btnGuardarFN.IsEnabled = true;
+                NFoto.IsEnabled = true;
+                await DisplayAlert("Error", "No se pudo guardar la foto", "OK");
             }
-
-            EnviarAServidor(strBase64, input);
-            NFoto.IsEnabled = false;
         }
 
         async void EnviarAServidor(string strBase64, Stream input)
