@@ -142,6 +142,12 @@ namespace BrataLio.Tests
             Configuracion.ConfiguracionBSE = new ConfiguracionBSE { OperacionInicio = ahora.AddHours(-2), OperacionFin = ahora.AddMinutes(-5) };
             Assert.True(App.VerificarHorario(out _));
 
+            // Un horario guardado otro día vale sólo por su hora: de 00:00:00 a 23:59:59 de ayer es todo hoy.
+            DateTime ayer = DateTime.Today.AddDays(-1);
+            Configuracion.ConfiguracionBSE = new ConfiguracionBSE { OperacionInicio = ayer, OperacionFin = ayer.AddSeconds(86399) };
+            Assert.False(App.VerificarHorario(out texto));
+            Assert.EndsWith("00:00 hrs a 23:59 hrs", texto);
+
             // Sin horario configurado (año 1) rige 06:30 a 21:30.
             Configuracion.ConfiguracionBSE = new ConfiguracionBSE();
             DateTime hoy = DateTime.Today;
