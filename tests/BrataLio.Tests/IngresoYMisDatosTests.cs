@@ -128,6 +128,15 @@ namespace BrataLio.Tests
             var sinCorreo = BioSafeServerUtils.GetEnviarQR(ServidorPrueba.Instancia.Entrar("alumno", "alumno123"),
                 new Dictionary<string, object> { ["Colegio"] = "demo", ["Personas"] = new[] { "2001" }, ["Tutoreado"] = false });
             Assert.Equal((400, "No hay correo al cual enviar el código QR de Ramírez Méndez Ana."), (sinCorreo.StatusCode, sinCorreo.Message));
+
+            // Si el servidor ya no liga a Ana con su tutor, su detalle quita la carga y muestra el mensaje del servidor.
+            s.Ejecutar("answer Entendido");
+            Assert.Contains("Lista lvPersonasTutor", s.Ejecutar("tap ←"));
+            lock (Servidor.Estado.Cerrojo) Servidor.Estado.Persona("1001").Asociados.RemoveAll(a => a.Persona == 2001);
+            string sinPermiso = s.Ejecutar("pick lvPersonasTutor 1");
+            Assert.Contains("[Alerta] Error: No tiene permiso para consultar a esta persona. {Entendido}", sinPermiso);
+            Assert.DoesNotContain("[Error]", sinPermiso);
+            Assert.DoesNotContain("[Cargando]", sinPermiso);
         }
     }
 }
