@@ -114,6 +114,9 @@ namespace BrataLio.Tests
             Assert.DoesNotContain("reinicializó", s.Ejecutar("tap btnLeer"));
             s.Ejecutar("sensor 0");
             Assert.Contains(Stubs.Anfitrion.Telefono.EscriturasUsb.Skip(escritas), e => Convert.ToHexString(e) == "F00400010003F4EA");
+            // Una trama corta no se lee; la completa que sigue sí.
+            Assert.DoesNotContain("[Error]", s.Ejecutar("thermo 00 01 7E"));
+            Assert.Empty(IngresosDe(1003));
             string alerta = s.Ejecutar("thermo 00 00 00 00 00 00 00 01 7E");
             Assert.Contains("Temperatura: 38.2 °C", alerta);
             Assert.Contains("Temperatura alta: no puede ingresar.", alerta);
