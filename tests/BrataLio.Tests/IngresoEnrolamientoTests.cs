@@ -154,6 +154,12 @@ namespace BrataLio.Tests
             // Mientras se ve el aviso la página no toma otra lectura.
             Assert.DoesNotContain("[Alerta]", Hasta(s, p => !p.Contains("[Alerta]")));
             Assert.DoesNotContain("[Diálogo]", s.Ejecutar("answer Entendido"));
+            // Una temperatura escrita que no es número cuenta como fuera de rango y la página sigue tomando lecturas.
+            s.Ejecutar("type eTemperatura abc");
+            string letras = s.Ejecutar("tap btnRegistrar");
+            Assert.Contains("[Alerta] Lectura fuera de rango", letras);
+            Assert.DoesNotContain("[Error]", letras);
+            Assert.DoesNotContain("[Alerta]", Hasta(s, p => !p.Contains("[Alerta]")));
             Termometro(s, "T Object: 37.");
             Assert.StartsWith("== AlertaTemperatura ==", Termometro(s, "125 C, weak low"));
             Assert.Equal(37.1f, IngresosDe(1003).Single().Temperatura);
