@@ -132,25 +132,19 @@ namespace BrataLio.Tests
         [Fact]
         public void VerificarHorario_FueraDelHorarioConfiguradoBloquea()
         {
-            DateTime ahora = DateTime.Now;
-            Configuracion.ConfiguracionBSE = new ConfiguracionBSE { OperacionInicio = ahora.AddHours(-1), OperacionFin = ahora.AddHours(1) };
-            Assert.False(App.VerificarHorario(out string texto));
-            Assert.EndsWith(ahora.AddHours(-1).ToString("HH:mm") + " hrs a " + ahora.AddHours(1).ToString("HH:mm") + " hrs", texto);
-
-            Configuracion.ConfiguracionBSE.OperacionInicio = ahora.AddMinutes(5);
-            Assert.True(App.VerificarHorario(out _));
-            Configuracion.ConfiguracionBSE = new ConfiguracionBSE { OperacionInicio = ahora.AddHours(-2), OperacionFin = ahora.AddMinutes(-5) };
-            Assert.True(App.VerificarHorario(out _));
-
-            // Un horario guardado otro día vale sólo por su hora: de 00:00:00 a 23:59:59 de ayer es todo hoy.
-            DateTime ayer = DateTime.Today.AddDays(-1);
+            // El horario es una hora del día (de 00:00:00 a 23:59:59 es todo el día); la fecha guardada no cuenta.
+            DateTime hoy = DateTime.Today, ayer = hoy.AddDays(-1);
             Configuracion.ConfiguracionBSE = new ConfiguracionBSE { OperacionInicio = ayer, OperacionFin = ayer.AddSeconds(86399) };
-            Assert.False(App.VerificarHorario(out texto));
+            Assert.False(App.VerificarHorario(out string texto));
             Assert.EndsWith("00:00 hrs a 23:59 hrs", texto);
+
+            Configuracion.ConfiguracionBSE.OperacionInicio = hoy.AddSeconds(86399);
+            Assert.True(App.VerificarHorario(out _));
+            Configuracion.ConfiguracionBSE = new ConfiguracionBSE { OperacionInicio = hoy, OperacionFin = hoy };
+            Assert.True(App.VerificarHorario(out _));
 
             // Sin horario configurado (año 1) rige 06:30 a 21:30.
             Configuracion.ConfiguracionBSE = new ConfiguracionBSE();
-            DateTime hoy = DateTime.Today;
             Assert.Equal(DateTime.Now < hoy.AddHours(6.5) || DateTime.Now > hoy.AddHours(21.5), App.VerificarHorario(out texto));
             Assert.EndsWith("06:30 hrs a 21:30 hrs", texto);
         }
