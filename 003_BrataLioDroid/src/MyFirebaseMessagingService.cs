@@ -63,8 +63,8 @@ namespace BrataLio.Droid
                 // throws, and the catch below then drops the message without showing anything.
                 string datos = intent.GetStringExtra("MobilPushData");
                 var bytes = Convert.FromBase64String(datos);
-                var objzRef = Encoding.UTF8.GetString(bytes);
-                var mensaje = JsonConvert.DeserializeObject<MobilPushData>(objzRef);
+                var json = Encoding.UTF8.GetString(bytes);
+                var mensaje = JsonConvert.DeserializeObject<MobilPushData>(json);
                 if (mensaje != null)
                 {
                     // The parameter bag is cast to a string-keyed dictionary, so the deserialized

@@ -274,11 +274,11 @@ namespace BrataLio.UI
             {
                 return;
             }
-            int ivariable = obc_bp.IndexOf((e.SelectedItem as GeneralItem));
+            int indice = obc_bp.IndexOf((e.SelectedItem as GeneralItem));
             // bqda_items and obc_bp are built from the same sorted list, so an index in the
             // displayed collection maps to the same Persona. Sorting or filtering only one of them
             // would select the wrong student.
-            ElAlumno = bqda_items[ivariable];
+            ElAlumno = bqda_items[indice];
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace BrataLio.UI
 
             };
 
-            Hazlo();
+            CargaAlumnos();
         }
 
         protected override async void OnAppearing()
@@ -26,7 +26,7 @@ namespace BrataLio.UI
             base.OnAppearing();
         }
 
-        public async Task Hazlo()
+        public async Task CargaAlumnos()
         {
             // The school comes from the signed-in token payload, so State must already be
             // populated when this page is built.

@@ -55,8 +55,8 @@ namespace BrataLio.UI
 			// 400-wide page gives 400 - 80 = 320.
 			if (TTHistorial.IsVisible)
 			{
-				var xx = Application.Current.MainPage.Width * 0.2;
-				Linea.WidthRequest = Application.Current.MainPage.Width - xx;
+				var margen = Application.Current.MainPage.Width * 0.2;
+				Linea.WidthRequest = Application.Current.MainPage.Width - margen;
 			}
 		}
 

@@ -774,8 +774,8 @@ namespace BrataLio.UI
 
         void MinimizarAplicacion()
         {
-            var mainteroid = DependencyService.Get<BrataLio.Core.Interfaces.ICloseApplication>();
-            mainteroid.closeApplication();
+            var closer = DependencyService.Get<BrataLio.Core.Interfaces.ICloseApplication>();
+            closer.closeApplication();
         }
     }
 }

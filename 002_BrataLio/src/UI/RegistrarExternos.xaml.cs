@@ -130,8 +130,7 @@ namespace BrataLio.UI
                         {
                             if (recipiente.Data.Count > 0)
                             {
-                                string tt1 = "Atención", tt4 = "Ya existe una persona registrada con este nombre. ¿Desea registrarla como homónimo?", tt2 = "Sí", tt3 = "No"; 
-                                bool answer = await DisplayAlert(tt1, tt4, tt2, tt3);
+                                bool answer = await DisplayAlert("Atención", "Ya existe una persona registrada con este nombre. ¿Desea registrarla como homónimo?", "Sí", "No");
                                 // Declining to register a homonym clears the whole form, including
                                 // photos and linked students.
                                 if (!answer)
@@ -146,8 +145,7 @@ namespace BrataLio.UI
                             else
                             {
                                 HabilitarBoton();
-                                string tt11 = "Puede continuar registro de esta persona", tt21 = "Entendido";
-                                await DisplayAlert("", tt11, tt21);
+                                await DisplayAlert("", "Puede continuar registro de esta persona", "Entendido");
                             }
                         }
                         // Focus moves on only when the search succeeded, with or without matches.
@@ -349,14 +347,14 @@ namespace BrataLio.UI
                 string json = JsonConvert.SerializeObject(ddParams);
                 if (recipiente.SinError)
                 {
-                    string tt1 = "Aviso", tt2 = "Se guardó registro exitosamente", tt3 = "Entendido";
+                    string titulo = "Aviso", mensaje = "Se guardó registro exitosamente", boton = "Entendido";
 
                     // UWP shows a plain alert and clears the form after it closes. Other platforms
                     // clear the form only when OK is pressed in the interactive alert, so the data
                     // stays visible until it is acknowledged.
                     if (Device.RuntimePlatform.Equals("UWP"))
                     {
-                        await DisplayAlert(tt1, tt2, tt3);
+                        await DisplayAlert(titulo, mensaje, boton);
                         BorrarDatos();
                     }
                     else
@@ -368,7 +366,7 @@ namespace BrataLio.UI
 
                             OkButton = new InteractiveActionButton
                             {
-                                Title = tt3,
+                                Title = boton,
                                 Action = BorrarDatos
                             }
                         };
@@ -376,9 +374,9 @@ namespace BrataLio.UI
                         // Only iOS gets a title on the interactive alert.
                         if (Device.RuntimePlatform.Equals("iOS"))
                         {
-                            alertconfig.Title = tt1;
+                            alertconfig.Title = titulo;
                         }
-                        alertconfig.Message = tt2;
+                        alertconfig.Message = mensaje;
                         InteractiveAlerts.Instance.ShowAlert(alertconfig);
                     }
                 }
