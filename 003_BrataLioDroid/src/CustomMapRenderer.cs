@@ -98,9 +98,9 @@ namespace BrataLio.Droid
                             Forma.InvokeStrokeWidth(3);
 
                             // A zone with no coordinates still adds an empty polygon.
-                            foreach (Xamarin.Forms.Maps.Position ceros in Geocer.ShapeCoordinates)
+                            foreach (Xamarin.Forms.Maps.Position punto in Geocer.ShapeCoordinates)
                             {
-                                Forma.Add(new LatLng(ceros.Latitude, ceros.Longitude));
+                                Forma.Add(new LatLng(punto.Latitude, punto.Longitude));
                             }
                             // Each added polygon is kept so the next redraw can find it.
                             polygons.Add(this.NativeMap.AddPolygon(Forma));
@@ -120,9 +120,9 @@ namespace BrataLio.Droid
                             Forma.InvokeStrokeColor(0x00838383);
                             Forma.InvokeStrokeWidth(3);
 
-                            foreach (Xamarin.Forms.Maps.Position ceros in Geocer.ShapeCoordinates)
+                            foreach (Xamarin.Forms.Maps.Position punto in Geocer.ShapeCoordinates)
                             {
-                                Forma.Add(new LatLng(ceros.Latitude, ceros.Longitude));
+                                Forma.Add(new LatLng(punto.Latitude, punto.Longitude));
                             }
                             polygons.Add(this.NativeMap.AddPolygon(Forma));
                         }

@@ -280,14 +280,14 @@ namespace BrataLio.UI
             // The control's MinimumWidthRequest carries the 1-based row number set in
             // AgregarBAsistencia; subtracting 1 gives the index into DataRAsistencia.Asistencia.
             // Row 0 is the header, so row 3 maps to student index 2.
-            int IDAlumno = Convert.ToInt32((sender as Plugin.Segmented.Control.SegmentedControl).MinimumWidthRequest) - 1;
+            int indiceAlumno = Convert.ToInt32((sender as Plugin.Segmented.Control.SegmentedControl).MinimumWidthRequest) - 1;
             int valor = ((SegmentSelectEventArgs)e).NewValue;
             // -1 means nothing is selected, so the model is left unchanged.
             if (valor != -1)
             {
                 // Marks unsaved changes so leaving the screen asks before discarding.
                 VariablesGlobales.PreguntarGuardado = true;
-                DataRAsistencia.Asistencia[IDAlumno].Asistencia = valor;
+                DataRAsistencia.Asistencia[indiceAlumno].Asistencia = valor;
             }
         }
         /// <summary>
@@ -315,19 +315,19 @@ namespace BrataLio.UI
             // Carries the grid row for Butaca_CambioSeleccion, which subtracts 1 to reach the
             // student index; not a real width.
             butaca.MinimumWidthRequest = mRow;
-            string[] testNumbers = new string[numeroButacas.Length];
+            string[] etiquetasButacas = new string[numeroButacas.Length];
             for (int i = 0; i < numeroButacas.Length; i++)
             {
                 if (i == 0)
                 {
-                    testNumbers[i] = "En línea";
+                    etiquetasButacas[i] = "En línea";
                 }
                 else
                 {
-                    testNumbers[i] = numeroButacas[i].ToString();
+                    etiquetasButacas[i] = numeroButacas[i].ToString();
                 }
             }
-            butaca.ItemsSource = testNumbers;
+            butaca.ItemsSource = etiquetasButacas;
             if (item.Butaca.HasValue)
             {
                 // The stored seat number is used directly as the picker index, which works because
@@ -344,7 +344,7 @@ namespace BrataLio.UI
         {
             // Same row-number trick as the attendance selector: MinimumWidthRequest holds the grid
             // row, so row 5 addresses Asistencia[4].
-            int IDAlumno = Convert.ToInt32((sender as Picker).MinimumWidthRequest) - 1;
+            int indiceAlumno = Convert.ToInt32((sender as Picker).MinimumWidthRequest) - 1;
             int posbutaca = (sender as Picker).SelectedIndex;
             if (posbutaca != -1)
             {
@@ -354,17 +354,17 @@ namespace BrataLio.UI
                 DetalleDeAsistencia encontrado = DataRAsistencia.Asistencia.Find(x => x.Butaca == posbutaca);
                 // Index 0 is the "En línea" entry, which any number of students may share, so it
                 // skips the duplicate check.
-                bool Tiempofuera = (posbutaca == 0) ? true : false;
-                if (encontrado != null && Tiempofuera == false)
+                bool enLinea = posbutaca == 0;
+                if (encontrado != null && enLinea == false)
                 {
                     (sender as Picker).SelectedIndex = -1;
                     // The student's previous seat is dropped as well, leaving them without a seat
                     // until another is chosen.
-                    DataRAsistencia.Asistencia[IDAlumno].Butaca = null;
+                    DataRAsistencia.Asistencia[indiceAlumno].Butaca = null;
                     UserDialogs.Instance.Toast("No puede repetir número de butaca");
                 }
                 else
-                    DataRAsistencia.Asistencia[IDAlumno].Butaca = posbutaca;
+                    DataRAsistencia.Asistencia[indiceAlumno].Butaca = posbutaca;
             }
         }
         /// <summary>

@@ -346,12 +346,12 @@ namespace BrataLio.UI
 
                         if (resultado.Data.PedirCuestionario != null)
                         {
-                            // TipoUsuario 50 is treated as tutor; with
-                            // SoloTutorRespondeCuestionarioAlumno set, tutors may not answer the
-                            // student's questionnaire and only the alert is shown.
-                            bool esTutor = resultado.Data.TipoUsuario == 50;
+                            // TipoUsuario 50 is a student; with SoloTutorRespondeCuestionarioAlumno
+                            // set, only the tutor answers a student's questionnaire and only the
+                            // alert is shown.
+                            bool esAlumno = resultado.Data.TipoUsuario == 50;
 
-                            bool PuedeContestar = !(esTutor && Configuracion.ConfiguracionBSE.SoloTutorRespondeCuestionarioAlumno);
+                            bool PuedeContestar = !(esAlumno && Configuracion.ConfiguracionBSE.SoloTutorRespondeCuestionarioAlumno);
                             
                             // Converts seconds to milliseconds for Task.Delay, e.g. 5 becomes
                             // 5000; this also changes the global delay used by later popups,

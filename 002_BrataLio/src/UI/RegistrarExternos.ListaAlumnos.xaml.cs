@@ -41,7 +41,7 @@ namespace BrataLio.UI
                 // The counter does two jobs: it is the grid row for this student and the index
                 // stored in each icon's MinimumHeightRequest, which the tap handlers read back.
                 // The first student gets 0, the second 1, and so on.
-                int MinHeigh = 0;
+                int fila = 0;
                 // Rows are counted from EnrolamientoAlumnos but filled from
                 // TempEnrolamientoAlumnos, so the two lists are expected to hold the same number
                 // of items in the same order.
@@ -68,7 +68,7 @@ namespace BrataLio.UI
                     {
                         WidthRequest = 30,
                         HeightRequest = 30,
-                        MinimumHeightRequest = MinHeigh
+                        MinimumHeightRequest = fila
                     };
 
                     var tapGestureRecognizereditar = new TapGestureRecognizer();
@@ -99,7 +99,7 @@ namespace BrataLio.UI
                     {
                         WidthRequest = 30,
                         HeightRequest = 30,
-                        MinimumHeightRequest = MinHeigh
+                        MinimumHeightRequest = fila
                     };
 
                     var tapGestureRecognizereliminar = new TapGestureRecognizer();
@@ -125,7 +125,7 @@ namespace BrataLio.UI
                     var colsimg = new ColumnDefinitionCollection();
                     var rowsimg = new RowDefinitionCollection();
 
-                    for (int row = 0; row < 2; row++)
+                    for (int col = 0; col < 2; col++)
                     {
                         var c = new ColumnDefinition
                         {
@@ -146,9 +146,9 @@ namespace BrataLio.UI
                     grid.Children.Add(imgEditar, 0, 0);
                     grid.Children.Add(imgEliminar, 1, 0);
 
-                    GridAlumnos.Children.Add(vl, 0, MinHeigh);
-                    GridAlumnos.Children.Add(grid, 1, MinHeigh);
-                    MinHeigh++;
+                    GridAlumnos.Children.Add(vl, 0, fila);
+                    GridAlumnos.Children.Add(grid, 1, fila);
+                    fila++;
                 }
             }
         }
