@@ -17,7 +17,7 @@ namespace BrataLio.Droid
             if (!locationManager.IsProviderEnabled(LocationManager.GpsProvider))
             {
                 //GPS no activado
-                if (Modo == 0)
+                if (Modo == BrataLio.Core.Menus.Principal)
                 {
                     return false;
                 }

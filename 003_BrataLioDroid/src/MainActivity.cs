@@ -336,7 +336,7 @@ namespace BrataLio.Droid
                         // 1 stop bit and parity 0. Frames arrive through OnNewData. Other types
                         // use the Hoho extensions manager with the thermometer's own baud rate and
                         // data bits.
-                        if (termometro.Tipo.Equals(3))
+                        if (termometro.Tipo.Equals(TermometroModel.T_K3_3))
                         {
                             //SICAM NUEVO
                             try
@@ -467,7 +467,7 @@ namespace BrataLio.Droid
             {
                 if (!(termometro == null))
                 {
-                    if (termometro.Tipo == 4)
+                    if (termometro.Tipo == TermometroModel.T_THERMODOCK)
                     {
                         // Proximity sensors report the maximum range when nothing is near, so any
                         // smaller value counts as near.
@@ -531,7 +531,7 @@ namespace BrataLio.Droid
             {
                 // ThermoDock (type 4) is opened on puertoSerialUsb2; puertoSerialUsb is set only in
                 // the type-3 branch, and while it is null the exception is caught as a failure.
-                if (termometro != null && termometro.Tipo == 4)
+                if (termometro != null && termometro.Tipo == TermometroModel.T_THERMODOCK)
                     puertoSerialUsb2.Write(data, WRITE_WAIT_MILLIS);
                 else if (puertoSerialUsb.IsOpen)
                     puertoSerialUsb.Write(data, WRITE_WAIT_MILLIS);

@@ -14,6 +14,7 @@ using BrataLio.Service;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using BrataLio.Domain.Enums;
 
 namespace BrataLio.UI
 {
@@ -478,7 +479,7 @@ namespace BrataLio.UI
                 {
                     SVCuestionario.IsVisible = false;
                     UserDialogs.Instance.HideLoading();
-                    App.Master.NavigateFromMenu(0);
+                    App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
                 }
             }
 

@@ -23,6 +23,7 @@ using static BrataLio.Lenguaje.AppIdioma;
 using static BrataLio.Core.Utils;
 using static BrataLio.Core.VariablesGlobales;
 using static BrataLio.Service.Configuracion;
+using BrataLio.Domain.Enums;
 
 namespace BrataLio.UI
 {
@@ -556,13 +557,13 @@ namespace BrataLio.UI
 
                     if(!Device.RuntimePlatform.Equals("UWP"))
                     {
-                        if (!DependencyService.Get<BrataLio.Core.Interfaces.IActivarGPS>().IniGPS(0))
+                        if (!DependencyService.Get<BrataLio.Core.Interfaces.IActivarGPS>().IniGPS(BrataLio.Core.Menus.Principal))
                         {
                             activoGPS = true;
                             var result = await DisplayAlert(BrataLio.Lenguaje.AppIdioma.Atencion, BrataLio.Lenguaje.AppIdioma.ParaContinuarUbicacion, BrataLio.Lenguaje.AppIdioma.Aceptar, BrataLio.Lenguaje.AppIdioma.Cancelar);
                             if (result)
                             {
-                                DependencyService.Get<BrataLio.Core.Interfaces.IActivarGPS>().IniGPS(1);
+                                DependencyService.Get<BrataLio.Core.Interfaces.IActivarGPS>().IniGPS(BrataLio.Core.Menus.GoogleMaps);
                             }
                             else
                             {
@@ -617,14 +618,14 @@ namespace BrataLio.UI
                     {
                         // activoGPS keeps the location prompt from being shown a second time when
                         // the earlier check on this tab already asked.
-                        if (!DependencyService.Get<BrataLio.Core.Interfaces.IActivarGPS>().IniGPS(0) && activoGPS == false)
+                        if (!DependencyService.Get<BrataLio.Core.Interfaces.IActivarGPS>().IniGPS(BrataLio.Core.Menus.Principal) && activoGPS == false)
                         {
 
                             activoGPS = true;
                             var result = await DisplayAlert(BrataLio.Lenguaje.AppIdioma.Atencion, BrataLio.Lenguaje.AppIdioma.ParaContinuarUbicacion, BrataLio.Lenguaje.AppIdioma.Aceptar, BrataLio.Lenguaje.AppIdioma.Cancelar);
                             if (result)
                             {
-                                DependencyService.Get<BrataLio.Core.Interfaces.IActivarGPS>().IniGPS(1);
+                                DependencyService.Get<BrataLio.Core.Interfaces.IActivarGPS>().IniGPS(BrataLio.Core.Menus.GoogleMaps);
                             }
                         }
                     }
@@ -1922,7 +1923,7 @@ namespace BrataLio.UI
                     {
                         TimerIni = false;
                         await DisplayAlert("Atención", mensaje, "Entendido");
-                        await App.Master.NavigateFromMenu(0);
+                        await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
                     });
 
                 }

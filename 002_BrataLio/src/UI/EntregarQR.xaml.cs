@@ -11,6 +11,7 @@ using BrataLio.ViewModel;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using BrataLio.Domain.Enums;
 
 namespace BrataLio.UI
 {
@@ -313,7 +314,7 @@ namespace BrataLio.UI
                 {
                     await Navigation.PopModalAsync();
                 }
-                await App.Master.NavigateFromMenu(0);
+                await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
             }
             else
             {
@@ -342,7 +343,7 @@ namespace BrataLio.UI
                 {
                     await Navigation.PopModalAsync();
                 }
-                await App.Master.NavigateFromMenu(0);
+                await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
             }
         }
 

@@ -38,24 +38,24 @@ namespace BrataLio.UI
                 new TermometroModel
                 {
                     Nombre = "K3-1",
-                    Tipo = 1,
+                    Tipo = TermometroModel.T_K3_1,
                     BaudRate = 115200
                 },
                 new TermometroModel
                 {
                     Nombre = "K3-2",
-                    Tipo = 2
+                    Tipo = TermometroModel.T_K3_2
                 },
                 new TermometroModel
                 {
                     Nombre = "K3-3",
-                    Tipo = 3,
+                    Tipo = TermometroModel.T_K3_3,
                     BaudRate = 115200
                 },
                 new TermometroModel
                 {
                     Nombre = "ThermoDock",
-                    Tipo = 4
+                    Tipo = TermometroModel.T_THERMODOCK
                 }
             };
         }

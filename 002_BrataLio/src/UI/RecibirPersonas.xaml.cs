@@ -15,6 +15,7 @@ using ResourceAPI.Entidades;
 using Newtonsoft.Json;
 using Rg.Plugins.Popup.Services;
 using Newtonsoft.Json.Linq;
+using BrataLio.Domain.Enums;
 
 namespace BrataLio.UI
 {
@@ -92,16 +93,16 @@ namespace BrataLio.UI
                 switch (Configuracion.TipoTermometro)
                 {
                     case 0:
-                        tmn = new TermometroModel() { Nombre = "K3-1", Tipo = 1, BaudRate = 115200 };
+                        tmn = new TermometroModel() { Nombre = "K3-1", Tipo = TermometroModel.T_K3_1, BaudRate = 115200 };
                         break;
                     case 1:
-                        tmn = new TermometroModel() { Nombre = "K3-2", Tipo = 2 };
+                        tmn = new TermometroModel() { Nombre = "K3-2", Tipo = TermometroModel.T_K3_2 };
                         break;
                     case 2:
-                        tmn = new TermometroModel() { Nombre = "K3-3", Tipo = 3, BaudRate = 115200 };
+                        tmn = new TermometroModel() { Nombre = "K3-3", Tipo = TermometroModel.T_K3_3, BaudRate = 115200 };
                         break;
                     case 3:
-                        tmn = new TermometroModel() { Nombre = "ThermoDock", Tipo = 4 };
+                        tmn = new TermometroModel() { Nombre = "ThermoDock", Tipo = TermometroModel.T_THERMODOCK };
                         break;
                 }
 
@@ -187,7 +188,7 @@ namespace BrataLio.UI
             if (App.VerificarHorario(out mensaje))
             {
                 await DisplayAlert("Atención", mensaje, "Entendido");
-                await App.Master.NavigateFromMenu(0);
+                await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
             }
             else
             {
@@ -282,7 +283,7 @@ namespace BrataLio.UI
             if (App.VerificarHorario(out mensaje))
             {
                 await DisplayAlert("Atención", mensaje, "Entendido");
-                await App.Master.NavigateFromMenu(0);
+                await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
             }
             else
             {

@@ -19,6 +19,7 @@ using Acr.UserDialogs;
 using System.Collections.ObjectModel;
 using BrataLio.Service;
 using BrataLio.Lenguaje;
+using BrataLio.Domain.Enums;
 
 namespace BrataLio.UI
 {
@@ -591,7 +592,7 @@ namespace BrataLio.UI
                     Device.BeginInvokeOnMainThread(async () => {
                         TimerIni = false;
                         await DisplayAlert("Atención", mensaje, "Entendido");
-                        await App.Master.NavigateFromMenu(0);
+                        await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
                         return;
                     });
                 }
@@ -1862,7 +1863,7 @@ namespace BrataLio.UI
             if (App.VerificarHorario(out mensaje))
             {
                 await DisplayAlert("Atención", mensaje, "Entendido");
-                await App.Master.NavigateFromMenu(0);
+                await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
             }
             else
             {
@@ -1998,7 +1999,7 @@ namespace BrataLio.UI
             if (App.VerificarHorario(out mensaje))
             {
                 await DisplayAlert("Atención", mensaje, "Entendido");
-                await App.Master.NavigateFromMenu(0);
+                await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
             }
             else
             {

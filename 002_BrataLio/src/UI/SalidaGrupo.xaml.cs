@@ -16,6 +16,7 @@ using System.Timers;
 using Acr.UserDialogs;
 using ZXing.Net.Mobile.Forms;
 using ZXing;
+using BrataLio.Domain.Enums;
 
 namespace BrataLio.UI
 {
@@ -156,7 +157,7 @@ namespace BrataLio.UI
                 {
                     aTimer.Stop();
                     await DisplayAlert("Atención", mensaje, "Entendido");
-                    await App.Master.NavigateFromMenu(0);
+                    await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
                 }
                 else
                 {
@@ -212,7 +213,7 @@ namespace BrataLio.UI
             {
                 aTimer.Stop();
                 await DisplayAlert("Atención", mensaje, "Entendido");
-                await App.Master.NavigateFromMenu(0);
+                await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
             }
             else
             {
@@ -262,7 +263,7 @@ namespace BrataLio.UI
                 {
                     aTimer.Stop();
                     await DisplayAlert("Atención", mensaje, "Entendido");
-                    await App.Master.NavigateFromMenu(0);
+                    await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
                 }
                 else
                 {
@@ -305,7 +306,7 @@ namespace BrataLio.UI
                 {
                     aTimer.Stop();
                     await DisplayAlert("Atención", mensaje, "Entendido");
-                    await App.Master.NavigateFromMenu(0);
+                    await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
                 }
                 else
                 {
@@ -360,7 +361,7 @@ namespace BrataLio.UI
                 {
                     aTimer.Stop();
                     await DisplayAlert("Atención", mensaje, "Entendido");
-                    await App.Master.NavigateFromMenu(0);
+                    await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
                 }
                 else
                 {
@@ -455,7 +456,7 @@ namespace BrataLio.UI
             {
                 aTimer.Stop();
                 await DisplayAlert("Atención", mensaje, "Entendido");
-                await App.Master.NavigateFromMenu(0);
+                await App.Master.NavigateFromMenu((int)Tipos.Bienvenido);
             }
             else
             {

@@ -235,12 +235,12 @@ namespace BrataLio.ViewModel
 
                         // Modes 1 and 0x81 count as body mode. The warning is shown only once a
                         // temperature has been stored.
-                        if (ModoDeLectura != 1 && ModoDeLectura != 0x81 && Temperatura != 0.0f)
+                        if (ModoDeLectura != TermometroModel.ML_BODY && ModoDeLectura != 0x81 && Temperatura != 0.0f)
                         {
                             return "Por favor cambie el modo de lectura del K3 a Body";
                         }
 
-                        if ((ModoDeLectura == 1 || ModoDeLectura == 0x81) && Temperatura > 0.0f)
+                        if ((ModoDeLectura == TermometroModel.ML_BODY || ModoDeLectura == 0x81) && Temperatura > 0.0f)
                         {
                             return "0";
                         }
