@@ -52,7 +52,7 @@ namespace BrataLio.UI
                      ZonaHoraria = DatosGeo.ZonaHoraria;
                     // Status 2 maps to "Entregado" in ObtenEstadoHistorial, so only handed-over
                     // processes are fetched.
-                    int[] Status = new int[] { 2 };
+                    int[] Status = new int[] { (int)ProcesoEntregaStatus.Entregado };
                     var PrmAlumnosAEntregar = await DatosCuentaHelper.ObtenParametrosAlumnosAEntregar(ColegioID, PuertaID, DateTime.Now, Status,ZonaHoraria);
                     RecipienteGenerico<List<ProcesoEntrega>> Rrec = await ServidorRecursos.ObtenAlumnosAEntregarAsync(VariablesGlobales.State.DatosGen.TokenServer, PrmAlumnosAEntregar);
                     if (Rrec.SinError)
@@ -140,7 +140,7 @@ namespace BrataLio.UI
                     if (Item.Alumno == AlumnoID)
                     {
                         Item.GuardiaCancelo = Convert.ToInt64(VariablesGlobales.State.DatosActuales.Persona.Id);
-                        Item.Status = 1;
+                        Item.Status = (short)ProcesoEntregaStatus.EnPerimetro;
                         ListaDesformatear.Add(Item);
                     }
                 }

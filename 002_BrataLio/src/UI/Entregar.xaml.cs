@@ -874,7 +874,7 @@ namespace BrataLio.UI
                     // iItemIndexSel comes from DatosModulo but is used on ListaProcesoEntrega.
                     // Both lists must stay the same length and in the same order, or the wrong
                     // student gets marked.
-                    ListaProcesoEntrega[iItemIndexSel].Status = 2;
+                    ListaProcesoEntrega[iItemIndexSel].Status = (short)ProcesoEntregaStatus.Entregado;
                     DatosModulo[iItemIndexSel].Entregando = false;
                     DatosModulo[iItemIndexSel].IsBusyVisible = true;
 
@@ -1027,7 +1027,7 @@ namespace BrataLio.UI
                 List<ProcesoEntrega> ListaParaEntregar = new List<ProcesoEntrega>();
                 foreach (ProcesoEntrega aEntregar in ListaProcesoEntrega)
                 {
-                    if (aEntregar.Status == 2)
+                    if (aEntregar.Status == (short)ProcesoEntregaStatus.Entregado)
                     {
                         aEntregar.Entrgo = System.Convert.ToInt32(VariablesGlobales.State.DatosActuales.Persona.Id);
                         ListaParaEntregar.Add(aEntregar);
@@ -1101,7 +1101,7 @@ namespace BrataLio.UI
 
             // Status 1 is what the screen lists as waiting. The history uses 2 (entregado) and 3
             // (cancelado) with the same parameter builder.
-            Dictionary<string, object> oParams = await DatosCuentaHelper.ObtenParametrosAlumnosAEntregar(sColegio, iPuertaEscogida, DateTime.Now, new int[] { 1 }, sTimeZone);
+            Dictionary<string, object> oParams = await DatosCuentaHelper.ObtenParametrosAlumnosAEntregar(sColegio, iPuertaEscogida, DateTime.Now, new int[] { (int)ProcesoEntregaStatus.EnPerimetro }, sTimeZone);
 
                 var alumnosX = await ServidorRecursos.ObtenAlumnosAEntregarAsync(VariablesGlobales.State.DatosGen.TokenServer, oParams);
                 string sStatus = JsonConvert.SerializeObject(oParams);
@@ -1231,18 +1231,18 @@ namespace BrataLio.UI
                     sTimeZone = oGeocerca.ZonaHoraria;
                 }
 
-                int[] arrscStatus = { 2, 3 };
+                int[] arrscStatus = { (int)ProcesoEntregaStatus.Entregado, (int)ProcesoEntregaStatus.Cancelado };
 
                 switch (PickHistorial.SelectedIndex)
                 {
                     case 0:
-                        arrscStatus = new int[] { 2, 3 };
+                        arrscStatus = new int[] { (int)ProcesoEntregaStatus.Entregado, (int)ProcesoEntregaStatus.Cancelado };
                         break;
                     case 1:
-                        arrscStatus = new int[] { 2 };
+                        arrscStatus = new int[] { (int)ProcesoEntregaStatus.Entregado };
                         break;
                     case 2:
-                        arrscStatus = new int[] { 3 };
+                        arrscStatus = new int[] { (int)ProcesoEntregaStatus.Cancelado };
                         break;
                 }
 

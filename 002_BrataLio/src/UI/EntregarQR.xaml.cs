@@ -252,7 +252,7 @@ namespace BrataLio.UI
                 ZonaHoraria = geocerca.ZonaHoraria;
             }
             // Only status 2 is requested, the code for students already handed over.
-            int[] status = { 2 }; // Para alumnos ya entregados.
+            int[] status = { (int)ProcesoEntregaStatus.Entregado }; // Para alumnos ya entregados.
 
             Dictionary<string, object> datosSolicitud = await DatosCuentaHelper
                 .ObtenParametrosAlumnosAEntregar(strPortal, strPuntoEntregaID,

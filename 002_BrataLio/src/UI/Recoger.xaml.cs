@@ -1020,7 +1020,7 @@ namespace BrataLio.UI
             {
                 // Entries already at status 2 are left as they are, so a later position fix never
                 // overwrites them.
-                if (lAlumnos[Posicion].Status != 2)
+                if (lAlumnos[Posicion].Status != (short)ProcesoEntregaStatus.Entregado)
                 {
                     lAlumnos[Posicion].Status = (short)Estado;
                     lAlumnos[Posicion].TutorPosicion = Ubicacion;
@@ -1120,12 +1120,12 @@ namespace BrataLio.UI
                                         // A child the server reports with status 2 while the
                                         // screen shows "Entregado" is sent back as status 1 and
                                         // shown as started again.
-                                        if ((unAlumno.Status == 2) && DatosModulo[pos].EstadoDescripcion == "Entregado")
+                                        if ((unAlumno.Status == (short)ProcesoEntregaStatus.Entregado) && DatosModulo[pos].EstadoDescripcion == "Entregado")
                                         {
-                                            DatosModulo[pos].Status = (int)StatusEntegaAStatusAlumno(1);
+                                            DatosModulo[pos].Status = (int)StatusEntegaAStatusAlumno((short)ProcesoEntregaStatus.EnPerimetro);
                                             DatosModulo[pos].EstadoDescripcion = EstadoDescripcion(DatosModulo[pos].Status);
                                             DatosModulo[pos].SwitchVisible = "True";
-                                            unAlumno.Status = 1;
+                                            unAlumno.Status = (short)ProcesoEntregaStatus.EnPerimetro;
                                         }
                                     }
                                 }
@@ -1513,9 +1513,9 @@ namespace BrataLio.UI
                     {
                         if (Convert.ToInt64(DatosModulo[pos].ID) == unAlumnoRetornado.Alumno)
                         {
-                            if ((unAlumnoRetornado.Status == 1) && DatosModulo[pos].EstadoDescripcion == "Entregado")
+                            if ((unAlumnoRetornado.Status == (short)ProcesoEntregaStatus.EnPerimetro) && DatosModulo[pos].EstadoDescripcion == "Entregado")
                             {
-                                DatosModulo[pos].Status = (int)StatusEntegaAStatusAlumno(1);
+                                DatosModulo[pos].Status = (int)StatusEntegaAStatusAlumno((short)ProcesoEntregaStatus.EnPerimetro);
                                 DatosModulo[pos].EstadoDescripcion = EstadoDescripcion(DatosModulo[pos].Status);
                                 DatosModulo[pos].SwitchVisible = "True";
                                 int indice = lAlumnos.FindIndex(x => x.Alumno == unAlumnoRetornado.Alumno);
@@ -1569,10 +1569,10 @@ namespace BrataLio.UI
                             // Reverts a child the screen shows as delivered when the server still
                             // reports status 1 for it. It becomes started again, its switch is
                             // shown, and the server entry replaces the local one in lAlumnos.
-                            if ((unAlumnoRetornado.Status == 1) && DatosModulo[pos].EstadoDescripcion == "Entregado")
+                            if ((unAlumnoRetornado.Status == (short)ProcesoEntregaStatus.EnPerimetro) && DatosModulo[pos].EstadoDescripcion == "Entregado")
                             {
                                 tEspera = 2000;
-                                DatosModulo[pos].Status = (int)StatusEntegaAStatusAlumno(1);
+                                DatosModulo[pos].Status = (int)StatusEntegaAStatusAlumno((short)ProcesoEntregaStatus.EnPerimetro);
                                 DatosModulo[pos].EstadoDescripcion = EstadoDescripcion(DatosModulo[pos].Status);
                                 DatosModulo[pos].SwitchVisible = "True";
                                 int indice = lAlumnos.FindIndex(x => x.Alumno == unAlumnoRetornado.Alumno);

@@ -397,7 +397,7 @@ namespace BrataLio.UI
                         }
                     }
 
-                    var parameters = await DatosCuentaHelper.ObtenParametrosAlumnosAEntregar(colegio, "", DateTime.Now, new[] { 1 }, ZonaHoraria);
+                    var parameters = await DatosCuentaHelper.ObtenParametrosAlumnosAEntregar(colegio, "", DateTime.Now, new[] { (int)ProcesoEntregaStatus.EnPerimetro }, ZonaHoraria);
                     // The group key is added after the helper builds the common parameters,
                     // narrowing the request to the selected group.
                     parameters.Add("Grupo", gruposfiltrados[Grupo].Clave);
