@@ -67,10 +67,7 @@ namespace BrataLio.Droid
                 var mensaje = JsonConvert.DeserializeObject<MobilPushData>(json);
                 if (mensaje != null)
                 {
-                    // The parameter bag is cast to a string-keyed dictionary, so the deserialized
-                    // Parametros value must really be that type or the cast throws and the message
-                    // is dropped.
-                    var pendingIntent = ObtenerPendingIntent((Dictionary<string, object>)mensaje.Parametros, (Core.TipoModulo)mensaje.TipoModulo);
+                    var pendingIntent = ObtenerPendingIntent(mensaje.Parametros, (Core.TipoModulo)mensaje.TipoModulo);
                     CrearNotificacion(mensaje.Titulo, mensaje.Mensaje, pendingIntent);
                 }
             }

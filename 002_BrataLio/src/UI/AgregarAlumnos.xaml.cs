@@ -136,7 +136,7 @@ namespace BrataLio.UI
                     Dictionary<string, object> Filtros = new Dictionary<string, object>();
                     Filtros.Add("Colegio", VariablesGlobales.State.DatosGen.TokenServer.Payload.colegio);
                     Filtros.Add("Filtro", BuscaPersona.Text);
-                    Filtros.Add("TipoUsuario", (int)TipoUsuario.Alumno);
+                    Filtros.Add("TipoUsuario", TipoUsuario.Alumno);
                     Filtros.Add("Modo", "Biosafe");
 
                     var personas = await ServidorRecursos.ObtenBusquedaPersona(VariablesGlobales.State.DatosGen.TokenServer, Filtros);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using Newtonsoft.Json;
 using Plugin.Segmented.Event;
 using ResourceAPI.Entidades;
 using Rg.Plugins.Popup.Extensions;
@@ -281,7 +280,7 @@ namespace BrataLio.UI
             // AgregarBAsistencia; subtracting 1 gives the index into DataRAsistencia.Asistencia.
             // Row 0 is the header, so row 3 maps to student index 2.
             int indiceAlumno = Convert.ToInt32((sender as Plugin.Segmented.Control.SegmentedControl).MinimumWidthRequest) - 1;
-            int valor = ((SegmentSelectEventArgs)e).NewValue;
+            int valor = e.NewValue;
             // -1 means nothing is selected, so the model is left unchanged.
             if (valor != -1)
             {
@@ -410,7 +409,6 @@ namespace BrataLio.UI
             {
                 Dictionary<string, object> dParams = await DatosCuentaHelper.ObtenParametrosGuardarRegistroDeAsistencia(VariablesGlobales.State.DatosGen.TokenServer.Payload.colegio, DataRAsistencia);
                 RecipienteGenerico<bool> vpdata = await ServidorRecursos.GuardarRegistroDeAsistencia(VariablesGlobales.State.DatosGen.TokenServer, dParams);
-                string mJsonObject = JsonConvert.SerializeObject(dParams);
                 // The loading indicator is hidden on every path before an alert is shown, so it
                 // never stays over the dialog.
                 if (vpdata.SinError)

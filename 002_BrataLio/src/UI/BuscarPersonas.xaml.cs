@@ -293,7 +293,6 @@ namespace BrataLio.UI
                     var dParams = await DatosCuentaHelper.ObtenParametrosFlujo(VariablesGlobales.State.DatosGen.TokenServer.Payload.colegio, alumno.Id, Configuracion.ConfiguracionBSE, true);
 
                     RecipienteGenerico<FlujoBSE> resultado = await ServidorRecursos.ObtenFlujo(VariablesGlobales.State.DatosGen.TokenServer, dParams);
-                    string j = JsonConvert.SerializeObject(dParams);
 
                     if (resultado.SinError)
                     {

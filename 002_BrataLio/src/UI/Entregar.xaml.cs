@@ -1104,7 +1104,6 @@ namespace BrataLio.UI
             Dictionary<string, object> oParams = await DatosCuentaHelper.ObtenParametrosAlumnosAEntregar(sColegio, iPuertaEscogida, DateTime.Now, new int[] { (int)ProcesoEntregaStatus.EnPerimetro }, sTimeZone);
 
                 var alumnosX = await ServidorRecursos.ObtenAlumnosAEntregarAsync(VariablesGlobales.State.DatosGen.TokenServer, oParams);
-                string sStatus = JsonConvert.SerializeObject(oParams);
                 if (alumnosX.SinError)
                 {
                     if(mostrarBanderas)
@@ -1250,7 +1249,6 @@ namespace BrataLio.UI
 
                 Dictionary<string, object> oParams = await DatosCuentaHelper.ObtenParametrosAlumnosAEntregar(sColegio, iPuertaEscogida, DateTime.Now, arrscStatus, sTimeZone);
 
-                string sTmp = JsonConvert.SerializeObject(oParams);
 
                 var alumnosX = await ServidorRecursos.ObtenAlumnosAEntregarAsync(VariablesGlobales.State.DatosGen.TokenServer, oParams);
                 if (alumnosX.SinError)

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using BrataLio.Core;
 using ResourceAPI.Entidades;
 using BrataLio.Service;
-using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -126,7 +125,6 @@ namespace BrataLio.UI
 
 					Dictionary<string, object> ddParams = await DatosCuentaHelper.ObtenParametrosHistorial(VariablesGlobales.State.DatosGen.TokenServer.Payload.colegio, IdPersona, VariablesGlobales.State.DatosActuales.Configuracion.Variables["ZonaHoraria"]);
 					RecipienteGenerico<List<PersonaIngreso>> recipiente = await ServidorRecursos.ObtenHistorialIngreso(VariablesGlobales.State.DatosGen.TokenServer, ddParams);
-					string json = JsonConvert.SerializeObject(ddParams);
 					if (recipiente.SinError)
 					{
 						Historial = recipiente.Data;

@@ -48,11 +48,11 @@ namespace BrataLio.UI
             // Each button takes 80% of the main page width and 20% of its height, with 10% side
             // margins. For example, an 800 x 1000 page gives buttons of 640 x 200 with 80-unit
             // margins.
-            double width1 = ((VisualElement)App.Current.MainPage).Width * 0.20;
-            double width2 = ((VisualElement)App.Current.MainPage).Width - width1;
-            double height2 = ((VisualElement)App.Current.MainPage).Height * 0.80;
-            double height1 = ((VisualElement)App.Current.MainPage).Height - height2;
-            double margen = ((VisualElement)App.Current.MainPage).Width * 0.10;
+            double width1 = App.Current.MainPage.Width * 0.20;
+            double width2 = App.Current.MainPage.Width - width1;
+            double height2 = App.Current.MainPage.Height * 0.80;
+            double height1 = App.Current.MainPage.Height - height2;
+            double margen = App.Current.MainPage.Width * 0.10;
 
             btnPuntoControl.HeightRequest = height1;
             btnPuntoControl.WidthRequest = width2;

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Newtonsoft.Json;
 using BrataLio.Core;
 using Acr.UserDialogs;
 using System.Threading.Tasks;
@@ -344,7 +343,6 @@ namespace BrataLio.UI
                 var ddParams = await DatosCuentaHelper.ObtenParametrosGuardarPersona(
                     VariablesGlobales.State.DatosGen.TokenServer.Payload.colegio, new_persona, chBoxQR.IsChecked);
                 var recipiente = await ServidorRecursos.GuardarPersona(VariablesGlobales.State.DatosGen.TokenServer, ddParams);
-                string json = JsonConvert.SerializeObject(ddParams);
                 if (recipiente.SinError)
                 {
                     string titulo = "Aviso", mensaje = "Se guardó registro exitosamente", boton = "Entendido";

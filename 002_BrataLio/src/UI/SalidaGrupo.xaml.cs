@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 using ResourceAPI.Entidades;
 using static BrataLio.Core.VariablesGlobales;
 using Plugin.DeviceInfo;
-using Newtonsoft.Json;
 using ZXing.Mobile;
 using BrataLio.Core;
 using BrataLio.Service;
@@ -407,7 +406,6 @@ namespace BrataLio.UI
                     var respuesta = await ServidorRecursos.ObtenAlumnosAEntregarAsync(_datosGen.TokenServer, parameters);
 
 
-                    var json = JsonConvert.SerializeObject(parameters);
 
                     if (respuesta.SinError)
                     {
@@ -473,7 +471,6 @@ namespace BrataLio.UI
 
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    var json = JsonConvert.SerializeObject(DatosAlumnos);
                     var respuesta = await ServidorRecursos.ActualizaProcesoEntregaAsync(DatosAlumnos, VariablesGlobales.State.DatosGen.TokenServer);
 
                     if (respuesta.SinError)

@@ -305,7 +305,6 @@ namespace BrataLio.UI
                 );
 
             // The serialized form is not sent; the request passes parametros directly.
-            var jsonversion = JsonConvert.SerializeObject(parametros);
 
             RecipienteGenerico<bool> respuesta = await ServidorRecursos.GuardarCuestionario(VariablesGlobales.State.DatosGen.TokenServer, parametros);
 

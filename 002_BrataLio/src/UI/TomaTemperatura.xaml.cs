@@ -125,7 +125,7 @@ namespace BrataLio.UI
 
                 if (!string.IsNullOrEmpty(eTemperatura.Text))
                 {
-                    if ((double.TryParse(eTemperatura.Text, out double lectura) && lectura > (double)Flujo.TempRangoBajo && lectura < (double)Flujo.TempRangoAlto)
+                    if ((double.TryParse(eTemperatura.Text, out double lectura) && lectura > Flujo.TempRangoBajo && lectura < Flujo.TempRangoAlto)
                         )
                     {
                         // Admission is decided separately from the valid range: a reading inside
@@ -159,7 +159,6 @@ namespace BrataLio.UI
                                 Configuracion.ConfiguracionBSE.PersonaNotificarIngreso, Flujo.DestinatarioE, Flujo.DestinatarioP);// Enviamos el id del colegio y los datos a guardar
 
                             var R = await ServidorRecursos.GuardarPersonaIngreso(VariablesGlobales.State.DatosGen.TokenServer, dParams);
-                            var JSON = Newtonsoft.Json.JsonConvert.SerializeObject(dParams);
 
                             if (R.SinError)
                             {

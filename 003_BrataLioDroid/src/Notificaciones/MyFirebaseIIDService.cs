@@ -31,7 +31,7 @@ namespace BrataLio.Droid.Notificaciones
             // segun nuesto caso.
 
             //  Para Android Oreo +
-            if ((int)Build.VERSION.SdkInt < 26)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 return;
             }

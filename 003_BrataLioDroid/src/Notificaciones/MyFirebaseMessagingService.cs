@@ -58,9 +58,7 @@ namespace BrataLio.Droid.Notificaciones
           
             // A random request code keeps each notification's pending intent and extras separate;
             // OneShot lets it fire only once.
-            var pendingIntent = PendingIntent.GetActivity(this, new System.Random().Next(), intent, PendingIntentFlags.OneShot);
-                
-            return pendingIntent;
+            return PendingIntent.GetActivity(this, new System.Random().Next(), intent, PendingIntentFlags.OneShot);
         }
 
         // Builds the notification in one of three ways depending on the API level, then wakes the
@@ -164,7 +162,7 @@ namespace BrataLio.Droid.Notificaciones
             var isScreenOn = false;
 
             // IsInteractive exists from API 20; older versions only have IsScreenOn.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 20)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.KitkatWatch)
             {
                 isScreenOn = pm.IsInteractive;
             }
