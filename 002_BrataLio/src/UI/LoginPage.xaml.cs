@@ -112,11 +112,11 @@ namespace BrataLio.UI
 
             if (Device.Idiom.Equals("iOS"))
             {
-                //CROSS-48 mejor visualización en iOS (mostrar fondo en zona segura)
+                //mejor visualización en iOS (mostrar fondo en zona segura)
                 On<iOS>().SetUseSafeArea(true);
                 //-fin
 
-                //CROSS-60 mejor visualización en iOS (mostrar Title en zona segura)
+                //mejor visualización en iOS (mostrar Title en zona segura)
                 this.On<iOS>().SetLargeTitleDisplay(LargeTitleDisplayMode.Never);
 
                 Thickness Margin = On<iOS>().SafeAreaInsets();
@@ -295,7 +295,7 @@ namespace BrataLio.UI
                 VariablesGlobales.IdChat = "-10";
                 // Operaciones is not awaited. This handler returns at once, and the loading dialog
                 // stays up until Operaciones hides it on each exit path.
-                Operaciones(); //CROSS - 359
+                Operaciones();
             }
             else
             {
@@ -303,7 +303,7 @@ namespace BrataLio.UI
             }
         }
 
-        //CROSS - 359 Metodo donde se llaman las Operaciones necesarias para iniciar la aplicacion
+        //Metodo donde se llaman las Operaciones necesarias para iniciar la aplicacion
         async void Operaciones()
         {
             // This is set only when the first token request fails and the server reports the
@@ -333,7 +333,7 @@ namespace BrataLio.UI
             }
             else if ((rL == ResLogin.ErrorInesperado || rL == ResLogin.CuentaInexistente))
             {
-                //* operaciones correctas CROSS - 359
+                //* operaciones correctas
                 try
                 {
                     if (HabilitarAlertasDePrueba) await DisplayAlert("LP395", "Inicia creación de cuenta...", AppIdioma.Entendido);
@@ -520,13 +520,13 @@ namespace BrataLio.UI
                     Configuracion.PuertaEscogidaID = "";
                     Configuracion.NombrePuertaEscogida = "";
                     Configuracion.PosPuertaEscogida = 0;
-                    if (tuvio) //CROSS - 359
+                    if (tuvio)
                     {
                         try
                         {
                             if (HabilitarAlertasDePrueba) await DisplayAlert("LP646", "Mostrar página principal.", AppIdioma.Entendido);
 
-                            //CROSS-55 AutenticacionDobleFactor
+                            //AutenticacionDobleFactor
                             bool Mostrar = false;
                             // .Result blocks this thread until the parameters are built. They need
                             // the institution from the token payload and the current person's Id,
@@ -551,10 +551,9 @@ namespace BrataLio.UI
                             }
                             else
                             {
-                                //CROSS -395
                                 ilm.ShowMainPage();
                             }
-                            //fin CROSS-55
+                            //fin AutenticacionDobleFactor
                         }
                         catch(Exception exp)
                         {
@@ -582,7 +581,7 @@ namespace BrataLio.UI
         /// failure it hides the loading dialog, alerts the user and clears the password so they can
         /// retype it.
         /// </summary>
-        async Task<ResLogin> CrearCuenta(ResLogin rL) //CROSS - 359
+        async Task<ResLogin> CrearCuenta(ResLogin rL)
         {
             if (Device.RuntimePlatform.Equals("iOS"))
             {
