@@ -345,10 +345,10 @@ namespace BrataLio.UI
 
                         if (resultado.Data.PedirCuestionario != null)
                         {
-                            // TipoUsuario 50 is a student; with SoloTutorRespondeCuestionarioAlumno
+                            // A student (TipoUsuario.Alumno); with SoloTutorRespondeCuestionarioAlumno
                             // set, only the tutor answers a student's questionnaire and only the
                             // alert is shown.
-                            bool esAlumno = resultado.Data.TipoUsuario == 50;
+                            bool esAlumno = resultado.Data.TipoUsuario == TipoUsuario.Alumno;
 
                             bool PuedeContestar = !(esAlumno && Configuracion.ConfiguracionBSE.SoloTutorRespondeCuestionarioAlumno);
                             

@@ -408,7 +408,7 @@ namespace BrataLio.UI
                             {
                                 //valida cuestionario
                                 //obtener quién responde el cuestionario
-                                var EsAlumno = resultado.Data.TipoUsuario == 50;
+                                var EsAlumno = resultado.Data.TipoUsuario == TipoUsuario.Alumno;
                                 // A user of type 50 is treated as a student. When the setting
                                 // reserves the questionnaire for the tutor, a student cannot
                                 // answer it here and only sees the notice.
