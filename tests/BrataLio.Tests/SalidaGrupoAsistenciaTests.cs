@@ -82,6 +82,13 @@ namespace BrataLio.Tests
             s.Ejecutar("pick pTipo Grupo");
             Assert.Contains("Label: Presencial", s.Ejecutar("pick PGrupo Primero A"));
             s.Ejecutar("toggle Check#1");
+            // Con el grupo elegido, pasar a Clase sin elegir clase deja Capturar inactivo; al
+            // volver a Grupo, con el grupo aún elegido, se activa otra vez.
+            s.Ejecutar("pick pTipo Clase");
+            string sinClase = s.Ejecutar("tap Capturar");
+            Assert.Contains("«Capturar» está inactivo", sinClase);
+            Assert.DoesNotContain("[Error]", sinClase);
+            s.Ejecutar("pick pTipo Grupo");
             s.Ejecutar("pick PFecha 2025-10-01");
             s.Ejecutar("pick PSesion 2"); // índice 2: la sesión 3
             string lista = s.Ejecutar("tap Capturar");
@@ -105,6 +112,7 @@ namespace BrataLio.Tests
             string otraVez = s.Ejecutar("tap Capturar");
             Assert.Contains("Segmentos: 0:P | 1:R * | 2:FJ | 3:FI", otraVez);
             Assert.Contains("Segmentos segmented: 0:P | 1:R | 2:FJ | 3:FI *", otraVez);
+
         }
 
         [Fact]
