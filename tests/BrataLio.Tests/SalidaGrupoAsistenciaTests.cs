@@ -113,6 +113,14 @@ namespace BrataLio.Tests
             Assert.Contains("Segmentos: 0:P | 1:R * | 2:FJ | 3:FI", otraVez);
             Assert.Contains("Segmentos segmented: 0:P | 1:R | 2:FJ | 3:FI *", otraVez);
 
+            // En otra sesión sin marcas guardadas, la fila que no se toca muestra P y se guarda como P (0).
+            s.Ejecutar("back");
+            s.Ejecutar("pick PSesion 0");
+            Assert.Contains("Segmentos: 0:P * | 1:R | 2:FJ | 3:FI", s.Ejecutar("tap Capturar"));
+            s.Ejecutar("pick Segmentos#2 FI");
+            Assert.Contains("[Alerta] Guardado:", s.Ejecutar("tap Guardar"));
+            s.Ejecutar("answer Entendido");
+            Assert.Equal(new int?[] { 0, 3 }, Estado.Asistencias.Single(a => a.Sesion == 1).Asistencia.Select(a => a.Asistencia));
         }
 
         [Fact]
