@@ -127,6 +127,19 @@ namespace BrataLio.Tests
         }
 
         [Fact]
+        public void IniciarSinPuertaElegidaNiListaCargadaNoRompeLaPagina()
+        {
+            var s = new Sesion();
+            s.Iniciar();
+            InicioSesionTests.Entra(s, "guardia", "guardia123");
+            s.Ejecutar("tap Entregar alumnos");
+            s.Ejecutar("answer Cancelar");
+            string r = s.Ejecutar("tap Iniciar");
+            Assert.StartsWith("== InicioPage > Entregar", r);
+            Assert.DoesNotContain("[Error]", r);
+        }
+
+        [Fact]
         public void QRQueNoEsDeNadie_LoDiceYSigueEscaneando()
         {
             var s = Guardia();
