@@ -126,6 +126,30 @@ namespace BrataLio.Tests
         }
 
         [Fact]
+        public void CambiarAUnaCuentaDesvinculadaLoAvisaYLaListaSigueMostrandoLasDemas()
+        {
+            var s = Arranca("desvinculada");
+            Entra(s, "padre", "padre123");
+            foreach (var (usuario, clave) in new[] { ("guardia", "guardia123"), ("docente", "docente123") })
+            {
+                s.Ejecutar("pick ListViewMenu Mis cuentas");
+                s.Ejecutar("tap Agregar cuenta");
+                Entra(s, usuario, clave);
+            }
+            Assert.Contains("1. Pedro Castillo Ruiz", s.Ejecutar("pick ListViewMenu Mis cuentas"));
+            // El servidor desvincula al guardia: al elegirlo lo avisa, la lista se vuelve a cargar y
+            // sigue mostrando al padre, que se puede elegir.
+            lock (Estado.Cerrojo) foreach (var r in Estado.Registros.Values.Where(r => r.Usuario == "guardia")) r.Cuenta.Status = 0;
+            string tras = s.Ejecutar("pick ListViewCuentas Pedro Castillo Ruiz");
+            Assert.Contains("[Aviso] La cuenta fue desvinculada", tras);
+            Assert.Contains("0. Jorge Ramírez Soto", tras);
+            Assert.DoesNotContain("[Error]", tras);
+            string cambio = s.Ejecutar("pick ListViewCuentas Jorge Ramírez Soto");
+            Assert.StartsWith("== InicioPage > MenuPage", cambio);
+            Assert.Equal("1001", VariablesGlobales.State.DatosGen.TokenServer.Payload.sub);
+        }
+
+        [Fact]
         public void J13_BorrarLaCuentaActualLlevaAlLoginYElSiguienteArranqueNoEntra()
         {
             var s = Arranca("actual");
