@@ -54,6 +54,27 @@ namespace BrataLio.Tests
         }
 
         [Fact]
+        public void CuentaGuardadaDesvinculadaQueNoSePuedeVolverACrearSeQuedaEnElLogin()
+        {
+            var s = Arranca("desvinculada");
+            Entra(s, "padre", "padre123");
+            s.Ejecutar("pick ListViewMenu Cerrar sesión");
+            Assert.StartsWith("== LoginPage ==", s.Ejecutar("answer Cerrar sesión"));
+            // En el servidor la cuenta quedó desvinculada y con otra contraseña: volver a crearla falla.
+            lock (Servidor.Estado.Cerrojo)
+            {
+                foreach (var r in Servidor.Estado.Registros.Values) r.Cuenta.Status = 0;
+                Servidor.Estado.D.Cuentas.Find(c => c.Usuario == "padre").Password = "nueva123";
+            }
+            Assert.Contains("[Alerta] Atención: Datos de inicio de sesión incorrectos.", Entra(s, "padre", "padre123"));
+            string tras = s.Ejecutar("answer Verificar");
+            // Sin seguir a descargar, guardar y mostrar la página principal.
+            Assert.StartsWith("== LoginPage ==", tras);
+            Assert.DoesNotContain("[Alerta]", tras);
+            Assert.DoesNotContain("[Error]", tras);
+        }
+
+        [Fact]
         public void J1_CadaRolLlegaASuMenu_ContrasenaMalaYCampoVacioSeQuedanEnLogin()
         {
             foreach (var (usuario, clave, suya, ajena) in new[]
