@@ -1,4 +1,4 @@
-// Pruebas del trabajo J7 (el guardia entrega alumnos a sus tutores: Entregar con su lista, voz, mapa e
+// Pruebas de la entrega de alumnos (el guardia entrega alumnos a sus tutores: Entregar con su lista, voz, mapa e
 // historia; EntregarQR por QR; BuscarPersonas y EntregarNombre por nombre; Entregar_det; DeshacerEntregas)
 // por el anfitrión (Sesion) como guardia, contra el servidor sustituto.
 using System;
@@ -41,7 +41,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J7_PorQRElTutorQueLlegaRecogeALosAlumnosQueEstanEnElColegio()
+        public void PorQRElTutorQueLlegaRecogeALosAlumnosQueEstanEnElColegio()
         {
             lock (Cerrojo)
             {

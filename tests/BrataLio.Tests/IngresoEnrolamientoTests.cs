@@ -1,5 +1,5 @@
-// Pruebas de los trabajos J9 (recibir personas en un punto de control, con cuestionario y
-// termómetro USB) y J10 (enrolar a una persona externa con foto y alumnos ligados), por el anfitrión
+// Pruebas de recibir personas en un punto de control (con cuestionario y termómetro USB) y de
+// enrolar a una persona externa con foto y alumnos ligados, por el anfitrión
 // (Sesion) como guardia, contra el servidor sustituto.
 using System;
 using System.Collections.Generic;
@@ -66,7 +66,7 @@ namespace BrataLio.Tests
         static List<PersonaIngreso> IngresosDe(long persona) { lock (Cerrojo) return Ingresos.Where(i => i.Persona == persona).ToList(); }
 
         [Fact]
-        public void J9_QRCuestionarioYTermometroRegistranElIngresoQueSaleEnSuHistorial()
+        public void QRCuestionarioYTermometroRegistranElIngresoQueSaleEnSuHistorial()
         {
             var s = Guardia("Recibir personas");
             Assert.Contains("Label miPuntoControl: Puerta principal", PuntoControl(s, 0, 0));
@@ -91,7 +91,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J9_ThermoDockConSensorYFiebrePorNombre_ElSiguienteIntentoSeDeniega()
+        public void ThermoDockConSensorYFiebrePorNombre_ElSiguienteIntentoSeDeniega()
         {
             var s = Guardia("Recibir personas");
             // ThermoDock pide configurarse: Configurar tapa el popup, enciende el sensor y la lectura
@@ -184,7 +184,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J10_EnrolaConFotoYAlumnoLigado_RevisaCamposYLuegoLaHallaComoHomonimo()
+        public void EnrolaConFotoYAlumnoLigado_RevisaCamposYLuegoLaHallaComoHomonimo()
         {
             var s = Guardia("Enrolamiento");
             string vacio = s.Ejecutar("tap Confirmar");

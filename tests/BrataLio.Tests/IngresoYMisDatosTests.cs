@@ -1,5 +1,5 @@
-// Pruebas de los trabajos J4 (cuestionario preingreso), J5 (historial de entrada) y J12 (mis datos y
-// QR) por el anfitrión (stubs/Host, Sesion), contra el servidor sustituto (ServidorPrueba).
+// Pruebas del cuestionario preingreso, el historial de entrada y mis datos (y QR) por el anfitrión
+// (stubs/Host, Sesion), contra el servidor sustituto (ServidorPrueba).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -37,7 +37,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J4_TutorEligeAlumnoFaltaUnaRespuestaLuegoContestaYEntra()
+        public void TutorEligeAlumnoFaltaUnaRespuestaLuegoContestaYEntra()
         {
             var s = Entra("padre", "padre123");
             Assert.Contains("2. Ramírez Méndez Luis · Alumno", s.Ejecutar("tap Cuestionario preingreso"));
@@ -63,7 +63,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J4_UnaRespuestaDistintaNiegaElPaseYSinCuestionarioPendienteVaABienvenida()
+        public void UnaRespuestaDistintaNiegaElPaseYSinCuestionarioPendienteVaABienvenida()
         {
             var s = Entra("padre", "padre123");
             s.Ejecutar("tap Cuestionario preingreso");
@@ -88,7 +88,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J5_HistorialDelAlumnoMuestraElIngresoRegistrado()
+        public void HistorialDelAlumnoMuestraElIngresoRegistrado()
         {
             RegistraIngreso(2001, true);
             var s = Entra("padre", "padre123");
@@ -101,7 +101,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J12_DatosDelAlumnoConFotoYQR_EnviarQRPorCorreo()
+        public void DatosDelAlumnoConFotoYQR_EnviarQRPorCorreo()
         {
             var s = Entra("padre", "padre123");
             string lista = s.Ejecutar("tap Mis datos");

@@ -1,4 +1,4 @@
-// Pruebas de los trabajos J0 (arranque con sesión recordada) y J1 (inicio de sesión) por el anfitrión
+// Pruebas del arranque con sesión recordada y del inicio de sesión por el anfitrión
 // (stubs/Host, Sesion): MainActivity junta App y LoginPage sobre el sustituto de Android, contra el
 // servidor sustituto (ServidorPrueba).
 using System;
@@ -31,7 +31,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J0_TrasEntrarRecordandoElSiguienteArranqueEntraSolo_J2SinConfirmarElDobleFactorNo()
+        public void TrasEntrarRecordandoElSiguienteArranqueEntraSolo_SinConfirmarElDobleFactorNo()
         {
             Assert.StartsWith("== InicioPage > MenuPage", Entra(Arranca(), "padre", "padre123", recordar: true));
 
@@ -75,7 +75,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J1_CadaRolLlegaASuMenu_ContrasenaMalaYCampoVacioSeQuedanEnLogin()
+        public void CadaRolLlegaASuMenu_ContrasenaMalaYCampoVacioSeQuedanEnLogin()
         {
             foreach (var (usuario, clave, suya, ajena) in new[]
             {

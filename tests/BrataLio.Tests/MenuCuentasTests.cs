@@ -1,5 +1,5 @@
-// Pruebas de la issue 9 por el anfitrión (stubs/Host, Sesion) contra el servidor sustituto: J3 inicio y
-// menú, J2 doble factor, J13 mis cuentas, J14 preferencias, J15 cerrar sesión, J16 acerca de, J18 salir.
+// Pruebas por el anfitrión (stubs/Host, Sesion) contra el servidor sustituto: inicio y menú, doble
+// factor, mis cuentas, preferencias, cerrar sesión, acerca de y salir.
 using System;
 using System.IO;
 using System.Linq;
@@ -37,7 +37,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J3_MenuConEncabezados_CadaOpcionAbreSuPagina_FueraDeHorarioAvisa()
+        public void MenuConEncabezados_CadaOpcionAbreSuPagina_FueraDeHorarioAvisa()
         {
             var s = Arranca("padre");
             string menu = Entra(s, "padre", "padre123");
@@ -68,7 +68,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J2_CodigoCorrectoEntra_ElDeRecuperacionApagaElDobleFactorYEntra()
+        public void CodigoCorrectoEntra_ElDeRecuperacionApagaElDobleFactorYEntra()
         {
             string secreto = Estado.D.Cuentas.Find(c => c.Usuario == "madre").SecretoTFA;
             var s = Arranca("madre");
@@ -88,7 +88,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J2_CodigoErroneoSeRechaza_CerrarVuelveAlLoginSinLaCuenta()
+        public void CodigoErroneoSeRechaza_CerrarVuelveAlLoginSinLaCuenta()
         {
             string bueno = Servidor.Recursos.CodigoTfa(Estado.D.Cuentas.Find(c => c.Usuario == "madre").SecretoTFA);
             var s = Arranca("madre");
@@ -102,7 +102,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J13_DosCuentas_CambiarTraeLaOtra_BorrarLaDesvinculaYLaQuitaDelArchivo()
+        public void DosCuentas_CambiarTraeLaOtra_BorrarLaDesvinculaYLaQuitaDelArchivo()
         {
             var s = Arranca("cuentas");
             Entra(s, "padre", "padre123");
@@ -150,7 +150,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J13_BorrarLaCuentaActualLlevaAlLoginYElSiguienteArranqueNoEntra()
+        public void BorrarLaCuentaActualLlevaAlLoginYElSiguienteArranqueNoEntra()
         {
             var s = Arranca("actual");
             Entra(s, "padre", "padre123", recordar: true);
@@ -163,7 +163,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J14_CadaPreferenciaSeGuardaYSigueTrasReiniciar()
+        public void CadaPreferenciaSeGuardaYSigueTrasReiniciar()
         {
             var s = Arranca("prefs");
             Entra(s, "guardia", "guardia123", recordar: true);
@@ -190,7 +190,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J15_CerrarSesionPreguntaVaAlLoginYElSiguienteArranqueNoEntra()
+        public void CerrarSesionPreguntaVaAlLoginYElSiguienteArranqueNoEntra()
         {
             var s = Arranca("cierra");
             Entra(s, "padre", "padre123", recordar: true);
@@ -200,7 +200,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J16_AcercaDeAbreSusEnlacesEnElNavegador()
+        public void AcercaDeAbreSusEnlacesEnElNavegador()
         {
             var s = Arranca("acerca");
             Entra(s, "padre", "padre123");
@@ -211,7 +211,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J18_AtrasConElMenuAbiertoPreguntaYCierraLaApp()
+        public void AtrasConElMenuAbiertoPreguntaYCierraLaApp()
         {
             var s = Arranca("salir");
             Entra(s, "padre", "padre123");

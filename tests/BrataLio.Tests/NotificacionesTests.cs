@@ -1,4 +1,4 @@
-// Prueba del trabajo J17 (notificaciones push) por el anfitrión (stubs/Host, Sesion): el token que
+// Prueba de las notificaciones push por el anfitrión (stubs/Host, Sesion): el token que
 // Firebase da a los servicios de 003 llega al registro del dispositivo, y un mensaje de Firebase pasa
 // por MyFirebaseMessagingService hasta la notificación que abre MainActivity.
 using System;
@@ -23,7 +23,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J17_ElTokenVaEnElRegistro_UnMensajeDaLaNotificacionYTocarlaAbreLaApp()
+        public void ElTokenVaEnElRegistro_UnMensajeDaLaNotificacionYTocarlaAbreLaApp()
         {
             var s = new Sesion();
             s.Iniciar();

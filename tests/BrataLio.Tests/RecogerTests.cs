@@ -1,4 +1,4 @@
-// Pruebas del trabajo J6 (un tutor recoge a sus hijos: Recoger, GPS y mapa) por el anfitrión (stubs/Host,
+// Pruebas de la recogida (un tutor recoge a sus hijos: Recoger, GPS y mapa) por el anfitrión (stubs/Host,
 // Sesion) contra el servidor sustituto (ServidorPrueba). Puerta principal del colegio demo en
 // 19.43260,-99.13320 (perímetro de ±0.0005°, geocerca de ±0.002°).
 using System;
@@ -42,7 +42,7 @@ namespace BrataLio.Tests
         static string Fila(string pantalla, int n) => pantalla.Split('\n').First(l => l.StartsWith("    " + n + ". "));
 
         [Fact]
-        public void J6_TutorQueLlegaAlPerimetro_EnCaminoYEnElArea_ConMapa_YLaEntregaDelGuardiaSeVe()
+        public void TutorQueLlegaAlPerimetro_EnCaminoYEnElArea_ConMapa_YLaEntregaDelGuardiaSeVe()
         {
             string lista = AbreRecoger();
             Assert.Contains("Ramírez Méndez Ana", Fila(lista, 0));

@@ -1,5 +1,5 @@
 // Pruebas de los trabajos del docente por el anfitrión (stubs/Host, Sesion) contra el servidor
-// sustituto: J8 salida de grupo (SalidaGrupo) y J11 asistencia (Asistencia, Abreviaturas).
+// sustituto: salida de grupo (SalidaGrupo) y asistencia (Asistencia, Abreviaturas).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,7 +50,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J8_ElGrupoSeRefrescaConElTemporizadorYMoverAlAlumnoLoDejaEnLaSalida()
+        public void ElGrupoSeRefrescaConElTemporizadorYMoverAlAlumnoLoDejaEnLaSalida()
         {
             var s = Docente();
             string filtros = s.Ejecutar("tap Salida de grupo");
@@ -75,7 +75,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J11_ListaDelGrupoConSusMarcasSeGuardaYAlVolverAAbrirlaSeVe()
+        public void ListaDelGrupoConSusMarcasSeGuardaYAlVolverAAbrirlaSeVe()
         {
             var s = Docente();
             s.Ejecutar("tap Asistencia");
@@ -124,7 +124,7 @@ namespace BrataLio.Tests
         }
 
         [Fact]
-        public void J11_PorClaseConButacas_CapturarEsperaLaClaseYLaRevisionDetieneUnaFilaAMedias()
+        public void PorClaseConButacas_CapturarEsperaLaClaseYLaRevisionDetieneUnaFilaAMedias()
         {
             Estado.D.ConfiguracionBSE.PedirNumeroButaca = true;
             var s = Docente();
