@@ -18,7 +18,6 @@ namespace Servidor
         public static readonly Dictionary<string, Manejador> Tabla = new()
         {
             ["biosafe/datoscuenta"] = S(DatosCuenta),
-            ["bratalio/datoscuenta"] = S(DatosCuenta),
             ["resources/bratalio/datoscuenta"] = S(DatosCuenta),
             ["biosafe/datosalumnosarecoger"] = S(q => DatosVPT(PersonaPermitida(q, q.Texto("IdPersona")), false, true, false)),
             ["biosafe/datosrecogerconqr"] = S(q => DatosVPT(PersonaPermitida(q, q.Texto("IdPersona")), false, q.Bool("TraerFotos"), true)),

@@ -62,9 +62,8 @@ namespace ResourceAPI.Entidades.Utils
         }
 
         /// <summary>
-        /// Async counterpart of GetDatosCuentaBSE, but it posts to the bratalio/datoscuenta route,
-        /// not biosafe/datoscuenta. The two methods are not interchangeable even though they return
-        /// the same type and error text.
+        /// Async counterpart of GetDatosCuentaBSE: the same biosafe/datoscuenta route, reply and
+        /// error text.
         /// </summary>
         public static async Task<ResponseGenerico<DatosCuentaVPT>> GetDatosCuentaBSEAsync(Token token, Dictionary<string, object> oParams)
         {
@@ -73,7 +72,7 @@ namespace ResourceAPI.Entidades.Utils
             try
             {
                 SendRequest sendRequest = new SendRequest();
-                sendRequest.Url = string.Format("{0}/Mobil/SEWResourcesApi/api/bratalio/datoscuenta", token.Payload.urlresources);
+                sendRequest.Url = string.Format("{0}/Mobil/SEWResourcesApi/api/biosafe/datoscuenta", token.Payload.urlresources);
                 sendRequest.Method = "POST";
                 sendRequest.Data = JsonConvert.SerializeObject(oParams);
                 sendRequest.ContentType = "application/json";
