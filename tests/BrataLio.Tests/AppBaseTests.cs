@@ -120,6 +120,14 @@ namespace BrataLio.Tests
         }
 
         [Fact]
+        public void Parametros_UnFloatGuardadoComoDoubleSeLeeConvertido()
+        {
+            var p = new DicParametros();
+            p.GuardaParametro("Umbral", 37.5);
+            Assert.Equal(37.5f, p.ObtenParametroFloat("Umbral", 0f));
+        }
+
+        [Fact]
         public async Task Roles_SeLeenDeLaCuentaActualPorDescripcion()
         {
             var datos = new DatosAplicacion { CuentaActual = "demo-ana", CuentasRegistradas = new Dictionary<string, Cuenta> { { "demo-ana", CuentaDe("ana", true, "30", "70") }, { "demo-beto", CuentaDe("beto", true, "20") } } };

@@ -333,9 +333,7 @@ namespace BrataLio.Core
             {
                 try
                 {
-                    // A direct unbox: it succeeds only for a boxed float, so a stored double or
-                    // int returns the default rather than being converted.
-                    return (float)Parametros[Llave];
+                    return Convert.ToSingle(Parametros[Llave]);
                 }
                 catch
                 {
