@@ -72,6 +72,18 @@ namespace BrataLio.Tests
             // El guardia la entrega: en el siguiente tic sale de la lista.
             Entrega("guardia", (short)ProcesoEntregaStatus.Entregado, 3001);
             Assert.Contains("No se han solicitado alumnos aún", Tic(s));
+
+            // Salir a la pantalla de cierre de sesión y volver con atrás: la lista sigue a la vista
+            // y se refresca otra vez; al abrir la selección de grupo el refresco se detiene.
+            var t = (System.Timers.Timer)reloj.GetValue(null);
+            s.Ejecutar("tap menú");
+            s.Ejecutar("tap Cerrar sesión");
+            Assert.StartsWith("== LoginPage", s.Ejecutar("answer Cerrar sesión"));
+            Assert.False(t.Enabled);
+            Assert.StartsWith("== InicioPage > SalidaGrupo", s.Ejecutar("back"));
+            Assert.True(t.Enabled);
+            Assert.Contains("Picker PGrupo", s.Ejecutar("tap selecciongrupo.png"));
+            Assert.False(t.Enabled);
         }
 
         [Fact]

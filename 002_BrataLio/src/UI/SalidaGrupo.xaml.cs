@@ -563,6 +563,18 @@ namespace BrataLio.UI
         }
 
         /// <summary>
+        /// Starts the shared timer again when the page comes back with the list shown.
+        /// </summary>
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (aTimer != null && PaginaSalida.IsVisible)
+            {
+                aTimer.Start();
+            }
+        }
+
+        /// <summary>
         /// Stops the shared timer so refreshes don't keep running after the page is left.
         /// </summary>
         protected override void OnDisappearing()
